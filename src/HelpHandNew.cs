@@ -1,0 +1,74 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Each enable places the hand on one linkable tile, then glides it through two more. No tile is
+/// used twice.
+/// </summary>
+public class HelpHandNew : MonoBehaviour
+{
+	public bool stuckHelp;
+
+	private int i;
+
+	private int j;
+
+	private int k;
+
+	public Vector3 pos1;
+
+	public Vector3 pos2;
+
+	public Vector3 pos3;
+
+	private void OnEnable()
+	{
+		// With stuckHelp set, enabling leaves the hand where it is and starts no glide.
+		if (!stuckHelp)
+		{
+			LeanTween.cancel(GetComponent<RectTransform>());
+			// Each loop ends only once it draws a tile with canCollideWithLine. Without three such
+			// tiles, OnEnable never returns.
+			i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			GameObject gameObject = GameHandler.Instance.brickSpawner.activePool[i];
+			for (; !gameObject.GetComponent<BrickLetter>().canCollideWithLine; gameObject = GameHandler.Instance.brickSpawner.activePool[i])
+			{
+				i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			}
+			j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			GameObject gameObject2 = GameHandler.Instance.brickSpawner.activePool[j];
+			// Redraws on an index match too, so all three tiles differ.
+			for (; !gameObject2.GetComponent<BrickLetter>().canCollideWithLine || j == i; gameObject2 = GameHandler.Instance.brickSpawner.activePool[j])
+			{
+				j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			}
+			k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			GameObject gameObject3 = GameHandler.Instance.brickSpawner.activePool[k];
+			for (; !gameObject3.GetComponent<BrickLetter>().canCollideWithLine || k == i || k == j; gameObject3 = GameHandler.Instance.brickSpawner.activePool[k])
+			{
+				k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			}
+			pos1 = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, gameObject.transform.position.z);
+			pos2 = new Vector3(gameObject2.transform.position.x, gameObject2.transform.position.y, gameObject2.transform.position.z);
+			pos3 = new Vector3(gameObject3.transform.position.x, gameObject3.transform.position.y, gameObject3.transform.position.z);
+			base.transform.position = pos1;
+			StartCoroutine(Move());
+		}
+	}
+
+	private IEnumerator Move()
+	{
+		yield return Yielders.Get(0.5f);
+		// The second leg starts in the completion callback: 0.5 s wait, 1 s to pos2, then 1 s to
+		// pos3, 2.5 s in all.
+		LeanTween.move(base.gameObject, pos2, 1f).setEaseInOutCubic().setOnComplete((System.Action)delegate
+		{
+			LeanTween.move(base.gameObject, pos3, 1f).setEaseInOutCubic();
+		});
+	}
+
+	private void Disable()
+	{
+		base.gameObject.SetActive(value: false);
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns itself off in Awake, so the object starts hidden until something else activates it.
+/// </summary>
+public class InactivateSelf : MonoBehaviour {
+    void Awake() {
+        bool active = false;
+        gameObject.SetActive(active);
+    }
+}

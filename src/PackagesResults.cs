@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Packages stays null until the first AddPackage.
+/// </summary>
+public class PackagesResults
+{
+
+    public IList<PackageResult> Packages;
+
+    public PackagesResults()
+    {
+    }
+
+    public void AddPackage(PackageResult f)
+    {
+        if (Packages == null)
+        {
+            Packages = new List<PackageResult>();
+        }
+        Packages.Add(f);
+    }
+}

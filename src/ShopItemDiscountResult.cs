@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// The price difference between the normal product and its sale counterpart. All fields keep their
+/// defaults when either product is null.
+/// </summary>
+public class ShopItemDiscountResult
+{
+    public int PercentDiscount;
+
+    public float PriceDiscount;
+
+    public string PriceDiscountText;
+
+    public ShopItemDiscountResult(IAPIxsavelProduct defaultProduct, IAPIxsavelProduct saleProduct)
+    {
+        if (defaultProduct != null && saleProduct != null)
+        {
+            float num = (float)defaultProduct.RealProduct.metadata.localizedPrice;
+            float num2 = (float)saleProduct.RealProduct.metadata.localizedPrice;
+            // The sale price as a percentage of the normal price. For example, 0.99 / 1.99 gives
+            // 50.
+            PercentDiscount = Mathf.RoundToInt(num2 / num * 100f);
+            // For example, 1.99 - 0.99 gives 1, shown as "1" followed by the ISO currency code of
+            // the sale product.
+            PriceDiscount = num - num2;
+            PriceDiscountText = PriceDiscount + " " + saleProduct.RealProduct.metadata.isoCurrencyCode;
+        }
+    }
+
+    public static ShopItemDiscountResult Build(IAPIxsavelProduct defaultProduct, IAPIxsavelProduct saleProduct)
+    {
+        return new ShopItemDiscountResult(defaultProduct, saleProduct);
+    }
+}
