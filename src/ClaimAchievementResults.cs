@@ -1,0 +1,8 @@
+public class ClaimAchievementResults
+{
+    public bool Success;
+
+    public long Coins;
+
+    public long CoinsGranted;
+}

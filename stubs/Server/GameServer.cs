@@ -1,0 +1,404 @@
+// Stand-in for the game's PHP server: answers the *.php endpoints that WordMemoriesBackend posts to,
+// in the JSON shape its parsers read ({"success":true,"code":N,"data":...}), from per-uid state in
+// memory and the small data files in data/*.json. Binds 127.0.0.1 only and runs in-process.
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+
+namespace Server;
+
+public sealed class GameServer : IDisposable
+{
+    // Codes of UserMetaGameCompleteTodoResultType (src/UserMetaGameCompleteTodoResultType.cs).
+    const int TodoUnknownError = -1, TodoSuccess = 0, TodoNotEnoughStars = 1, TodoNotEnoughCoins = 2;
+
+    readonly WebApplication app;
+    readonly object gate = new object();
+    readonly Dictionary<string, UserState> users = new Dictionary<string, UserState>();
+    readonly Dictionary<string, Func<Dictionary<string, string>, JsonObject>> handlers;
+    long nextUserId = 1001;
+
+    readonly JsonArray levels, content, onboarding, achievements, shop;
+
+    static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+    // The server's notion of "today" for daily activity.
+    internal Func<DateTime> Today = () => DateTime.Today;
+
+    public string Url { get; private set; }
+
+    GameServer(WebApplication app)
+    {
+        this.app = app;
+        string dir = Path.Combine(AppContext.BaseDirectory, "data");
+        levels = Load(dir, "levels.json");
+        content = Load(dir, "content.json");
+        onboarding = Load(dir, "onboarding.json");
+        achievements = Load(dir, "achievements.json");
+        shop = Load(dir, "shop.json");
+
+        handlers = new Dictionary<string, Func<Dictionary<string, string>, JsonObject>>
+        {
+            ["get_unique_identifier"] = GetUniqueIdentifier,
+            ["startup"] = Startup,
+            ["activity"] = Activity,
+            ["get_metagame_user_level"] = GetMetagameUserLevel,
+            ["save_metagame_level_results"] = SaveMetagameLevelResults,
+            ["get_user_currency"] = GetUserCurrency,
+            ["add_coins"] = AddCoins,
+            ["set_locale"] = SetLocale,
+            ["get_shop"] = GetShop,
+            ["get_metagame_currency"] = GetMetagameCurrency,
+            ["get_metagame_onboarding"] = GetMetagameOnboarding,
+            ["get_metagame_content"] = GetMetagameContent,
+            ["get_metagame_progress"] = GetMetagameProgress,
+            ["get_todo_list"] = GetTodoList,
+            ["complete_todo"] = CompleteTodo,
+            ["get_achievements"] = GetAchievements,
+            ["log_achievement"] = LogAchievement,
+        };
+    }
+
+    /// <summary>Starts the server on http://127.0.0.1:port (0 = a free port) and returns once it listens.</summary>
+    public static GameServer Start(int port = 0)
+    {
+        var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
+        builder.WebHost.UseUrls("http://127.0.0.1:" + port);
+        builder.Logging.SetMinimumLevel(LogLevel.Warning);
+
+        var app = builder.Build();
+        var server = new GameServer(app);
+        app.Run(server.HandleAsync);
+        app.StartAsync().GetAwaiter().GetResult();
+
+        string address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+        server.Url = "http://127.0.0.1:" + new Uri(address).Port + "/";
+        return server;
+    }
+
+    public void Dispose()
+    {
+        app.StopAsync().GetAwaiter().GetResult();
+        app.DisposeAsync().AsTask().GetAwaiter().GetResult();
+    }
+
+    async Task HandleAsync(HttpContext ctx)
+    {
+        string path = ctx.Request.Path.Value ?? "";
+        string name = path.TrimStart('/');
+        if (name.EndsWith(".php")) name = name.Substring(0, name.Length - 4);
+
+        if (!handlers.TryGetValue(name, out var handler))
+        {
+            ctx.Response.StatusCode = 404;
+            await ctx.Response.WriteAsync("unknown endpoint " + path);
+            return;
+        }
+
+        var fields = new Dictionary<string, string>();
+        foreach (var q in ctx.Request.Query) fields[q.Key] = q.Value.ToString();
+        if (ctx.Request.HasFormContentType)
+        {
+            var form = await ctx.Request.ReadFormAsync();
+            foreach (var f in form) fields[f.Key] = f.Value.ToString();
+        }
+
+        JsonObject answer;
+        lock (gate)
+        {
+            answer = handler(fields);
+        }
+        ctx.Response.ContentType = "application/json";
+        await ctx.Response.WriteAsync(answer.ToJsonString(JsonOut));
+    }
+
+    // ---- helpers ----
+
+    static JsonArray Load(string dir, string file)
+    {
+        return JsonNode.Parse(File.ReadAllText(Path.Combine(dir, file))).AsArray();
+    }
+
+    static JsonObject Reply(int code, JsonNode data)
+    {
+        return new JsonObject { ["success"] = true, ["code"] = code, ["data"] = data };
+    }
+
+    static string Str(Dictionary<string, string> f, string key)
+    {
+        return f.TryGetValue(key, out var s) ? s : "";
+    }
+
+    static long Num(Dictionary<string, string> f, string key)
+    {
+        return long.TryParse(Str(f, key), out var n) ? n : 0;
+    }
+
+    static long Long(JsonNode obj, string key)
+    {
+        return obj[key].GetValue<long>();
+    }
+
+    UserState User(string uid)
+    {
+        if (!users.TryGetValue(uid, out var u))
+        {
+            u = new UserState { Uid = uid, UserId = nextUserId++ };
+            users[uid] = u;
+        }
+        return u;
+    }
+
+    UserState User(Dictionary<string, string> f)
+    {
+        return User(Str(f, "uid"));
+    }
+
+    JsonNode CurrentLevel(UserState u)
+    {
+        return u.LevelIndex < levels.Count ? levels[u.LevelIndex] : null;
+    }
+
+    JsonObject FindById(JsonArray list, long id)
+    {
+        return list.Select(n => n.AsObject()).FirstOrDefault(o => Long(o, "id") == id);
+    }
+
+    static JsonObject Currency(UserState u)
+    {
+        return new JsonObject { ["coins"] = u.Coins, ["score"] = u.Score };
+    }
+
+    static long DailyReward(int day)
+    {
+        return 25L * Math.Min(day, 7);
+    }
+
+    // ---- endpoints ----
+
+    JsonObject GetUniqueIdentifier(Dictionary<string, string> f)
+    {
+        // Here "uid" is the device id; the answer is the player's new uid.
+        string uid = "u" + Guid.NewGuid().ToString("N");
+        User(uid);
+        return Reply(0, uid);
+    }
+
+    JsonObject Startup(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        if (f.ContainsKey("l")) u.Locale = Str(f, "l");
+        return Reply(0, new JsonObject { ["user_id"] = u.UserId });
+    }
+
+    JsonObject Activity(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        DateTime today = Today().Date;
+        if (u.LastActivityDay == today) return Reply(0, null);
+
+        u.ConsecutiveDays = u.LastActivityDay == today.AddDays(-1) ? u.ConsecutiveDays + 1 : 1;
+        u.LastActivityDay = today;
+        int day = Math.Min(u.ConsecutiveDays, 7);
+        long amount = DailyReward(day);
+        u.Coins += amount;
+
+        var rewards = new JsonArray();
+        for (int i = 1; i <= 7; i++) rewards.Add(new JsonObject { ["day"] = i, ["reward_amount"] = DailyReward(i) });
+
+        var answer = Reply(1, null);
+        answer["welcome_back"] = 0;
+        answer["welcome_back_reward"] = 0;
+        answer["user_consecutive_days"] = day;
+        answer["daily_reward_amount"] = amount;
+        answer["rewards"] = rewards;
+        answer["real_days"] = u.ConsecutiveDays;
+        return answer;
+    }
+
+    JsonObject GetMetagameUserLevel(Dictionary<string, string> f)
+    {
+        var level = CurrentLevel(User(f));
+        return level == null ? Reply(1, null) : Reply(0, level.DeepClone());
+    }
+
+    JsonObject SaveMetagameLevelResults(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var level = CurrentLevel(u);
+        long coinsGained = 0, scoreGained = 0;
+        int code = 1;
+        if (level != null && Long(level, "id") == Num(f, "l"))
+        {
+            code = 0;
+            coinsGained = Long(level, "coins");
+            scoreGained = 1;
+            u.Coins += coinsGained;
+            u.Score += scoreGained;
+            u.Stars += 1;
+            u.TotalStars += 1;
+            u.LevelIndex++;
+        }
+        var data = Currency(u);
+        data["coins_gained"] = coinsGained;
+        data["score_gained"] = scoreGained;
+        data["next_level"] = CurrentLevel(u)?.DeepClone();
+        return Reply(code, data);
+    }
+
+    JsonObject GetUserCurrency(Dictionary<string, string> f)
+    {
+        return Reply(0, Currency(User(f)));
+    }
+
+    JsonObject AddCoins(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        long c = Num(f, "c");
+        if (u.Coins + c < 0) return Reply(1, Currency(u));
+        u.Coins += c;
+        return Reply(0, Currency(u));
+    }
+
+    JsonObject SetLocale(Dictionary<string, string> f)
+    {
+        User(f).Locale = Str(f, "l");
+        return Reply(0, null);
+    }
+
+    JsonObject GetShop(Dictionary<string, string> f)
+    {
+        return Reply(0, new JsonObject { ["coin_items"] = shop.DeepClone() });
+    }
+
+    JsonObject GetMetagameCurrency(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        return Reply(0, new JsonObject { ["coins"] = u.Coins, ["stars"] = u.Stars, ["total_stars"] = u.TotalStars });
+    }
+
+    JsonObject GetMetagameOnboarding(Dictionary<string, string> f)
+    {
+        return Reply(0, onboarding.DeepClone());
+    }
+
+    JsonObject GetMetagameContent(Dictionary<string, string> f)
+    {
+        return Reply(0, content.DeepClone());
+    }
+
+    JsonObject GetMetagameProgress(Dictionary<string, string> f)
+    {
+        var list = new JsonArray();
+        foreach (var done in User(f).CompletedTodos)
+        {
+            var item = FindById(content, done.TodoId);
+            list.Add(new JsonObject
+            {
+                ["item_id"] = item["item_id"].DeepClone(),
+                ["post_task_id"] = item["post_task_id"].DeepClone(),
+                ["selected_type"] = done.SelectedType,
+            });
+        }
+        return Reply(0, list);
+    }
+
+    JsonObject GetTodoList(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var items = content.Select(n => n.AsObject())
+            .OrderBy(o => Long(o, "group_order_no")).ThenBy(o => Long(o, "order_no")).ToList();
+        // The current group is the first one that still has an uncompleted item.
+        var firstOpen = items.FirstOrDefault(o => u.FindCompleted(Long(o, "id")) == null);
+
+        var todos = new JsonArray();
+        if (firstOpen != null)
+        {
+            long group = Long(firstOpen, "group_order_no");
+            foreach (var o in items.Where(o => Long(o, "group_order_no") == group))
+            {
+                todos.Add(new JsonObject
+                {
+                    ["id"] = Long(o, "id"),
+                    ["order_no"] = Long(o, "order_no"),
+                    ["stars_price"] = Long(o, "stars_price"),
+                    ["new_day"] = Long(o, "new_day") == 1 ? 1 : 0,
+                    ["completed"] = u.FindCompleted(Long(o, "id")) != null ? 1 : 0,
+                    ["name"] = o["name"].DeepClone(),
+                    ["item_id"] = o["item_id"].DeepClone(),
+                    ["post_task_id"] = o["post_task_id"].DeepClone(),
+                });
+            }
+        }
+        return Reply(0, new JsonObject { ["todos"] = todos });
+    }
+
+    JsonObject CompleteTodo(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        long id = Num(f, "i");
+        long selectedType = Num(f, "iv");
+        long coinsPrice = Math.Max(0, Num(f, "ivc"));
+
+        var item = FindById(content, id);
+        if (item == null) return Reply(TodoUnknownError, null);
+        if (u.FindCompleted(id) != null) return Reply(TodoSuccess, null);   // already done: nothing more to charge
+
+        long starsPrice = Long(item, "stars_price");
+        if (u.Stars < starsPrice) return Reply(TodoNotEnoughStars, null);
+        if (u.Coins < coinsPrice) return Reply(TodoNotEnoughCoins, null);
+
+        u.Stars -= starsPrice;
+        u.Coins -= coinsPrice;
+        u.CompletedTodos.Add(new CompletedTodo { TodoId = id, SelectedType = selectedType });
+        return Reply(TodoSuccess, null);
+    }
+
+    JsonObject GetAchievements(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        long count = f.ContainsKey("c") ? Num(f, "c") : 3;
+        var list = new JsonArray();
+        foreach (var a in achievements.Select(n => n.AsObject()))
+        {
+            if (list.Count >= count) break;
+            var p = u.Achievement(Long(a, "id"));
+            if (p.Claimed) continue;
+            list.Add(new JsonObject
+            {
+                ["id"] = Long(a, "id"),
+                ["name"] = a["name"].DeepClone(),
+                ["type"] = a["type"].DeepClone(),
+                ["count"] = Long(a, "count"),
+                ["user_count"] = p.Value,
+                ["completed"] = p.Completed ? 1 : 0,
+                ["claimed"] = p.Claimed ? 1 : 0,
+            });
+        }
+        return Reply(0, new JsonObject { ["achievements"] = list });
+    }
+
+    JsonObject LogAchievement(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var a = FindById(achievements, Num(f, "a"));
+        if (a == null) return Reply(2, new JsonObject { ["user_value"] = 0 });
+
+        var p = u.Achievement(Long(a, "id"));
+        long count = Long(a, "count");
+        int code = 0;
+        bool counts = !(a["type"].GetValue<string>() == "long_word" && Str(f, "v").Length < 5);
+        if (!p.Completed && counts)
+        {
+            p.Value = Math.Min(count, p.Value + Num(f, "iv"));
+            if (p.Value >= count)
+            {
+                p.Completed = true;
+                code = 1;
+            }
+        }
+        return Reply(code, new JsonObject { ["user_value"] = p.Value });
+    }
+}

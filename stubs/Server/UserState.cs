@@ -1,0 +1,51 @@
+// Stand-in for the game's PHP server: one player's state, kept in memory and keyed by the uid the client sends.
+namespace Server;
+
+public sealed class UserState
+{
+    public string Uid;
+    public long UserId;
+    public string Locale = "";
+
+    public long Coins = 200;
+    public long Score;
+    public long Stars;        // spendable
+    public long TotalStars;   // ever earned
+    public int LevelIndex;    // index into levels.json
+
+    // Completed to-do items in completion order (content.json id -> chosen type).
+    public List<CompletedTodo> CompletedTodos = new List<CompletedTodo>();
+
+    public DateTime? LastActivityDay;
+    public int ConsecutiveDays;
+
+    public Dictionary<long, AchievementProgress> Achievements = new Dictionary<long, AchievementProgress>();
+
+    public CompletedTodo FindCompleted(long todoId)
+    {
+        return CompletedTodos.FirstOrDefault(c => c.TodoId == todoId);
+    }
+
+    public AchievementProgress Achievement(long id)
+    {
+        if (!Achievements.TryGetValue(id, out var p))
+        {
+            p = new AchievementProgress();
+            Achievements[id] = p;
+        }
+        return p;
+    }
+}
+
+public sealed class CompletedTodo
+{
+    public long TodoId;
+    public long SelectedType;
+}
+
+public sealed class AchievementProgress
+{
+    public long Value;
+    public bool Completed;
+    public bool Claimed;
+}
