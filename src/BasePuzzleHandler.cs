@@ -62,10 +62,10 @@ public class BasePuzzleHandler : MonoBehaviour
             if (imageInformation.NoLevel)
             {
 
-                PopupHandler.instance.ShowCommonPopup(MetaGameManager.GetI2Term("NoLevelTitle"), MetaGameManager.GetI2Term("NoLevelText"), () =>
+                PopupHandler.Instance.ShowCommonPopup(MetaGameManager.GetI2Term("NoLevelTitle"), MetaGameManager.GetI2Term("NoLevelText"), () =>
                 {
                     GoToHouse();
-                    PopupHandler.instance.HideCommonPopup();
+                    PopupHandler.Instance.HideCommonPopup();
                 }, null, null, MetaGameManager.GetI2Term("Ok"),"No");
 
                 if(LoadingHandler.instance != null)
@@ -220,10 +220,10 @@ public class BasePuzzleHandler : MonoBehaviour
                 if (imageInformation.NoLevel)
                 {
 
-                    PopupHandler.instance.ShowCommonPopup(MetaGameManager.GetI2Term("NoLevelTitle"), MetaGameManager.GetI2Term("NoLevelText"), () =>
+                    PopupHandler.Instance.ShowCommonPopup(MetaGameManager.GetI2Term("NoLevelTitle"), MetaGameManager.GetI2Term("NoLevelText"), () =>
                     {
                         GoToHouse();
-                        PopupHandler.instance.HideCommonPopup();
+                        PopupHandler.Instance.HideCommonPopup();
                     }, null, null, MetaGameManager.GetI2Term("Ok"),"No");
 
                     if(LoadingHandler.instance != null)

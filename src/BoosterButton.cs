@@ -88,7 +88,7 @@ public class BoosterButton : MonoBehaviour {
 			// after the backend callback, whatever success it reports.
 			if (clicks == 1) {
 				if (MetaGameCurrency.instance.Coins < cost) {
-					PopupHandler.instance.ShowShopPopup ();
+					PopupHandler.Instance.ShowShopPopup ();
 					canClick = true;
 				} else {
 					

@@ -81,7 +81,7 @@ public class HouseRoomObject : MonoBehaviour
       if (variant != null)
       {
         variant.gameObject.SetActive(true);
-        StartCoroutine(variant.activateVariant());
+        StartCoroutine(variant.activateVariant(0));
       }
     }
   }
@@ -291,7 +291,7 @@ public class HouseRoomObject : MonoBehaviour
       list.Add(extra);
     }
 
-    PopupHandler.instance.ShowObjectTypePopup(this, null, list.ToArray());
+    PopupHandler.Instance.ShowObjectTypePopup(this, null, list.ToArray());
 
 
     // Default shows pre-purchase lines, any other variant post-purchase lines; an empty list gets

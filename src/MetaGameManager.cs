@@ -144,7 +144,7 @@ public class MetaGameManager : MonoBehaviour {
 
 
     public IEnumerator LoadType(HouseRoomObject hro, UserMetaGameProgress p, Action loaded) {
-        yield return hro.switchToType(p.SelectedType);
+        yield return hro.switchToType(p.SelectedType, 0, fromManager: true);
         loaded();
     }
 

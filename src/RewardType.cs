@@ -4,5 +4,6 @@ public enum RewardType
     /// ToString yields these lowercase names; coins is 0 and the default.
     /// </summary>
     coins,
-    wheel
+    wheel,
+    shop
 }

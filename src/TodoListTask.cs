@@ -82,7 +82,7 @@ public class TodoListTask : MonoBehaviour
                             PlayerPrefs.Save();
                             UIHandler.Instance.AddCoins(25, 1f, 1.2f);
                             AddCoinVisual.instance.AddCoins(25, 5, 2);
-                            PopupHandler.instance.HideTodoPopup();
+                            PopupHandler.Instance.HideTodoPopup();
                         }
                     });
                 }

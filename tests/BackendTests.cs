@@ -26,10 +26,31 @@ namespace Tests
                 Assert.Contains("Locale ID set to 2: True", log);
                 Assert.Contains("Purchasing results = False", log);
                 Assert.Contains("currency.Stars = ", log);
-                // The three to-dos are completed while levels still earn stars, so each ends done or short of stars.
-                var completions = log.Split('\n').Where(l => l.StartsWith("Complete results: ")).ToList();
-                Assert.Equal(3, completions.Count);
-                Assert.All(completions, l => Assert.Contains(l, new[] { "Complete results: Success", "Complete results: NotEnoughStars" }));
+                Assert.Contains("ti.ItemId = sofa", log);
+                Assert.Contains("Completing todo item...", log);
+            }
+        }
+
+        [Fact]
+        public void TodoCompletionChargesStarsAndRefusesWhenShort()
+        {
+            using (new Game("BackendTest"))
+            {
+                EnginePlayer.RunUntilIdle(5f);
+                // The stars the house keeps once it has loaded the currency: three levels were solved.
+                PlayerPrefs.SetString("STARS", "3");
+                UserMetaGameTodo todo = null;
+                WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
+                Game.Settle();
+                var results = new List<UserMetaGameCompleteTodoResultType>();
+                foreach (var item in todo.Items) item.Complete(0, 0, r => results.Add(r));
+                Game.Settle();
+                // sofa and lamp cost one star each, the rug two: the third finds one star left.
+                Assert.Equal(new[] { UserMetaGameCompleteTodoResultType.Success, UserMetaGameCompleteTodoResultType.Success, UserMetaGameCompleteTodoResultType.NotEnoughStars }, results);
+                IList<UserMetaGameProgress> progress = null;
+                WordMemoriesBackend.GetUserMetaGameProgress(p => progress = p);
+                Game.Settle();
+                Assert.Equal(new[] { "sofa", "lamp" }, progress.Select(p => p.ItemId));
             }
         }
 

@@ -12,4 +12,3 @@ namespace SmartLocalization { internal static class NamespaceMarker { } }
 namespace DanielLochner.Assets.SimpleSideMenu { internal static class NamespaceMarker { } }
 namespace WordMemories { internal static class NamespaceMarker { } }
 namespace Store { internal static class NamespaceMarker { } }
-namespace Flow { internal static class NamespaceMarker { } }

@@ -44,7 +44,8 @@ namespace MiniJSON
                     return l;
                 case JTokenType.Integer:
                     var v = ((JValue)t).Value;
-                    return v is long || v is int ? Convert.ToInt64(v) : Convert.ToDouble(v, CultureInfo.InvariantCulture);
+                    if (v is long || v is int) return Convert.ToInt64(v);
+                    return Convert.ToDouble(v, CultureInfo.InvariantCulture); // beyond long
                 case JTokenType.Float: return Convert.ToDouble(((JValue)t).Value, CultureInfo.InvariantCulture);
                 case JTokenType.Boolean: return (bool)t;
                 case JTokenType.Null: case JTokenType.Undefined: return null;

@@ -258,16 +258,20 @@ namespace UnityEngine
             while (Time.time < end) Frame();
         }
 
-        /// <summary>Runs frames until no web request or scene load is pending, then the given simulated seconds more.</summary>
+        /// <summary>Runs frames until no web request or scene load has been pending for the given simulated seconds.</summary>
         public static void RunUntilIdle(float thenSeconds = 2f, float maxSeconds = 600f)
         {
-            float limit = Time.time + maxSeconds;
-            while (Busy && Time.time < limit)
+            float limit = Time.time + maxSeconds, idleSince = Time.time;
+            while (Time.time < limit)
             {
-                Networking.UnityWebRequest.WaitForAny(50);
+                if (Busy)
+                {
+                    Networking.UnityWebRequest.WaitForAny(50);
+                    idleSince = Time.time;
+                }
+                else if (Time.time - idleSince >= thenSeconds) return;
                 Frame();
             }
-            Run(thenSeconds);
         }
 
         /// <summary>Sends OnApplicationPause to every running behaviour, as the player does when the app goes to the background and back.</summary>
@@ -280,8 +284,8 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets all state, for a fresh start (tests).</summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.all.ToList()) if (go.transform.parent == null && !go.isAsset) go.DestroyNow();
-            coroutines.Clear(); scheduled.Clear(); destroyQueue.Clear(); frameStartActions.Clear();
+            foreach (var go in GameObject.all.ToList()) if (!go.destroyed && go.transform.parent == null && !go.isAsset) go.DestroyNow();
+            coroutines.Clear(); scheduled.Clear(); destroyQueue.Clear();
             SceneManagement.SceneManager.Reset();
             Time.Reset();
         }

@@ -218,9 +218,26 @@ namespace UnityEngine
                 foreach (var rt in new[] { req.m_Type0, req.m_Type1 })
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             var c = (Component)Activator.CreateInstance(type, true);
+            InitSerialized(c);
             Attach(c);
             EnginePlayer.Added(c);
             return c;
+        }
+
+        /// <summary>As Unity's deserialization does, serialized lists, arrays and [Serializable] classes start empty, never null.</summary>
+        static void InitSerialized(object o)
+        {
+            for (var t = o.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!Serialized(f) || f.GetValue(o) != null) continue;
+                    var ft = f.FieldType;
+                    if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft)
+                             && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(o, Activator.CreateInstance(ft));
+                }
         }
 
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
@@ -309,10 +326,11 @@ namespace UnityEngine
             if (destroyed) return;
             foreach (Transform child in transform.Children()) child.gameObject.DestroyNow();
             if (Live) EnginePlayer.HierarchyDeactivated(this);
+            var tr = transform;
             foreach (var c in components.ToArray()) c.DestroyComponent();
-            if (transform.parent != null) transform.SetParent(null);
             destroyed = true;
             all.Remove(this);
+            if (tr.parent != null) tr.SetParent(null);
         }
     }
 

@@ -119,13 +119,14 @@ namespace UnityEngine
         {
             Collider.all.RemoveAll(c => c.destroyed);
             var live = Collider.all.Where(c => c.Active).ToList();
+            var box = live.Select(c => c.bounds).ToList();
             var now = new HashSet<(int, int)>();
             var enters = new List<(Collider, Collider)>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
-                    if (!(a.isTrigger || b.isTrigger) || a.go == b.go || !a.bounds.Intersects(b.bounds)) continue;
+                    if (!(a.isTrigger || b.isTrigger) || a.go == b.go || !box[i].Intersects(box[j])) continue;
                     int ia = a.GetInstanceID(), ib = b.GetInstanceID();
                     var key = ia < ib ? (ia, ib) : (ib, ia);
                     now.Add(key);

@@ -73,7 +73,7 @@ namespace UnityEngine.SceneManagement
             }
             if (mode == LoadSceneMode.Single)
                 foreach (var go in GameObject.all.ToList())
-                    if (!go.isAsset && go.transform.parent == null && !go.persistent) go.DestroyNow();
+                    if (!go.destroyed && !go.isAsset && go.transform.parent == null && !go.persistent) go.DestroyNow();
             Console.WriteLine("Scene loaded: " + name);
             var scene = new Scene { name = name, buildIndex = builders.Keys.ToList().IndexOf(name) };
             if (mode == LoadSceneMode.Single) active = scene;
