@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace Example
@@ -34,6 +35,16 @@ namespace Example
                     break;
                 case "look":
                     return Look();
+                case "tap":
+                case "hold":
+                case "swipe":
+                    var objects = words.Skip(1).Take(words[0] == "hold" ? 1 : words.Length).Select(Find).ToList();
+                    int missing = objects.FindIndex(o => o == null);
+                    if (objects.Count == 0 || missing >= 0) return "no active object " + (missing >= 0 ? words[missing + 1] : "named");
+                    float seconds = words[0] == "hold" ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f;
+                    if (objects[0].transform is RectTransform) PressUI(objects[0], seconds);
+                    else PressWorld(objects, seconds);
+                    break;
                 case "send":
                     var target = Find(words[1]);
                     if (target == null) return "no active object " + words[1];
@@ -44,6 +55,49 @@ namespace Example
             }
             EnginePlayer.RunUntilIdle();
             return result;
+        }
+
+        /// <summary>A UI press: the pointer events of the object (or the nearest parent handling them), a click when released.</summary>
+        static void PressUI(GameObject target, float seconds)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
+            EventSystem.pointerOverObject = target;
+            Handle<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            EnginePlayer.Run(Math.Max(seconds, EnginePlayer.FrameTime));
+            Handle<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            Handle<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+            EventSystem.pointerOverObject = null;
+        }
+        static void Handle<T>(GameObject target, Action<T> call)
+        {
+            for (var t = target.transform; t != null; t = t.parent)
+            {
+                var handlers = t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+                if (handlers.Count == 0) continue;
+                handlers.ForEach(call);
+                return;
+            }
+        }
+
+        /// <summary>A world press at the first object's screen point, moved over the others, released after the given time.</summary>
+        static void PressWorld(System.Collections.Generic.List<GameObject> objects, float seconds)
+        {
+            Input.Press(ScreenPoint(objects[0]));
+            EnginePlayer.Frame();
+            foreach (var o in objects.Skip(1))
+            {
+                Input.Move(ScreenPoint(o));
+                EnginePlayer.Frame();
+                EnginePlayer.Frame();
+            }
+            EnginePlayer.Run(seconds);
+            Input.Release();
+            EnginePlayer.Frame();
+        }
+        static Vector2 ScreenPoint(GameObject o)
+        {
+            var camera = Camera.main;
+            return camera == null ? new Vector2(o.transform.position.x, o.transform.position.y) : (Vector2)camera.WorldToScreenPoint(o.transform.position);
         }
 
         /// <summary>The active object of that name, or of a Parent/Child path.</summary>
@@ -65,12 +119,14 @@ namespace Example
             return null;
         }
 
-        /// <summary>The active screen: the scene, and what OnGUI drew.</summary>
+        /// <summary>The active screen: the scene, what OnGUI drew and the visible texts.</summary>
         public static string Look()
         {
             var sb = new StringBuilder();
             sb.AppendLine("Scene: " + SceneManager.GetActiveScene().name);
             foreach (var text in GUI.Shown) sb.AppendLine(text);
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
+                if (!string.IsNullOrEmpty(text.text)) sb.AppendLine(text.name + ": " + text.text);
             return sb.ToString().TrimEnd();
         }
     }
