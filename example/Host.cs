@@ -74,7 +74,10 @@ namespace Example
             {
                 var handlers = t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
                 if (handlers.Count == 0) continue;
-                handlers.ForEach(call);
+                foreach (var h in handlers)
+                {
+                    try { call(h); } catch (Exception ex) { Debug.LogException(ex); }
+                }
                 return;
             }
         }
@@ -119,11 +122,13 @@ namespace Example
             return null;
         }
 
-        /// <summary>The active screen: the scene, what OnGUI drew and the visible texts.</summary>
+        /// <summary>The active screen: the scene, the open popups, what OnGUI drew and the visible texts.</summary>
         public static string Look()
         {
             var sb = new StringBuilder();
             sb.AppendLine("Scene: " + SceneManager.GetActiveScene().name);
+            foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                if (t.name.Replace("(Clone)", "").EndsWith("Popup")) sb.AppendLine("Popup: " + t.name);
             foreach (var text in GUI.Shown) sb.AppendLine(text);
             foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
                 if (!string.IsNullOrEmpty(text.text)) sb.AppendLine(text.name + ": " + text.text);

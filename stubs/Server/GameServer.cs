@@ -21,6 +21,10 @@ public sealed class GameServer : IDisposable
     long nextUserId = 1001;
 
     readonly JsonArray levels, content, onboarding, achievements, shop;
+    readonly JsonObject userDataTexts;
+
+    /// <summary>The store versions and force-update flags get_app_settings answers with (data/app_settings.json); a test may change them.</summary>
+    public JsonObject AppSettings { get; }
 
     static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
@@ -38,6 +42,8 @@ public sealed class GameServer : IDisposable
         onboarding = Load(dir, "onboarding.json");
         achievements = Load(dir, "achievements.json");
         shop = Load(dir, "shop.json");
+        AppSettings = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "app_settings.json"))).AsObject();
+        userDataTexts = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "user_data_texts.json"))).AsObject();
 
         handlers = new Dictionary<string, Func<Dictionary<string, string>, JsonObject>>
         {
@@ -58,6 +64,8 @@ public sealed class GameServer : IDisposable
             ["complete_todo"] = CompleteTodo,
             ["get_achievements"] = GetAchievements,
             ["log_achievement"] = LogAchievement,
+            ["get_app_settings"] = GetAppSettings,
+            ["user_data_texts"] = UserDataTexts,
         };
     }
 
@@ -266,6 +274,17 @@ public sealed class GameServer : IDisposable
     {
         User(f).Locale = Str(f, "l");
         return Reply(0, null);
+    }
+
+    JsonObject GetAppSettings(Dictionary<string, string> f)
+    {
+        return Reply(0, AppSettings.DeepClone());
+    }
+
+    /// <summary>The consent texts in the language of locale l (1 English, 2 German), English when unknown.</summary>
+    JsonObject UserDataTexts(Dictionary<string, string> f)
+    {
+        return Reply(0, (userDataTexts[Str(f, "l")] ?? userDataTexts["1"]).DeepClone());
     }
 
     JsonObject GetShop(Dictionary<string, string> f)

@@ -36,6 +36,12 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             parameters[name] = true;
+            Fire(name);
+        }
+        /// <summary>Events added with an empty trigger belong to the entry state's clip: they fire each time the Animator is enabled.</summary>
+        void OnEnable() { Fire(""); }
+        void Fire(string name)
+        {
             if (go == null || !go.Live || !enabled) return;
             foreach (var e in events)
             {

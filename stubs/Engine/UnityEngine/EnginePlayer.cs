@@ -264,13 +264,11 @@ namespace UnityEngine
             float limit = Time.time + maxSeconds, idleSince = Time.time;
             while (Time.time < limit)
             {
-                if (Busy)
-                {
-                    Networking.UnityWebRequest.WaitForAny(50);
-                    idleSince = Time.time;
-                }
+                bool busy = Busy;
+                if (busy) Networking.UnityWebRequest.WaitForAny(50);
                 else if (Time.time - idleSince >= thenSeconds) return;
                 Frame();
+                if (busy) idleSince = Time.time;
             }
         }
 
@@ -284,7 +282,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets all state, for a fresh start (tests).</summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.all.ToList()) if (!go.destroyed && go.transform.parent == null && !go.isAsset) go.DestroyNow();
+            foreach (var go in GameObject.all.ToList()) if (!go.destroyed && go.transform.parent == null) go.DestroyNow();
             coroutines.Clear(); scheduled.Clear(); destroyQueue.Clear();
             SceneManagement.SceneManager.Reset();
             Time.Reset();

@@ -60,7 +60,7 @@ namespace UnityEngine
             var list = new List<Object>();
             foreach (var go in GameObject.all.ToArray())
             {
-                if (go == null || !go.activeInHierarchy) continue;
+                if (go == null || go.isAsset || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) list.Add(go);
                 foreach (var c in go.components)
                     if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)) list.Add(c);

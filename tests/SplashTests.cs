@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class SplashTests
+    {
+        static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+        [Fact]
+        public void SplashAsksConsentOnceThenLoadsTheHouse()
+        {
+            using (var game = new Game("FirstSplash"))
+            {
+                var gdpr = Find<GDPRPopup>();
+                Assert.NotNull(gdpr);
+                Assert.Equal("I am 16 years or older", gdpr.ageText.text);
+                Assert.Equal(1, TodoListDailyRewardTab.CurrentDay);
+
+                // One toggle off: OK shows the hand over it and the splash waits.
+                Example.Host.Command("tap FirstToggle");
+                Example.Host.Command("tap OkButton");
+                Assert.Equal("FirstSplash", SceneManager.GetActiveScene().name);
+                Assert.NotNull(Find<GDPRPopup>());
+
+                Example.Host.Command("tap FirstToggle");
+                Example.Host.Command("tap OkButton");
+                Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+                Assert.True(SplashScript.ComingFromSplash);
+                Assert.Equal(1, PlayerPrefs.GetInt("ACCEPTED_GDPR"));
+
+                // A second start goes straight to the house.
+                PlayerPrefs.Save();
+                EnginePlayer.Reset();
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+            }
+        }
+
+        [Fact]
+        public void OkWithAToggleOffShowsTheHandHint()
+        {
+            using (new Game("FirstSplash"))
+            {
+                var gdpr = Find<GDPRPopup>();
+                gdpr.ToggleSecond();
+                gdpr.ClickedOkey();
+                EnginePlayer.Run(0.5f);
+                Assert.Equal(1f, gdpr.secondHand.alpha);
+                Assert.Equal(0f, gdpr.firstHand.alpha);
+                EnginePlayer.Run(2f);
+                Assert.Equal(0f, gdpr.secondHand.alpha);
+                Assert.Equal(0, PlayerPrefs.GetInt("ACCEPTED_GDPR"));
+            }
+        }
+
+        [Fact]
+        public void WithoutTheServerTheNoInternetPopupRestartsTheSplash()
+        {
+            using (var game = new Game())
+            {
+                EnginePlayer.Reset();
+                Example.Host.Start("http://127.0.0.1:1/", PlayerPrefs.DataFolder, "FirstSplash");
+                Assert.NotNull(Find<SplashInternetPopup>());
+                Assert.Null(Find<GDPRPopup>());
+                Example.Host.Command("tap RestartButton");
+                Assert.Equal("FirstSplash", SceneManager.GetActiveScene().name);
+                Assert.NotNull(Find<SplashInternetPopup>());
+            }
+        }
+
+        [Fact]
+        public void AForcedNewerVersionStopsAtTheUpdatePopup()
+        {
+            using (var game = new Game())
+            {
+                game.Server.AppSettings["force_android"] = 1;
+                game.Server.AppSettings["android_version"] = "2.0";
+                EnginePlayer.Reset();
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                var update = Find<ForceUpdatePopup>();
+                Assert.Equal("https://play.example/word-game", update.StoreUrl);
+                Assert.Null(Find<GDPRPopup>());
+
+                // The same version as the game's is not forced.
+                game.Server.AppSettings["android_version"] = Application.version;
+                EnginePlayer.Reset();
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                Assert.Null(Find<ForceUpdatePopup>());
+                Assert.NotNull(Find<GDPRPopup>());
+            }
+        }
+    }
+}
