@@ -32,5 +32,26 @@ namespace Tests
                 Assert.True(RaycastHandler.CAN_CLICK);
             }
         }
+    
+        [Fact]
+        public void LoadingCurtainCallsBackAfterEachPartAndShowsAQuote()
+        {
+            using (new Game("LoadingScene"))
+            {
+                var loading = LoadingHandler.instance;
+                bool covered = false, opened = false;
+                loading.PlayFirstAndSecondAnimation(() => covered = true);
+                EnginePlayer.Run(0.1f);
+                Assert.False(covered);
+                EnginePlayer.Run(2f);
+                Assert.True(covered);
+                Assert.Equal(1f, loading.curtain.alpha);
+                Assert.False(string.IsNullOrEmpty(loading.quote.GetComponent<QuoteRandomizer>().quoteText.text));
+                loading.PlayThirdAnimation(() => opened = true);
+                EnginePlayer.Run(2f);
+                Assert.True(opened);
+                Assert.Equal(0f, loading.curtain.alpha);
+            }
+        }
     }
 }

@@ -83,6 +83,11 @@ namespace Tests
                 var update = Find<ForceUpdatePopup>();
                 Assert.Equal("https://play.example/word-game", update.StoreUrl);
                 Assert.Null(Find<GDPRPopup>());
+                var printed = new System.IO.StringWriter();
+                var console = System.Console.Out;
+                System.Console.SetOut(printed);
+                try { Example.Host.Command("tap UpdateButton"); } finally { System.Console.SetOut(console); }
+                Assert.Contains("OpenURL: https://play.example/word-game", printed.ToString());
 
                 // The same version as the game's is not forced.
                 game.Server.AppSettings["android_version"] = Application.version;
