@@ -128,7 +128,12 @@ namespace Example
             var sb = new StringBuilder();
             sb.AppendLine("Scene: " + SceneManager.GetActiveScene().name);
             foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
-                if (t.name.Replace("(Clone)", "").EndsWith("Popup")) sb.AppendLine("Popup: " + t.name);
+                if (t.name.Replace("(Clone)", "").EndsWith("Popup") && !(t.GetComponent<CanvasGroup>() is CanvasGroup cg && cg.alpha == 0f)) sb.AppendLine("Popup: " + t.name);
+            var buttons = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Select(b => b.name).ToList();
+            if (buttons.Count > 0) sb.AppendLine("Buttons: " + string.Join(", ", buttons));
+            var sprites = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.enabled && r.transform.parent != null && r.transform.parent.parent != null)
+                .Select(r => r.transform.parent.name + "/" + r.name).ToList();
+            if (sprites.Count > 0) sb.AppendLine("World: " + string.Join(", ", sprites));
             foreach (var text in GUI.Shown) sb.AppendLine(text);
             foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
                 if (!string.IsNullOrEmpty(text.text)) sb.AppendLine(text.name + ": " + text.text);

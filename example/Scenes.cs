@@ -13,7 +13,7 @@ namespace Example
             SceneManager.Register("BackendTest", BackendTest);
             SceneManager.Register("FirstSplash", FirstSplash);
             SceneManager.Register("LoadingScene", LoadingScene);
-            SceneManager.Register("WorkWithHouseScene", House);
+            SceneManager.Register("WorkWithHouseScene", HouseScene.Build);
         }
 
         /// <summary>The backend test screen, with the achievements it reports to and the meta game's owner, whose currency the to-do completion reads.</summary>
@@ -71,19 +71,8 @@ namespace Example
             splash.AddComponent<Animator>().AddEvent("", 1.5f, "LoadMain");
         }
 
-        /// <summary>The house: for now its meta game owner with the popup prefabs, and the popups' canvas.</summary>
-        static void House()
-        {
-            var meta = new GameObject("MetaGameManager");
-            meta.AddComponent<MetaGameCurrency>();
-            meta.AddComponent<MetaGameOnboarding>();
-            var manager = meta.AddComponent<MetaGameManager>();
-            manager.commonPrefab = Prefabs.CommonPopup();
-            PopupCanvas();
-        }
-
         /// <summary>The canvas that PopupHandler opens popups on, with its loading overlay.</summary>
-        static PopupHandler PopupCanvas()
+        internal static PopupHandler PopupCanvas()
         {
             var popups = new GameObject("PopupCanvas", typeof(RectTransform)).AddComponent<PopupHandler>();
             popups.gameObject.AddComponent<Canvas>();

@@ -22,7 +22,7 @@ public class HouseRoomObjectVariant : MonoBehaviour
     public bool useSpecificSprite;
     [ConditionalHide("useSpecificSprite", true)]
     public SpriteRenderer specificSprite;
-    [ConditionalHide("useSpecificSpritePrefab", true)]
+    [ConditionalHide("useSpecificSprite", true)]
     public string specificSpriteName;
 
     public bool objectSwap;

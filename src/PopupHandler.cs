@@ -279,8 +279,16 @@ public class PopupHandler : MonoBehaviour
 
     public void ShowTodoPopup()
     {
+        ShowTodoPopup(0);
+    }
+
+    /// <summary>
+    /// The popup opens on the given tab (TodoListPopup.startPage is read when it starts).
+    /// </summary>
+    public void ShowTodoPopup(int page)
+    {
         if (Prefabs != null)
-            todoPopup = Show(Prefabs.todoPrefab, false);
+            todoPopup = Show(Prefabs.todoPrefab, false, (popup) => TodoListPopup.startPage = page);
     }
 
     public void HideTodoPopup()
@@ -313,7 +321,12 @@ public class PopupHandler : MonoBehaviour
         objectTypeRoomObject = roomObject;
         objectTypeTodoItem = item;
         objectTypes = types;
-        Show(Prefabs.objectTypePrefab, false);
+        Show(Prefabs.objectTypePrefab, false, (popup) =>
+        {
+            ObjectTypePopup typePopup = popup.GetComponent<ObjectTypePopup>();
+            if (typePopup != null)
+                typePopup.SetProperties(roomObject, item, types);
+        });
     }
 
     public void ShowEmmaPopup()

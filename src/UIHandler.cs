@@ -29,6 +29,9 @@ public class UIHandler : MonoBehaviour
     /// </summary>
     void Start()
     {
+        // The house loads the player's content and progress once each time it comes up.
+        StartCoroutine(MetaGameManager.instance.InitiateMetaGame());
+
         if (LoadingHandler.instance != null)
             LoadingHandler.instance.PlayThirdAnimation(() =>
             {
@@ -99,22 +102,25 @@ public class UIHandler : MonoBehaviour
         EnablePlayButton(true);
     }
 
+    // The daily tab of the to-do popup (tasks, daily reward, settings).
+    public const int DailyRewardTab = 1;
+
+    // The splash's reward shown already, so each reward opens the popup once.
+    private static IList shownRewards;
+
     /// <summary>
-    /// The server answers a new day's reward at most once a day (LogActivity); then the daily popup
-    /// opens with the streak day and the week's rewards.
+    /// The splash keeps the day's reward from LogActivity (which answers once an hour only); the
+    /// to-do popup then opens on its daily tab with the streak day and the week's rewards.
     /// </summary>
     public void ShowDailyReward()
     {
-        WordMemoriesBackend.LogActivity((bool success, int day, long reward, IList rewards) =>
-        {
-            if (!success)
-                return;
+        if (TodoListDailyRewardTab.CurrentDay < 0 || TodoListDailyRewardTab.CurrentRewards == shownRewards)
+            return;
 
-            // TODO when TodoListDailyRewardTab is in the build: CurrentDay = day; CurrentReward = (int)reward; CurrentRewards = rewards;
-            PlayerPrefs.SetString("DAILY_REWARD_DATE", DateTime.Now.ToString());
-            PlayerPrefs.Save();
+        shownRewards = TodoListDailyRewardTab.CurrentRewards;
+        PlayerPrefs.SetString("DAILY_REWARD_DATE", DateTime.Now.ToString());
+        PlayerPrefs.Save();
 
-            PopupHandler.Instance.ShowDailyPopup();
-        });
+        PopupHandler.Instance.ShowTodoPopup(DailyRewardTab);
     }
 }

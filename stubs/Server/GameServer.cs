@@ -62,6 +62,7 @@ public sealed class GameServer : IDisposable
             ["get_metagame_progress"] = GetMetagameProgress,
             ["get_todo_list"] = GetTodoList,
             ["complete_todo"] = CompleteTodo,
+            ["change_todo_item"] = ChangeTodoItem,
             ["get_achievements"] = GetAchievements,
             ["log_achievement"] = LogAchievement,
             ["get_app_settings"] = GetAppSettings,
@@ -372,6 +373,20 @@ public sealed class GameServer : IDisposable
         u.Stars -= starsPrice;
         u.Coins -= coinsPrice;
         u.CompletedTodos.Add(new CompletedTodo { TodoId = id, SelectedType = selectedType });
+        return Reply(TodoSuccess, null);
+    }
+
+    /// <summary>Changes the variant of a completed to-do item, charging the coins it costs.</summary>
+    JsonObject ChangeTodoItem(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var done = u.FindCompleted(Num(f, "i"));
+        long coinsPrice = Math.Max(0, Num(f, "ivc"));
+        if (done == null) return Reply(TodoUnknownError, null);
+        if (u.Coins < coinsPrice) return Reply(TodoNotEnoughCoins, null);
+
+        u.Coins -= coinsPrice;
+        done.SelectedType = Num(f, "iv");
         return Reply(TodoSuccess, null);
     }
 

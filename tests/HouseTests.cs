@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class HouseTests
+    {
+        /// <summary>The house as the splash leaves it: the start screen waits for Play.</summary>
+        static Game House()
+        {
+            SplashScript.ComingFromSplash = true;
+            return new Game("WorkWithHouseScene");
+        }
+
+        [Fact]
+        public void HouseLoadsTheServersProgressIntoTheFurniture()
+        {
+            using (new Game("BackendTest"))
+            {
+                EnginePlayer.RunUntilIdle(5f);
+                PlayerPrefs.SetString("STARS", "3");
+                UserMetaGameTodo todo = null;
+                WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
+                Game.Settle();
+                var result = UserMetaGameCompleteTodoResultType.UnknownError;
+                System.Linq.Enumerable.First(todo.Items, i => i.ItemId == "sofa").Complete(2, 0, r => result = r);
+                Game.Settle();
+                Assert.Equal(UserMetaGameCompleteTodoResultType.Success, result);
+
+                SplashScript.ComingFromSplash = true;
+                SceneManager.LoadScene("WorkWithHouseScene");
+                EnginePlayer.RunUntilIdle(3f);
+
+                Assert.True(MetaGameManager.instance.Loaded);
+                var sofa = HouseHandler.instance.GetObject("sofa");
+                Assert.Equal(HouseRoomObject.Type.SECOND, sofa.SelectedType);
+                Assert.True(sofa.transform.Find("sofa_2").gameObject.activeSelf);
+                Assert.False(sofa.transform.Find("Default").gameObject.activeSelf);
+                Assert.True(HouseHandler.instance.GetObject("lamp").transform.Find("Default").gameObject.activeSelf);
+                Assert.True(UIHandler.Instance.startScreen.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void TaskChainRunsItsTasksInOrderToTheEnd()
+        {
+            using (House())
+            {
+                var chain = WorldEmmaTaskChain.GetTaskChain("task_lamp");
+                var done = new List<string>();
+                bool ended = false;
+                chain.Execute(HouseHandler.instance.worldEmma, () => ended = true, t => done.Add(t.taskName));
+                EnginePlayer.RunUntilIdle(4f);
+                // Emma has walked and spoken her bubble; the story waits for the player's taps.
+                Assert.Equal(new[] { "walk to lamp", "look at it" }, done);
+                Assert.True(chain.IsWaitingOnText);
+                Assert.Same(chain, WorldEmmaTaskChain.ActiveTaskChain);
+                Assert.Contains("SpeechText: The room looks warm again.", Example.Host.Look());
+
+                Example.Host.Command("tap EmmaPopup");
+                Example.Host.Command("tap EmmaPopup");
+                Assert.Equal(new[] { "walk to lamp", "look at it", "tell the story" }, done);
+                Assert.True(ended);
+                Assert.False(WorldEmmaTaskChain.IsRunningTaskchain());
+            }
+        }
+
+        [Fact]
+        public void OnboardingStepThreeWithoutAStarGoesBackToTwo()
+        {
+            using (House())
+            {
+                Assert.Equal(0L, MetaGameCurrency.instance.Stars);
+                MetaGameOnboarding.instance.OnboardingStep = 3;
+                Example.Host.Command("tap PlayButton");
+                Assert.Equal("OnboardingStep2", WorldEmmaTaskChain.ActiveTaskChain.name);
+
+                Example.Host.Command("tap EmmaPopup");
+                Example.Host.Command("tap EmmaPopup");
+                Example.Host.Command("tap EmmaPopup");
+                Assert.Equal(3, MetaGameOnboarding.instance.OnboardingStep);
+            }
+        }
+    }
+}
