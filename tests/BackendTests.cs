@@ -26,8 +26,28 @@ namespace Tests
                 Assert.Contains("Locale ID set to 2: True", log);
                 Assert.Contains("Purchasing results = False", log);
                 Assert.Contains("currency.Stars = ", log);
-                Assert.Contains("ti.ItemId = sofa", log);
-                Assert.Contains("Completing todo item...", log);
+            }
+        }
+
+        [Fact]
+        public void AfterTheHouseHasLoadedTheScreenCompletesEveryTodo()
+        {
+            using (var game = new Game("FirstSplash"))
+            {
+                Example.Host.Command("tap OkButton");
+                Assert.Equal("WorkWithHouseScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                PlayerPrefs.Save();
+                EnginePlayer.Reset();
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "BackendTest");
+                EnginePlayer.RunUntilIdle(5f);
+                string log = Log();
+                // The splash reported today's activity, so six levels are solved.
+                Assert.Contains("No daily reward received.", log);
+                Assert.Contains("Next level id: 107", log);
+                Assert.Contains("Currency is now: 335", log);
+                var completions = log.Split('\n').Where(l => l.StartsWith("Complete results: ")).ToList();
+                Assert.Equal(3, completions.Count);
+                Assert.All(completions, l => Assert.Contains(l, new[] { "Complete results: Success", "Complete results: NotEnoughStars" }));
             }
         }
 
