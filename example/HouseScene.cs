@@ -109,6 +109,7 @@ namespace Example
             {
                 new WorldEmmaTask { taskName = "walk to " + id, WalkToThisObject = true },
                 new WorldEmmaTask { taskName = "tell the story", EnableOnscreenSpeech = true, onscreenPreStory = true, onscreenSpeechTextsID = id },
+                new WorldEmmaTask { taskName = "seen", EnableSetPlayerPref = true, playerPrefName = "SEEN_PRE_" + chain.TaskChainID, playerPrefValue = "1", playerPrefIsInteger = true },
             };
             chain.PostTasks = new List<WorldEmmaTask>
             {

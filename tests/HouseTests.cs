@@ -40,6 +40,16 @@ namespace Tests
                 Assert.False(sofa.transform.Find("Default").gameObject.activeSelf);
                 Assert.True(HouseHandler.instance.GetObject("lamp").transform.Find("Default").gameObject.activeSelf);
                 Assert.True(UIHandler.Instance.startScreen.activeSelf);
+
+                // Progress ends onboarding: Play enables the buttons and runs the first unseen pre-task.
+                Example.Host.Command("tap PlayButton");
+                Assert.Equal(-1, MetaGameOnboarding.instance.OnboardingStep);
+                Assert.True(UIHandler.Instance.playButton.activeSelf);
+                Assert.True(UIHandler.Instance.todoButton.activeSelf);
+                Assert.Equal("task_sofa", WorldEmmaTaskChain.ActiveTaskChain.TaskChainID);
+                Example.Host.Command("tap EmmaPopup");
+                Example.Host.Command("tap EmmaPopup");
+                Assert.Equal(1, PlayerPrefs.GetInt("SEEN_PRE_task_sofa"));
             }
         }
 
