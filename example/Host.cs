@@ -135,8 +135,19 @@ namespace Example
                 .Select(r => r.transform.parent.name + "/" + r.name).ToList();
             if (sprites.Count > 0) sb.AppendLine("World: " + string.Join(", ", sprites));
             foreach (var text in GUI.Shown) sb.AppendLine(text);
+            // The puzzle: the crossword's cells row by row ('_' empty), and the swipeable letter bricks.
+            var tiles = UnityEngine.Object.FindObjectsOfType<AnswerLetter>().Where(a => a.Alpha > 0f).ToList();
+            foreach (var row in tiles.GroupBy(a => Mathf.RoundToInt(a.transform.localPosition.y)).OrderByDescending(g => g.Key))
+            {
+                int minX = tiles.Min(a => Mathf.RoundToInt(a.transform.localPosition.x));
+                var cells = new string(' ', tiles.Max(a => Mathf.RoundToInt(a.transform.localPosition.x)) - minX + 1).ToCharArray();
+                foreach (var a in row) cells[Mathf.RoundToInt(a.transform.localPosition.x) - minX] = a.brickLetter != null ? a.brickLetter.Letter : '_';
+                sb.AppendLine("Row: " + new string(cells).TrimEnd());
+            }
+            var bricks = UnityEngine.Object.FindObjectsOfType<BrickLetter>().Where(b => b.canCollideWithLine && b.Alpha > 0f).OrderBy(b => b.name).Select(b => b.name + "=" + b.Letter).ToList();
+            if (bricks.Count > 0) sb.AppendLine("Letters: " + string.Join(" ", bricks));
             foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
-                if (!string.IsNullOrEmpty(text.text)) sb.AppendLine(text.name + ": " + text.text);
+                if (!string.IsNullOrEmpty(text.text) && text.GetComponentInParent<BrickLetter>() == null) sb.AppendLine(text.name + ": " + text.text);
             return sb.ToString().TrimEnd();
         }
     }

@@ -29,6 +29,9 @@ namespace Example
             manager.commonPrefab = Prefabs.CommonPopup();
             manager.objectTypePrefab = Prefabs.ObjectTypePopup();
             manager.todoPrefab = Prefabs.TodoPopup();
+            manager.afterPuzzlePrefab = PuzzlePrefabs.AfterPuzzlePopup();
+            manager.playPrefab = Prefabs.PlayPopup();
+            manager.toBeContinuedPrefab = Prefabs.ToBeContinuedPopup();
             Resources.Register("Prefabs/Emma/EmmaSpeechBubble", Prefabs.EmmaSpeechBubble());
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
 
@@ -62,6 +65,10 @@ namespace Example
             var popups = Scenes.PopupCanvas();
             EmmaPopup(popups);
             Hud(popups, handler);
+            // The last story chain ends the story so far.
+            var end = new WorldEmmaTask { taskName = "to be continued", taskEvent = new UnityEngine.Events.UnityEvent() };
+            end.taskEvent.AddPersistentListener(popups, "ShowToBeContinuedPopup");
+            objects["clock"].GetComponent<WorldEmmaTaskChain>().PostTasks.Add(end);
         }
 
         static HouseRoom Room(string name, Transform parent, Vector3 iso)
@@ -201,6 +208,25 @@ namespace Example
             Fill(handPopup);
         }
 
+        /// <summary>The coins that fly to the HUD's counter when coins are given, with their "+N" label.</summary>
+        static void CoinVisual(Transform hud)
+        {
+            var go = Child("AddCoinVisual", hud);
+            var visual = go.AddComponent<AddCoinVisual>();
+            visual.coinParent = go.transform;
+            visual.CoinsAmount = Child("CoinsAmount", go.transform).AddComponent<TextMeshPro>();
+            visual.CoinsAmount.gameObject.AddComponent<AlphaScript>();
+            var coin = Child("AddedCoin", go.transform);
+            var added = coin.AddComponent<AddedCoinNew>();
+            added.particle = Child("CoinParticle", coin.transform);
+            added.particle.AddComponent<DestroyAfterTime>().count = 30;
+            added.particle.SetActive(false);
+            Fill(added);
+            coin.SetActive(false);
+            visual.addedCoin = coin;
+            Fill(visual);
+        }
+
         /// <summary>The HUD: counters, the to-do and play buttons, the click loader, and the start screen (built last: its Awake may start onboarding).</summary>
         static void Hud(PopupHandler popups, HouseHandler handler)
         {
@@ -217,6 +243,7 @@ namespace Example
             timePasser.gameObject.SetActive(false);
             var loader = Child("ClickLoader", hud.transform).AddComponent<ClickLoader>();
             Fill(loader);
+            CoinVisual(hud.transform);
 
             var start = Child("StartScreen", hud.transform);
             start.AddComponent<CanvasGroup>();

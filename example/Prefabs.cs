@@ -57,7 +57,8 @@ namespace Example
             });
         }
 
-        /// <summary>The to-do popup's frame: its three tabs (tasks, daily reward, settings) with their tab buttons; the tabs' content comes with the to-do list.</summary>
+        /// <summary>The to-do popup: its three tabs (tasks with their row and invite row templates and the empty state,
+        /// the seven daily reward days, settings) with the buttons that switch them, and the star effect with its star.</summary>
         public static RectTransform TodoPopup()
         {
             return EnginePlayer.BuildAsset(() =>
@@ -76,11 +77,131 @@ namespace Example
                     todo.tabs[i] = Child(names[i], popup.transform);
                     todo.tabs[i].SetActive(false);
                     todo.activeButtons[i] = Child(names[i] + "Active", popup.transform);
-                    todo.inactiveButtons[i] = Button(names[i] + "Button", popup.transform, todo, "ChangeTab").gameObject;
-                    todo.inactiveButtons[i].GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
-                    todo.inactiveButtons[i].GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(todo, "ChangeTab", i.ToString());
+                    todo.inactiveButtons[i] = Child(names[i] + "Button", popup.transform);
+                    todo.inactiveButtons[i].AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(todo, "ChangeTab", i.ToString());
                 }
+                TasksTab(todo, todo.tabs[0]);
+                DailyRewardTab(todo.tabs[1]);
+                var settings = todo.tabs[2].AddComponent<TodoListSettingsTab>();
+                settings.optionsCG = todo.tabs[2].AddComponent<CanvasGroup>();
+                Button("UserInfoButton", todo.tabs[2].transform, settings, "OpenGDPRPopup");
+                Button("LanguageButton", todo.tabs[2].transform, settings, "OpenLanguagePopup");
+                StarEffect(popup.transform);
                 Button("CloseButton", popup.transform, close, "Close");
+                return (RectTransform)popup.transform;
+            });
+        }
+
+        /// <summary>The task list: a scrolled content holding one row a task (tap: spend its stars) made from the inactive row template, the invite row and the out-of-content state.</summary>
+        static void TasksTab(TodoListPopup todo, GameObject go)
+        {
+            var tab = go.AddComponent<TodoListTaskTab>();
+            tab.popup = todo;
+            tab.scrollRect = go.AddComponent<UnityEngine.UI.ScrollRect>();
+            tab.tasksCG = go.AddComponent<CanvasGroup>();
+            tab.content = (RectTransform)Child("Content", go.transform).transform;
+            tab.scrollRect.content = tab.content;
+            tab.tasksParent = Child("Tasks", tab.content).transform;
+            tab.NoTodoItems = Child("NoTodoItems", go.transform);
+            Child("NoTodoItemsText", tab.NoTodoItems.transform).AddComponent<TextMeshProUGUI>().text = "More tasks are coming soon!";
+            tab.NoTodoItems.SetActive(false);
+            tab.task = TaskRow("TaskRow", tab.tasksParent, false);
+            tab.InviteFriendTask = TaskRow("InviteRow", tab.tasksParent, true).gameObject;
+            tab.InviteFriendTask.GetComponent<TodoListTask>().TaskNameText.text = "Invite a friend";
+            tab.InviteFriendTask.GetComponent<TodoListTask>().TaskRequirementText.text = "25";
+        }
+
+        static TodoListTask TaskRow(string name, Transform parent, bool invite)
+        {
+            var row = Child(name, parent);
+            var task = row.AddComponent<TodoListTask>();
+            task.inviteTask = invite;
+            task.Container = Child("Container", row.transform);
+            task.Background = Child("Background", row.transform).AddComponent<UnityEngine.UI.Image>();
+            task.TaskNameText = Child("TaskName", task.Container.transform).AddComponent<TextMeshProUGUI>();
+            task.TaskRequirementText = Child("TaskPrice", task.Container.transform).AddComponent<TextMeshProUGUI>();
+            task.TaskRequirementIcon = Child("TaskPriceIcon", task.Container.transform).AddComponent<UnityEngine.UI.Image>();
+            row.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(task, "Clicked");
+            row.SetActive(false);
+            return task;
+        }
+
+        /// <summary>The daily reward tab: the days are made from the inactive day template, whose claimable state holds the claim button.</summary>
+        static void DailyRewardTab(GameObject go)
+        {
+            var tab = go.AddComponent<TodoListDailyRewardTab>();
+            tab.dayParent = (RectTransform)Child("Days", go.transform).transform;
+            var template = Child("DayTemplate", go.transform);
+            var day = template.AddComponent<TodoListDailyRewardDay>();
+            day.claimSource = template.AddComponent<AudioSource>();
+            day.claimSource.clip = AudioClip.Create("ClaimSound", 0.5f);
+            day.ClaimableObject = Child("Claimable", template.transform);
+            day.ClaimedObject = Child("Claimed", template.transform);
+            day.NextObject = Child("Next", template.transform);
+            Button("ClaimButton", day.ClaimableObject.transform, day, "Claim");
+            day.nameTexts = new[] { Child("DayName", template.transform).AddComponent<TextMeshProUGUI>() };
+            day.amountTexts = new[] { Child("DayAmount", template.transform).AddComponent<TextMeshProUGUI>() };
+            var labels = new[] { "Today", "Claimed", "Next" };
+            var states = new[] { day.ClaimableObject, day.ClaimedObject, day.NextObject };
+            for (int i = 0; i < 3; i++)
+            {
+                Child("DayState", states[i].transform).AddComponent<TextMeshProUGUI>().text = labels[i];
+                states[i].SetActive(false);
+            }
+            template.SetActive(false);
+            tab.dailyRewardDay = template;
+        }
+
+        /// <summary>Stars fly from the effect's start point; one star (inactive template) is made for each star spent.</summary>
+        static void StarEffect(Transform parent)
+        {
+            var go = Child("StarEffect", parent);
+            go.AddComponent<AudioSource>().clip = AudioClip.Create("StarsSound", 0.5f);
+            var effect = go.AddComponent<global::StarEffect>();
+            effect.starPosition = Child("StarPosition", go.transform).transform;
+            effect.starTransformPosition = effect.starPosition;
+            var star = Child("Star", go.transform);
+            var obj = star.AddComponent<StarEffectObject>();
+            obj.cg = star.AddComponent<CanvasGroup>();
+            obj.StarImage = Child("StarImage", star.transform).transform;
+            obj.StarImage.gameObject.AddComponent<UnityEngine.UI.Image>();
+            obj.targetTransform = Child("Target", star.transform).transform;
+            obj.controlPointTransform = Child("ControlPoint", star.transform).transform;
+            obj.controlPointTransform.localPosition = new Vector3(0, 3, 0);
+            Fill(obj);
+            star.SetActive(false);
+            effect.starObject = star;
+        }
+
+        /// <summary>The play popup over the loading curtain: an encouragement, Play (on to the puzzle) and Cancel (curtain and popup go).</summary>
+        public static RectTransform PlayPopup()
+        {
+            return EnginePlayer.BuildAsset(() =>
+            {
+                var popup = new GameObject("PlayPopup", typeof(RectTransform));
+                popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+                var close = popup.AddComponent<ClosePopup>();
+                var play = popup.AddComponent<global::PlayPopup>();
+                var encourage = Child("Encourage", popup.transform).AddComponent<EncouragePopup>();
+                encourage.encourageText = Child("EncourageText", encourage.transform).AddComponent<TextMeshProUGUI>();
+                Button("PlayButton", popup.transform, play, "PressedPlay");
+                var cancel = Button("CancelButton", popup.transform, play, "AbortLoading");
+                cancel.onClick.AddPersistentListener(close, "Close");
+                return (RectTransform)popup.transform;
+            });
+        }
+
+        /// <summary>The end of the story so far: its button starts the game again from scratch.</summary>
+        public static RectTransform ToBeContinuedPopup()
+        {
+            return EnginePlayer.BuildAsset(() =>
+            {
+                var popup = new GameObject("ToBeContinuedPopup", typeof(RectTransform));
+                popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+                popup.AddComponent<ClosePopup>();
+                var script = popup.AddComponent<global::ToBeContinuedPopup>();
+                Child("Text", popup.transform).AddComponent<TextMeshProUGUI>().text = "To be continued...";
+                script.buttonCG = Button("RestartButton", popup.transform, script, "PressedButton").gameObject.AddComponent<CanvasGroup>();
                 return (RectTransform)popup.transform;
             });
         }

@@ -14,6 +14,7 @@ namespace Example
             SceneManager.Register("FirstSplash", FirstSplash);
             SceneManager.Register("LoadingScene", LoadingScene);
             SceneManager.Register("WorkWithHouseScene", HouseScene.Build);
+            SceneManager.Register("Scenes/Puzzles/Crossword", PuzzleScene.Build);
         }
 
         /// <summary>The backend test screen, with the achievements it reports to and the meta game's owner, whose currency the to-do completion reads.</summary>

@@ -88,6 +88,7 @@ public class BrickSpawner : MonoBehaviour
     {
         BrickLetter bl = GetAvailableBrick().GetComponent<BrickLetter>();
         LeanTween.cancel(bl.gameObject);
+        bl.name = "Letter";
         bl.savedScale = letterBrick.transform.localScale;
         bl.savedRot = letterBrick.transform.localEulerAngles;
         bl.Letter = letter;
@@ -139,6 +140,7 @@ public class BrickSpawner : MonoBehaviour
             // Starts at the top and goes round the circle.
             float angle = Mathf.PI / 2 + i * 2 * Mathf.PI / letters.Count;
             BrickLetter bl = PrepareBrick(letters[i], true);
+            bl.name = "Brick" + i;
             bl.transform.localPosition = new Vector3(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius, 0);
             bl.Alpha = 0;
             bl.gameObject.SetActive(true);

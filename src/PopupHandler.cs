@@ -240,15 +240,24 @@ public class PopupHandler : MonoBehaviour
             return;
 
         Popup entry = null;
+        BasePuzzleHandler puzzle = FindObjectOfType<BasePuzzleHandler>();
         entry = Show(Prefabs.afterPuzzlePrefab, false, (popup) =>
         {
+            // The level's result: its number and the words solved.
+            if (puzzle != null && puzzle.imageInformation != null)
+            {
+                SetText(popup, "Level", puzzle.imageInformation.clr.LevelOrder + string.Empty);
+                SetText(popup, "Words", puzzle.completedWords.Length + "/" + puzzle.activeWords.Length);
+            }
             Transform t = FindChild(popup, "ContinueButton");
             if (t != null && t.GetComponent<Button>() != null)
                 t.GetComponent<Button>().onClick.AddListener(() => Close(entry));
         }, () =>
         {
-            BasePuzzleHandler puzzle = FindObjectOfType<BasePuzzleHandler>();
-            if (puzzle != null)
+            // The balances the level's save gave (its coins and star) are shown before the puzzle goes on.
+            if (puzzle != null && MetaGameCurrency.instance != null)
+                MetaGameCurrency.instance.Sync(() => puzzle.readyToContinue = true, true);
+            else if (puzzle != null)
                 puzzle.readyToContinue = true;
         });
     }
@@ -263,6 +272,15 @@ public class PopupHandler : MonoBehaviour
     {
         if (Prefabs != null)
             Show(Prefabs.playPrefab, false);
+    }
+
+    /// <summary>
+    /// The end of the story so far; a task chain's event asks for it.
+    /// </summary>
+    public void ShowToBeContinuedPopup()
+    {
+        if (Prefabs != null)
+            Show(Prefabs.toBeContinuedPrefab, false);
     }
 
     public void ShowNoAdsPopup()

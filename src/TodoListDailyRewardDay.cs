@@ -33,6 +33,7 @@ public class TodoListDailyRewardDay : MonoBehaviour
 	/// </summary>
 	public void Claim()
 	{
+		TodoListDailyRewardTab.CurrentReward = 0;
 		claimSource.Play();
 		AddCoinVisual.instance.AddCoins(amount, 5, day);
 		UIHandler.Instance.AddCoins(amount, 1f, 1.2f);

@@ -76,7 +76,7 @@ public class TodoListDailyRewardTab : MonoBehaviour
 			GameObject day = createDay();
 			IDictionary dict = CurrentRewards[i] as IDictionary;
 			int rewardAmount = int.Parse(dict["reward_amount"] + "");
-			day.GetComponent<TodoListDailyRewardDay>().Initialize(i + 1, CurrentDay, false, rewardAmount);
+			day.GetComponent<TodoListDailyRewardDay>().Initialize(i + 1, CurrentDay, CurrentReward == 0, rewardAmount);
 			day.SetActive(true);
 			days.Add(day);
 		}

@@ -118,6 +118,9 @@ public class UIHandler : MonoBehaviour
             return;
 
         shownRewards = TodoListDailyRewardTab.CurrentRewards;
+        // The server gave the day's reward with the activity; the counter shows it when it is claimed.
+        if (TodoListDailyRewardTab.CurrentReward > 0)
+            MetaGameCurrency.instance.Coins = MetaGameCurrency.instance.Coins - TodoListDailyRewardTab.CurrentReward;
         PlayerPrefs.SetString("DAILY_REWARD_DATE", DateTime.Now.ToString());
         PlayerPrefs.Save();
 

@@ -41,15 +41,15 @@ namespace Tests
                 Assert.True(HouseHandler.instance.GetObject("lamp").transform.Find("Default").gameObject.activeSelf);
                 Assert.True(UIHandler.Instance.startScreen.activeSelf);
 
-                // Progress ends onboarding: Play enables the buttons and runs the first unseen pre-task.
+                // Progress ends onboarding: Play enables the buttons and runs the first unseen pre-task of the open tasks (the sofa is done).
                 Example.Host.Command("tap PlayButton");
                 Assert.Equal(-1, MetaGameOnboarding.instance.OnboardingStep);
                 Assert.True(UIHandler.Instance.playButton.activeSelf);
                 Assert.True(UIHandler.Instance.todoButton.activeSelf);
-                Assert.Equal("task_sofa", WorldEmmaTaskChain.ActiveTaskChain.TaskChainID);
+                Assert.Equal("task_lamp", WorldEmmaTaskChain.ActiveTaskChain.TaskChainID);
                 Example.Host.Command("tap EmmaPopup");
                 Example.Host.Command("tap EmmaPopup");
-                Assert.Equal(1, PlayerPrefs.GetInt("SEEN_PRE_task_sofa"));
+                Assert.Equal(1, PlayerPrefs.GetInt("SEEN_PRE_task_lamp"));
             }
         }
 

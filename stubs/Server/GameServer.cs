@@ -64,6 +64,8 @@ public sealed class GameServer : IDisposable
             ["complete_todo"] = CompleteTodo,
             ["change_todo_item"] = ChangeTodoItem,
             ["get_achievements"] = GetAchievements,
+            ["get_extra_word_progress"] = GetExtraWordProgress,
+            ["log_extra_word"] = LogExtraWord,
             ["log_achievement"] = LogAchievement,
             ["get_app_settings"] = GetAppSettings,
             ["user_data_texts"] = UserDataTexts,
@@ -85,6 +87,12 @@ public sealed class GameServer : IDisposable
         string address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
         server.Url = "http://127.0.0.1:" + new Uri(address).Port + "/";
         return server;
+    }
+
+    /// <summary>The player's state on the server, for tests that set it up.</summary>
+    public UserState Player(string uid)
+    {
+        lock (gate) return User(uid);
     }
 
     public void Dispose()
@@ -337,7 +345,8 @@ public sealed class GameServer : IDisposable
         if (firstOpen != null)
         {
             long group = Long(firstOpen, "group_order_no");
-            foreach (var o in items.Where(o => Long(o, "group_order_no") == group))
+            // The list holds the group's tasks still to do: a completed task drops out.
+            foreach (var o in items.Where(o => Long(o, "group_order_no") == group && u.FindCompleted(Long(o, "id")) == null))
             {
                 todos.Add(new JsonObject
                 {
@@ -388,6 +397,33 @@ public sealed class GameServer : IDisposable
         u.Coins -= coinsPrice;
         done.SelectedType = Num(f, "iv");
         return Reply(TodoSuccess, null);
+    }
+
+    const int ExtraWordsForReward = 5;
+    const long ExtraWordReward = 25;
+
+    JsonObject GetExtraWordProgress(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        return Reply(0, new JsonObject { ["words"] = u.ExtraWords.Count, ["max_words"] = ExtraWordsForReward, ["progress_words"] = u.ExtraWords.Count % ExtraWordsForReward });
+    }
+
+    /// <summary>Every fifth bonus word pays ExtraWordReward coins; a word logged again counts once.</summary>
+    JsonObject LogExtraWord(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        string word = Str(f, "w").ToLowerInvariant();
+        long reward = 0;
+        if (word.Length > 0 && !u.ExtraWords.Contains(word))
+        {
+            u.ExtraWords.Add(word);
+            if (u.ExtraWords.Count % ExtraWordsForReward == 0)
+            {
+                reward = ExtraWordReward;
+                u.Coins += reward;
+            }
+        }
+        return Reply(0, new JsonObject { ["words"] = u.ExtraWords.Count, ["received_reward"] = reward, ["progress_words"] = u.ExtraWords.Count % ExtraWordsForReward });
     }
 
     JsonObject GetAchievements(Dictionary<string, string> f)

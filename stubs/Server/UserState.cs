@@ -12,6 +12,7 @@ public sealed class UserState
     public long Stars;        // spendable
     public long TotalStars;   // ever earned
     public int LevelIndex;    // index into levels.json
+    public List<string> ExtraWords = new List<string>();   // bonus words found, in order
 
     // Completed to-do items in completion order (content.json id -> chosen type).
     public List<CompletedTodo> CompletedTodos = new List<CompletedTodo>();

@@ -1,0 +1,213 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class PuzzleTests
+    {
+        const string Crossword = "Scenes/Puzzles/Crossword";
+
+        static Game Puzzle()
+        {
+            BasePuzzleHandler.starGoal = 0;
+            HouseHandler.AUTO_OPEN_TODO = false;
+            return new Game(Crossword);
+        }
+
+        static BasePuzzleHandler Handler { get { return Object.FindObjectOfType<BasePuzzleHandler>(); } }
+
+        /// <summary>Swipes the word over the circle's bricks, by their names, as the host's player does.</summary>
+        static void Swipe(string word)
+        {
+            var bricks = Object.FindObjectsOfType<BrickLetter>().Where(b => b.canCollideWithLine).ToList();
+            var names = word.Select(c =>
+            {
+                var b = bricks.First(x => x.Letter == c);
+                bricks.Remove(b);
+                return b.name;
+            });
+            Example.Host.Command("swipe " + string.Join(" ", names));
+        }
+
+        /// <summary>The grid's cells showing a letter (a crossing's two tiles are one cell).</summary>
+        static int FilledTiles()
+        {
+            return Handler.answerSpawner.activePool.Where(t => t.GetComponent<AnswerLetter>().brickLetter != null).Select(t => t.transform.localPosition).Distinct().Count();
+        }
+
+        [Fact]
+        public void LevelLoadsAndASwipeFillsItsRow()
+        {
+            using (Puzzle())
+            {
+                string look = Example.Host.Look();
+                Assert.Contains("Letters: Brick0=", look);
+                Assert.Contains("Row: ", look);
+                Assert.Equal(101L, Handler.imageInformation.clr.LevelId);
+                Assert.Equal(0, FilledTiles());
+
+                Swipe("cat");
+                Assert.Equal("cat", Handler.completedWords[0]);
+                Assert.Equal(3, FilledTiles());
+                Assert.True(Handler.answerSpawner.answerWords.Single(w => w.Word == "cat").completed);
+                Assert.StartsWith("cat,", PlayerPrefs.GetString("LEVEL_PROGRESS_101"));
+            }
+        }
+
+        [Fact]
+        public void WordCheckCountsABonusWordAndShakesAWrongOne()
+        {
+            using (var game = Puzzle())
+            {
+                Swipe("sat");
+                Assert.Equal(1, PlayerPrefs.GetInt("EXTRA_WORDS_FOUND"));
+                Assert.Equal(new[] { "sat" }, game.Server.Player(PlayerPrefs.GetString("uid")).ExtraWords);
+                Assert.Equal("", PlayerPrefs.GetString("EXTRA_WORDS_QUEUE"));
+
+                Swipe("tsa");
+                Swipe("act"); // the tutorial frees the second word only once the first is solved
+                Assert.All(Handler.completedWords, w => Assert.Equal("", w));
+                Assert.Equal(0, FilledTiles());
+                Assert.Equal(1, PlayerPrefs.GetInt("EXTRA_WORDS_FOUND"));
+                // The bricks of the word are back in the circle, none left selected or spelled out.
+                Assert.Equal(4, Handler.brickSpawner.activePool.Count);
+            }
+        }
+
+        [Fact]
+        public void LeavingAndComingBackRestoresTheLevelAndDropsAStaleSave()
+        {
+            using (Puzzle())
+            {
+                Swipe("cat");
+                Example.Host.Command("tap BackButton");
+                Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+
+                SceneManager.LoadScene(Crossword);
+                EnginePlayer.RunUntilIdle(3f);
+                Assert.Equal("cat", Handler.completedWords[0]);
+                Assert.Equal(3, FilledTiles());
+
+                // A save of words that are not this level's is dropped.
+                PlayerPrefs.SetString("LEVEL_PROGRESS_101", "dog,,,,;0,d,dog-1,o,dog-2,g,dog-");
+                SceneManager.LoadScene(Crossword);
+                EnginePlayer.RunUntilIdle(3f);
+                Assert.All(Handler.completedWords, w => Assert.Equal("", w));
+                Assert.Equal(0, FilledTiles());
+                Assert.Equal("", PlayerPrefs.GetString("LEVEL_PROGRESS_101"));
+            }
+        }
+
+        static void SolveFirstLevel()
+        {
+            foreach (var word in new[] { "cat", "act", "cats", "cast", "scat" }) Swipe(word);
+        }
+
+        [Fact]
+        public void WinningShowsTheResultSavesACoinsAndAStarAndGoesOnToTheNextLevel()
+        {
+            using (var game = Puzzle())
+            {
+                SolveFirstLevel();
+                Example.Host.Command("wait 2");
+                Assert.NotNull(Example.Host.Find("AfterPuzzlePopup(Clone)"));
+                var player = game.Server.Player(PlayerPrefs.GetString("uid"));
+                Assert.Equal(1, player.LevelIndex);
+                Assert.Equal(210L, player.Coins);
+
+                Example.Host.Command("tap ContinueButton");
+                Assert.Null(Example.Host.Find("AfterPuzzlePopup(Clone)"));
+                Assert.Equal(1L, MetaGameCurrency.instance.Stars);
+                Assert.Equal(210L, MetaGameCurrency.instance.Coins);
+                Assert.Equal(102L, Handler.imageInformation.clr.LevelId);
+                Assert.Equal(Crossword, SceneManager.GetActiveScene().name);
+                Assert.Contains("Letters: Brick0=", Example.Host.Look());
+            }
+        }
+
+        [Fact]
+        public void WinningReachesTheStarGoalAndGoesToTheHouseWithTheTodoList()
+        {
+            using (Puzzle())
+            {
+                BasePuzzleHandler.starGoal = 1;
+                SolveFirstLevel();
+                Example.Host.Command("wait 2");
+                Example.Host.Command("tap ContinueButton");
+                Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+                Assert.Null(Object.FindObjectOfType<BasePuzzleHandler>());
+            }
+        }
+
+        [Fact]
+        public void NoLevelLeftLeadsThroughTheNoLevelPopupToTheHouse()
+        {
+            using (var game = new Game())
+            {
+                PlayerPrefs.SetString("uid", "done");
+                PlayerPrefs.Save();
+                game.Server.Player("done").LevelIndex = 10;
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, Crossword);
+                string look = Example.Host.Look();
+                Assert.True(look.Contains("Title: No more levels"), look);
+                Example.Host.Command("tap OkButton");
+                Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+            }
+        }
+
+        static CrossedWord Word(string word, CrossedWord.Direction direction, int x, int y)
+        {
+            var w = new CrossedWord(word, string.Empty) { WordDirection = direction };
+            w.StartingPosition = new CrosswordTile(x, y);
+            return w;
+        }
+
+        [Fact]
+        public void CrossedWordAcceptsACrossingAndRefusesClashesAndContacts()
+        {
+            var cats = Word("cats", CrossedWord.Direction.Horizontal, 0, 0);
+            // "act" down through the 'a' of "cats": one crossing.
+            Assert.Equal(1, cats.CanAccept(Word("act", CrossedWord.Direction.Vertical, 1, -0)));
+            // Another letter on a shared cell, a parallel overlap, a side contact without crossing.
+            Assert.Equal(-1, cats.CanAccept(Word("act", CrossedWord.Direction.Vertical, 0, 0)));
+            Assert.Equal(-1, cats.CanAccept(Word("cat", CrossedWord.Direction.Horizontal, 0, 0)));
+            Assert.Equal(-1, cats.CanAccept(Word("cat", CrossedWord.Direction.Horizontal, 0, 1)));
+            Assert.Equal(0, cats.CanAccept(Word("cat", CrossedWord.Direction.Horizontal, 0, 3)));
+
+            // The 'a' of "act" (index 0) lies in "cats" at x=1; the round trip through the saved string.
+            var tiles = cats.SimilarLetterTiles(Word("act", CrossedWord.Direction.Vertical, 0, 0));
+            Assert.Equal(1, tiles[0].Single().X);
+            var copy = new CrossedWord(Word("scat", CrossedWord.Direction.Vertical, 2, -3).ToString());
+            Assert.Equal(("scat", CrossedWord.Direction.Vertical, 2, -3), (copy.Word, copy.WordDirection, copy.StartingPosition.X, copy.StartingPosition.Y));
+            Assert.True(cats.CompareTo(Word("act", CrossedWord.Direction.Vertical, 0, 0)) > 0);
+        }
+
+        [Fact]
+        public void EveryServerLevelLaysOutAsOneCrossword()
+        {
+            using (var game = Puzzle())
+            {
+                var spawner = Handler.answerSpawner;
+                for (int level = 101; level <= 110; level++)
+                {
+                    var ii = new ImageInformation { clr = new CurrentLevelResults { LevelId = level, CrosswordString = "" } };
+                    Handler.imageInformation = ii;
+                    game.Server.Player(PlayerPrefs.GetString("uid")).LevelIndex = level - 101;
+                    CurrentLevelResults clr = null;
+                    WordMemoriesBackend.GetCurrentLevel(r => clr = r);
+                    Game.Settle();
+                    ii.clr = clr;
+                    clr.CrosswordString = "";
+                    PlayerPrefs.SetString("CROSSWORD_LEVEL_" + level, "");
+                    var words = ii.GetWordsArray();
+                    Assert.InRange(words.Length, 3, 5);
+                    spawner.GenerateBestCrossword(0, words);
+                    Assert.True(spawner.generations.Count > 0, level + " " + string.Join(",", words));
+                    Assert.Equal(words.Length, spawner.answerWords.Count);
+                }
+            }
+        }
+    }
+}
