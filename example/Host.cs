@@ -48,7 +48,12 @@ namespace Example
                 case "send":
                     var target = Find(words[1]);
                     if (target == null) return "no active object " + words[1];
-                    target.SendMessage(words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null, SendMessageOptions.RequireReceiver);
+                    var receiver = target.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().GetMethod(words[2]) != null);
+                    if (receiver == null) return "no method " + words[2] + " on " + words[1];
+                    // As a button wired in the scene calls it: a persistent call, its argument converted to the method's parameter.
+                    var call = new UnityEngine.Events.UnityEvent();
+                    call.AddPersistentListener(receiver, words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+                    try { call.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
                     break;
                 default:
                     return "commands: tap NAME | hold NAME SECONDS | swipe NAME NAME ... | send NAME METHOD [ARG] | wait SECONDS | look | quit";
