@@ -30,8 +30,10 @@ namespace Example
             manager.objectTypePrefab = Prefabs.ObjectTypePopup();
             manager.todoPrefab = Prefabs.TodoPopup();
             manager.afterPuzzlePrefab = PuzzlePrefabs.AfterPuzzlePopup();
+            (manager.extraWordPrefab, manager.extraWordProgressPrefab) = (PuzzlePrefabs.ExtraWordPopup(), PuzzlePrefabs.ExtraWordProgressPopup());
             manager.playPrefab = Prefabs.PlayPopup();
             manager.toBeContinuedPrefab = Prefabs.ToBeContinuedPopup();
+            (manager.shopPrefab, manager.noAdsPrefab) = (Prefabs.ShopPopup(), Prefabs.NoAdsPopup());
             Resources.Register("Prefabs/Emma/EmmaSpeechBubble", Prefabs.EmmaSpeechBubble());
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
 
@@ -209,7 +211,7 @@ namespace Example
         }
 
         /// <summary>The coins that fly to the HUD's counter when coins are given, with their "+N" label.</summary>
-        static void CoinVisual(Transform hud)
+        internal static void CoinVisual(Transform hud)
         {
             var go = Child("AddCoinVisual", hud);
             var visual = go.AddComponent<AddCoinVisual>();

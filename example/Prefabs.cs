@@ -221,5 +221,104 @@ namespace Example
                 return bubble;
             });
         }
+
+        /// <summary>The coin shop: five coin packs and the ad removal (tap: buy), their tags, the loading icon,
+        /// the small buttons (free coins video, offerwall, Instagram, Facebook, restore) and the close button.</summary>
+        public static RectTransform ShopPopup()
+        {
+            return EnginePlayer.BuildAsset(() =>
+            {
+                var popup = new GameObject("ShopPopup", typeof(RectTransform));
+                popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+                var close = popup.AddComponent<ClosePopup>();
+                var shop = popup.AddComponent<global::ShopPopup>();
+                var items = Child("Items", popup.transform);
+                shop.shopItemsCG = items.AddComponent<CanvasGroup>();
+                shop.loadingIconCG = Child("LoadingIcon", popup.transform).AddComponent<CanvasGroup>();
+                shop.ShopBestValue = Child("ShopBestValue", items.transform);
+                shop.ShopMostPopular = Child("ShopMostPopular", items.transform);
+                shop.shopItems = new ShopItem[5];
+                for (int i = 0; i < 5; i++) shop.shopItems[i] = ShopItem("CoinPack" + (i + 1), items.transform, false);
+                shop.adFreeItem = ShopItem("AdFree", items.transform, true);
+                shop.adFreeItem.AmountText.text = "No ads";
+                var tiny = popup.AddComponent<ShopTinyButton>();
+                shop.adVideoButton = Button("FreeCoinsButton", popup.transform, tiny, "ShowRewardVideo");
+                Button("OfferwallButton", popup.transform, tiny, "ShowOfferWall");
+                Button("InstagramButton", popup.transform, tiny, "FollowInstagram");
+                Button("FacebookButton", popup.transform, tiny, "LikeFacebook");
+                Button("RestoreButton", popup.transform, tiny, "RestorePurchase");
+                Button("CloseButton", popup.transform, close, "Close");
+                Fill(shop);
+                return (RectTransform)popup.transform;
+            });
+        }
+
+        static ShopItem ShopItem(string name, Transform parent, bool adFree)
+        {
+            var go = Child(name, parent);
+            var item = go.AddComponent<global::ShopItem>();
+            item.isAdFree = adFree;
+            item.AmountText = Child(name + "Amount", go.transform).AddComponent<TextMeshProUGUI>();
+            item.PriceText = Child(name + "Price", go.transform).AddComponent<TextMeshProUGUI>();
+            item.Button = go.AddComponent<UnityEngine.UI.Button>();
+            item.Button.image = go.AddComponent<UnityEngine.UI.Image>();
+            item.Button.onClick.AddPersistentListener(item, "ItemClicked");
+            item.AlternativeButtonSprites = new Sprite[4];
+            for (int i = 0; i < 4; i++) item.AlternativeButtonSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            item.AlternativeTextColors = new[] { new Color(1f, 0.9f, 0.2f, 1f), new Color(0.3f, 0.9f, 0.3f, 1f) };
+            Fill(item);
+            return item;
+        }
+
+        /// <summary>The ad removal offer shown after an interstitial: its price on the buy button, and the close button.</summary>
+        public static RectTransform NoAdsPopup()
+        {
+            return EnginePlayer.BuildAsset(() =>
+            {
+                var popup = new GameObject("NoAdsPopup", typeof(RectTransform));
+                popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+                var close = popup.AddComponent<ClosePopup>();
+                var script = popup.AddComponent<global::NoAdsPopup>();
+                script.loadingCG = Child("Loading", popup.transform).AddComponent<CanvasGroup>();
+                var buy = Button("BuyButton", popup.transform, script, "ClickedPurchase");
+                script.buttonText = Child("NoAdsPrice", buy.transform).AddComponent<TextMeshProUGUI>();
+                Button("CloseButton", popup.transform, close, "Close");
+                return (RectTransform)popup.transform;
+            });
+        }
+
+        /// <summary>The puzzle's sale offer: the popup waits inactive on the popup canvas and the sale button opens it,
+        /// showing the campaign for the level (offer, icon with bonus, price, struck default price, countdown with its clock).</summary>
+        public static GameObject SaleOffer(Transform popups)
+        {
+            var popup = Child("SalePopup", popups);
+            popup.SetActive(false);
+            popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+            var close = popup.AddComponent<ClosePopup>();
+            var sale = popup.AddComponent<global::SalePopup>();
+            var icons = new[] { "Wallet", "Sack", "Briefcase", "Chest", "Safe" };
+            var objects = new GameObject[5];
+            var percents = new TextMeshProUGUI[5];
+            for (int i = 0; i < 5; i++)
+            {
+                objects[i] = Child(icons[i], popup.transform);
+                percents[i] = Child(icons[i] + "Bonus", objects[i].transform).AddComponent<TextMeshProUGUI>();
+                objects[i].SetActive(false);
+            }
+            (sale.wallet, sale.sack, sale.briefcase, sale.chest, sale.safe) = (objects[0], objects[1], objects[2], objects[3], objects[4]);
+            (sale.walletPercent, sale.sackPercent, sale.briefcasePercent, sale.chestPercent, sale.safePercent) = (percents[0], percents[1], percents[2], percents[3], percents[4]);
+            var clock = Child("Clock", popup.transform).AddComponent<ClockRotate>();
+            clock.hand = Child("Hand", clock.transform).transform;
+            sale.clockRotate = clock;
+            sale.coinAmountText = Child("SaleCoins", popup.transform).AddComponent<TextMeshProUGUI>();
+            sale.defaultPriceText = Child("SaleDefaultPrice", popup.transform).AddComponent<TextMeshProUGUI>();
+            sale.timeLeftText = Child("SaleTimeLeft", popup.transform).AddComponent<TextMeshProUGUI>();
+            var buy = Button("BuyButton", popup.transform, sale, "Buy");
+            sale.priceText = Child("SalePrice", buy.transform).AddComponent<TextMeshProUGUI>();
+            Button("CloseButton", popup.transform, close, "Close");
+            Fill(sale);
+            Child("SaleButton", popups).AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(popup, "SetActive", "true");
+            return popup;
+        }
     }
 }

@@ -1,4 +1,5 @@
-// The puzzle's prefabs: the letter brick, the answer tile and the after-puzzle popup.
+// The puzzle's prefabs: the letter brick, the answer tile, the after-puzzle popup, and the
+// bonus-word progress and reward popups.
 using TMPro;
 using UnityEngine;
 using static Example.Placeholders;
@@ -59,6 +60,39 @@ namespace Example
                 Child("Level", popup.transform).AddComponent<TextMeshProUGUI>();
                 Child("Words", popup.transform).AddComponent<TextMeshProUGUI>();
                 Child("ContinueButton", popup.transform).AddComponent<UnityEngine.UI.Button>();
+                return (RectTransform)popup.transform;
+            });
+        }
+    
+        /// <summary>One bonus word added: the bar and its "n/max" count; it closes itself.</summary>
+        public static RectTransform ExtraWordProgressPopup()
+        {
+            return EnginePlayer.BuildAsset(() =>
+            {
+                var popup = new GameObject("ExtraWordProgressPopup", typeof(RectTransform));
+                popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+                popup.AddComponent<ClosePopup>();
+                var progress = popup.AddComponent<ExtraWordProgress>();
+                progress.barText = Child("Progress", popup.transform).AddComponent<TextMeshProUGUI>();
+                progress.barMask = (RectTransform)Child("BarMask", popup.transform).transform;
+                return (RectTransform)popup.transform;
+            });
+        }
+
+        /// <summary>The bonus words' popup: the count, and at the maximum the coin to claim (the back button hides until then).</summary>
+        public static RectTransform ExtraWordPopup()
+        {
+            return EnginePlayer.BuildAsset(() =>
+            {
+                var popup = new GameObject("ExtraWordPopup", typeof(RectTransform));
+                popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+                var close = popup.AddComponent<ClosePopup>();
+                var extra = popup.AddComponent<ExtraWord>();
+                extra.barText = Child("Words", popup.transform).AddComponent<TextMeshProUGUI>();
+                extra.barMask = (RectTransform)Child("BarMask", popup.transform).transform;
+                extra.backButton = (RectTransform)Button("BackButton", popup.transform, close, "Close").transform;
+                extra.claimCoin = Button("ClaimButton", popup.transform, extra, "ClaimReward").gameObject.AddComponent<Animator>();
+                Fill(extra);
                 return (RectTransform)popup.transform;
             });
         }

@@ -18,6 +18,9 @@ namespace Example
             var manager = meta.AddComponent<MetaGameManager>();
             manager.commonPrefab = Prefabs.CommonPopup();
             manager.afterPuzzlePrefab = PuzzlePrefabs.AfterPuzzlePopup();
+            manager.extraWordPrefab = PuzzlePrefabs.ExtraWordPopup();
+            manager.extraWordProgressPrefab = PuzzlePrefabs.ExtraWordProgressPopup();
+            (manager.shopPrefab, manager.noAdsPrefab) = (Prefabs.ShopPopup(), Prefabs.NoAdsPopup());
             new GameObject("WwwManager").AddComponent<WwwManager>();
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
             IxsavelSupersonicManager.Init();
@@ -77,9 +80,11 @@ namespace Example
             input.brickSpawner = bricks;
 
             var popups = Scenes.PopupCanvas();
-            bricks.popupParent = popups.transform;
             Hud(handler, bricks);
             Tutorial(handler, popups);
+            Boosters(handler, bricks, camera);
+            ExtraWords(bricks, popups);
+            Prefabs.SaleOffer(popups.transform);
         }
 
         /// <summary>The puzzle's HUD: counters, the boosters' side panels with the ad wheel, the to-do notes, the back button.</summary>
@@ -92,6 +97,7 @@ namespace Example
             ui.extraWordHandler = hud.AddComponent<ExtraWordHandler>();
             ui.coinsText = Child("Coins", hud.transform).AddComponent<TextMeshProUGUI>();
             ui.starsText = Child("Stars", hud.transform).AddComponent<TextMeshProUGUI>();
+            HouseScene.CoinVisual(hud.transform);
             ui.boostersLeft = (RectTransform)Child("BoostersLeft", hud.transform).transform;
             ui.boostersRight = (RectTransform)Child("BoostersRight", hud.transform).transform;
 
@@ -107,20 +113,7 @@ namespace Example
             Fill(ads);
             ui.rewardedAdsButton = ads;
 
-            // The boosters' buttons (their boosters come with the boosters' issue).
-            var names = new[] { "ClueButton", "ShuffleButton", "RocketsButton", "BombButton" };
-            boosters.btns = new BoosterButton[names.Length];
-            for (int i = 0; i < names.Length; i++)
-            {
-                var go = Child(names[i], i < 2 ? ui.boostersLeft : ui.boostersRight);
-                go.AddComponent<Animator>();
-                boosters.btns[i] = Fill(go.AddComponent<BoosterButton>());
-                go.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(boosters.btns[i], "Clicked");
-            }
-            boosters.clueButton = boosters.btns[0];
-            boosters.blickButton = boosters.btns[1];
-            boosters.rocketsButton = boosters.btns[2];
-            boosters.bombButton = boosters.btns[3];
+            BoosterButtons(boosters, ui);
 
             ui.CoinShopButton = Child("CoinShopButton", hud.transform).AddComponent<UnityEngine.UI.Image>();
             ui.CoinShopButton.gameObject.AddComponent<CanvasGroup>();
@@ -165,6 +158,118 @@ namespace Example
                 next = dialogue;
             }
             onboarding.currentDialogue = next;
+        }
+    
+
+        /// <summary>The boosters' buttons: clue and joker on the left, bomb on the right (the rockets button has no booster and stays hidden). A paid button's first tap enlarges it over its filler with its text and close button; the close button (or the filler) cancels.</summary>
+        static void BoosterButtons(BoosterHandler boosters, PuzzleUIHandler ui)
+        {
+            var names = new[] { "ClueButton", "JokerButton", "RocketsButton", "BombButton" };
+            var texts = new[] { "A letter in the next word.", "A letter in a random place.", "", "Every letter in its place." };
+            var buttons = new BoosterButton[names.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                var go = Child(names[i], i < 2 ? ui.boostersLeft : ui.boostersRight);
+                go.AddComponent<Animator>();
+                var button = go.AddComponent<BoosterButton>();
+                var filler = Child("Filler", go.transform);
+                button.fillerButton = filler.AddComponent<UnityEngine.UI.Button>();
+                button.fillerButton.targetGraphic = filler.AddComponent<UnityEngine.UI.Image>();
+                button.fillerButton.enabled = button.fillerButton.targetGraphic.enabled = false;
+                var close = Child("CloseButton", go.transform).AddComponent<UnityEngine.UI.Button>();
+                foreach (var cancel in new[] { close, button.fillerButton })
+                {
+                    cancel.onClick.AddPersistentListener(button, "CancelClick");
+                    cancel.onClick.AddPersistentListener(button.fillerButton, "set_enabled", "false");
+                    cancel.onClick.AddPersistentListener(button.fillerButton.targetGraphic, "set_enabled", "false");
+                }
+                button.CloseButton = close.gameObject;
+                button.PopupText = Child("PopupText", go.transform);
+                button.PopupText.AddComponent<TextMeshProUGUI>().text = texts[i];
+                // The grey overlay over a booster that cannot be used or afforded.
+                button.interactableImage = Child("Unavailable", go.transform);
+                button.interactableImage.AddComponent<UnityEngine.UI.Image>();
+                button.interactableImage.AddComponent<TextMeshProUGUI>().text = names[i].Replace("Button", "") + " greyed out";
+                button.interactableImage.SetActive(false);
+                button.onClick = new UnityEngine.Events.UnityEvent();
+                Fill(button);
+                go.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(button, "Clicked");
+                buttons[i] = button;
+            }
+            boosters.clueButton = buttons[0];
+            boosters.blickButton = buttons[1];
+            boosters.rocketsButton = buttons[2];
+            boosters.bombButton = buttons[3];
+            boosters.rocketsButton.gameObject.SetActive(false);
+            // The buttons shown flash in turn.
+            boosters.btns = new[] { buttons[0], buttons[1], buttons[3] };
+            // Clue bricks and the joker start from the clue button.
+            ui.ClueButtonObject = boosters.clueButton.gameObject;
+        }
+
+        /// <summary>The boosters in BoostersContainer, each fired by its button's onClick through BoosterHandler.ShowBooster(name); the bomb's flower and the joker are templates beside them.</summary>
+        static void Boosters(BasePuzzleHandler handler, BrickSpawner bricks, Camera camera)
+        {
+            var boosters = handler.GetComponent<BoosterHandler>();
+            T Make<T>(string name, string boosterName, BoosterButton button) where T : Booster
+            {
+                var booster = Child(name, boosters.BoostersContainer.transform).AddComponent<T>();
+                booster.handler = handler;
+                booster.brickSpawner = bricks;
+                booster.answerSpawner = handler.answerSpawner;
+                booster.boosterName = boosterName;
+                button.booster = booster;
+                button.onClick.AddPersistentListener(boosters, "ShowBooster", boosterName);
+                return booster;
+            }
+            var clue = Make<ClueBooster>("ClueBooster", "clue", boosters.clueButton);
+            var joker = Make<RandomClueBooster>("RandomClueBooster", "joker", boosters.blickButton);
+            // The joker has no rule of its own (Booster.CanUseBooster is false): its button asks the clue's, any empty slot.
+            boosters.blickButton.booster = clue;
+            joker.jokerObject = Child("Joker", joker.transform);
+            joker.jokerObject.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(80, 80), new Rect(0, 0, 80, 80), new Vector2(0.5f, 0.5f));
+            joker.jokerObject.SetActive(false);
+
+            var bomb = Make<BombBooster>("BombBooster", "bomb", boosters.bombButton);
+            var sound = bomb.gameObject.AddComponent<AudioSource>();
+            sound.playOnAwake = false;
+            sound.clip = AudioClip.Create("BombSound", 1f);
+            bomb.cam = camera;
+            var flower = Child("BombFlower", bomb.transform);
+            flower.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            var bombFlower = flower.AddComponent<BombFlower>();
+            bombFlower.worldCamera = camera;
+            bombFlower.rotator = Child("Rotator", flower.transform).transform;
+            flower.SetActive(false);
+            bomb.flowerObject = flower;
+            bomb.particleObject = Child("BombParticles", bomb.transform);
+            bomb.particleObject.AddComponent<ParticleSystem>();
+            bomb.particleObject.AddComponent<DestroyAfterTime>().count = 30;
+            bomb.particleObject.SetActive(false);
+        }
+
+        /// <summary>The HUD's bonus-words button (the count, or the reward to claim), and the first bonus word's tutorial: two panels, each with its OK.</summary>
+        static void ExtraWords(BrickSpawner bricks, PopupHandler popups)
+        {
+            var hud = Object.FindObjectOfType<PuzzleUIHandler>().transform;
+            Button("ExtraWordsButton", hud, popups, "ShowExtraWordInfoPopup");
+
+            var go = Child("FirstExtraWordPopup", popups.transform);
+            go.AddComponent<CanvasGroup>().alpha = 0f;
+            var animator = go.AddComponent<Animator>();
+            animator.AddEvent("", 0f, "StageOne");
+            animator.AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
+            go.AddComponent<ClosePopup>();
+            var first = go.AddComponent<FirstExtraWord>();
+            first.okPanel1 = (RectTransform)Child("Panel1", go.transform).transform;
+            Child("Text", first.okPanel1).AddComponent<TextMeshProUGUI>().text = "You found a bonus word!";
+            Button("FirstExtraWordOk1", first.okPanel1, first, "StageTwo");
+            first.okPanel2 = (RectTransform)Child("Panel2", go.transform).transform;
+            Child("Text", first.okPanel2).AddComponent<TextMeshProUGUI>().text = "Bonus words add up here: every few pay coins.";
+            Button("FirstExtraWordOk2", first.okPanel2, first, "StageThree");
+            Fill(first);
+            go.SetActive(false);
+            bricks.firstExtraWord = first;
         }
     }
 }

@@ -22,8 +22,8 @@ public class BrickSpawner : MonoBehaviour
 
     public LineRenderer line;
 
-    public GameObject extraWordProgressPopup;
-    public Transform popupParent;
+    // The first bonus word's tutorial, shown once.
+    public FirstExtraWord firstExtraWord;
 
     public List<GameObject> activePool = new List<GameObject>();
     public int completeOrder;
@@ -288,6 +288,17 @@ public class BrickSpawner : MonoBehaviour
         });
     }
 
+    /// <summary>
+    /// A clue or joker letter that fills the last empty slot wins the level once it has landed.
+    /// </summary>
+    void Update()
+    {
+        if (!selecting && !Booster.isShowingBooster)
+        {
+            CheckIfWon();
+        }
+    }
+
     public void ClickedBrick(BrickLetter brick)
     {
         if (selecting || Booster.isShowingBooster)
@@ -503,7 +514,8 @@ public class BrickSpawner : MonoBehaviour
     }
 
     /// <summary>
-    /// The level is won once every answer slot shows a letter; wait lets the last letters land.
+    /// The level is won once every answer slot shows a letter or belongs to a solved word (the bomb
+    /// lays only the unsolved words' letters again); wait lets the last letters land.
     /// </summary>
     public void CheckIfWon(bool wait = true)
     {
@@ -513,7 +525,8 @@ public class BrickSpawner : MonoBehaviour
         }
         foreach (GameObject go in handler.answerSpawner.activePool)
         {
-            if (go.GetComponent<AnswerLetter>().brickLetter == null)
+            AnswerLetter al = go.GetComponent<AnswerLetter>();
+            if (al.brickLetter == null && (al.answerWord == null || !al.answerWord.completed))
             {
                 return;
             }
@@ -618,10 +631,20 @@ public class BrickSpawner : MonoBehaviour
                 {
                     ewh.progressWords = results.ProgressWords;
                 }
-                if (extraWordProgressPopup != null)
+                if (PopupHandler.Instance != null)
                 {
-                    GameObject popup = Instantiate(extraWordProgressPopup, popupParent, false) as GameObject;
-                    popup.SetActive(true);
+                    PopupHandler.Instance.ShowExtraWordProgressPopup();
+                    // At the maximum the reward popup follows the bar; its claim pays the coins.
+                    if (ewh.reward > 0)
+                    {
+                        PopupHandler.Instance.ShowExtraWordInfoPopup();
+                    }
+                }
+                // The first bonus word ever also shows where bonus words are counted.
+                if (firstExtraWord != null && PlayerPrefs.GetInt("FIRST_EXTRA_WORD_SHOWN", 0) == 0)
+                {
+                    PlayerPrefs.SetInt("FIRST_EXTRA_WORD_SHOWN", 1);
+                    firstExtraWord.gameObject.SetActive(true);
                 }
             }
             CheckExtraWordsInQueue();

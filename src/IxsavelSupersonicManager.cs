@@ -241,7 +241,7 @@ public class IxsavelSupersonicManager : MonoBehaviour
                 {
                     UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("WheelScene", UnityEngine.SceneManagement.LoadSceneMode.Additive);
                 }
-                else if (VideoRewardType == RewardType.shop)
+                else if (VideoRewardType == RewardType.coins)
                 {
                     // Throws if no BasePuzzleHandler is present in the loaded scenes.
                     FindObjectOfType<BasePuzzleHandler>().justWatchedAd = true;
@@ -290,7 +290,7 @@ public class IxsavelSupersonicManager : MonoBehaviour
             {
                 UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("WheelScene", UnityEngine.SceneManagement.LoadSceneMode.Additive);
             }
-            else if (VideoRewardType == RewardType.shop)
+            else if (VideoRewardType == RewardType.coins)
             {
                 int coins = 20;
                 FindObjectOfType<BasePuzzleHandler>().justWatchedAd = true;

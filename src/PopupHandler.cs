@@ -394,6 +394,33 @@ public class PopupHandler : MonoBehaviour
         RaycastHandler.CAN_CLICK = queue.Count == 0;
     }
 
+    /// <summary>
+    /// The bonus-word popup (ExtraWord) with the player's count from PuzzleUIHandler's
+    /// ExtraWordHandler; a reward waiting makes it the claim popup.
+    /// </summary>
+    public void ShowExtraWordInfoPopup()
+    {
+        if (Prefabs == null)
+            return;
+
+        Show(Prefabs.extraWordPrefab, false, (popup) =>
+        {
+            ExtraWord extraWord = popup.GetComponent<ExtraWord>();
+            ExtraWordHandler ewh = PuzzleUIHandler.Instance != null ? PuzzleUIHandler.Instance.extraWordHandler : null;
+            if (extraWord != null && ewh != null)
+                extraWord.UpdateVisuals(ewh.progressWords, ewh.maxWords, ewh.reward);
+        });
+    }
+
+    /// <summary>
+    /// One bonus word added: ExtraWordProgress reads the count itself and closes after its bar.
+    /// </summary>
+    public void ShowExtraWordProgressPopup()
+    {
+        if (Prefabs != null)
+            Show(Prefabs.extraWordProgressPrefab, false);
+    }
+
     static void SetPart(Transform root, string name, bool active)
     {
         Transform t = FindChild(root, name);

@@ -4,6 +4,5 @@ public enum RewardType
     /// ToString yields these lowercase names; coins is 0 and the default.
     /// </summary>
     coins,
-    wheel,
-    shop
+    wheel
 }

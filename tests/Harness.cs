@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +15,19 @@ namespace Tests
     public sealed class Game : IDisposable
     {
         public readonly Server.GameServer Server;
+
+        /// <summary>The game's static fields as a fresh start of the app has them, taken when the tests load.</summary>
+        static List<(FieldInfo field, object value)> freshStatics;
+
+        [ModuleInitializer]
+        internal static void RememberFreshStatics()
+        {
+            freshStatics = typeof(WordMemoriesBackend).Assembly.GetTypes()
+                .Where(t => !t.ContainsGenericParameters && !t.Name.Contains("<"))
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                .Select(f => (f, f.GetValue(null))).ToList();
+        }
 
         public Game(string scene = null)
         {
@@ -28,10 +45,12 @@ namespace Tests
         /// <summary>Runs frames until the web requests are answered.</summary>
         public static void Settle() { EnginePlayer.RunUntilIdle(0.5f); }
 
+        /// <summary>Ends the game; the next one starts as the app does, with fresh statics.</summary>
         public void Dispose()
         {
             EnginePlayer.Reset();
             Server.Dispose();
+            foreach (var (field, value) in freshStatics) field.SetValue(null, value);
         }
     }
 }

@@ -69,6 +69,7 @@ public sealed class GameServer : IDisposable
             ["log_achievement"] = LogAchievement,
             ["get_app_settings"] = GetAppSettings,
             ["user_data_texts"] = UserDataTexts,
+            ["purchase"] = Purchase,
         };
     }
 
@@ -299,6 +300,25 @@ public sealed class GameServer : IDisposable
     JsonObject GetShop(Dictionary<string, string> f)
     {
         return Reply(0, new JsonObject { ["coin_items"] = shop.DeepClone() });
+    }
+
+    // Store transactions already credited, so a receipt pays once.
+    readonly HashSet<string> creditedTransactions = new HashSet<string>();
+
+    /// <summary>
+    /// Credits a paid coin pack: a receipt (r) for transaction t of sku pays the shop item's coins,
+    /// or sc coins when the offer sets them (the sale); code 1 for no receipt, a used transaction or
+    /// an unknown sku.
+    /// </summary>
+    JsonObject Purchase(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        string sku = Str(f, "sku"), transaction = Str(f, "t");
+        var item = shop.Select(n => n.AsObject()).FirstOrDefault(o => (string)o["android_sku"] == sku || (string)o["android_sku_sale"] == sku);
+        long coins = Num(f, "sc") > 0 ? Num(f, "sc") : item != null ? Long(item, "coins") : 0;
+        if (Str(f, "r").Length == 0 || transaction.Length == 0 || coins <= 0 || !creditedTransactions.Add(transaction)) return Reply(1, Currency(u));
+        u.Coins += coins;
+        return Reply(0, Currency(u));
     }
 
     JsonObject GetMetagameCurrency(Dictionary<string, string> f)
