@@ -34,6 +34,8 @@ namespace Example
             manager.playPrefab = Prefabs.PlayPopup();
             manager.toBeContinuedPrefab = Prefabs.ToBeContinuedPopup();
             (manager.shopPrefab, manager.noAdsPrefab) = (Prefabs.ShopPopup(), Prefabs.NoAdsPopup());
+            manager.dailyPrefab = RewardParts.DailyRewardPopup();
+            SettingsPrefabs.SetPrefabs(manager);
             Resources.Register("Prefabs/Emma/EmmaSpeechBubble", Prefabs.EmmaSpeechBubble());
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
 
@@ -246,6 +248,7 @@ namespace Example
             var loader = Child("ClickLoader", hud.transform).AddComponent<ClickLoader>();
             Fill(loader);
             CoinVisual(hud.transform);
+            RewardParts.House(popups, ui, hud.transform);
 
             var start = Child("StartScreen", hud.transform);
             start.AddComponent<CanvasGroup>();
@@ -254,6 +257,7 @@ namespace Example
             screen.PlayButton = Button("PlayButton", start.transform, screen, "PressedPlay").gameObject;
             screen.ConnectButton = Button("ConnectButton", start.transform, screen, "PressedConnect").gameObject;
             ui.startScreen = start;
+            SettingsPrefabs.FacebookOffer(popups.transform, hud.transform);
         }
     }
 }

@@ -86,6 +86,7 @@ namespace Example
                 settings.optionsCG = todo.tabs[2].AddComponent<CanvasGroup>();
                 Button("UserInfoButton", todo.tabs[2].transform, settings, "OpenGDPRPopup");
                 Button("LanguageButton", todo.tabs[2].transform, settings, "OpenLanguagePopup");
+                SettingsPrefabs.SettingsTab(todo.tabs[2].transform);
                 StarEffect(popup.transform);
                 Button("CloseButton", popup.transform, close, "Close");
                 return (RectTransform)popup.transform;

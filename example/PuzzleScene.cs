@@ -22,6 +22,7 @@ namespace Example
             manager.extraWordProgressPrefab = PuzzlePrefabs.ExtraWordProgressPopup();
             (manager.shopPrefab, manager.noAdsPrefab) = (Prefabs.ShopPopup(), Prefabs.NoAdsPopup());
             new GameObject("WwwManager").AddComponent<WwwManager>();
+            RewardParts.Puzzle();
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
             IxsavelSupersonicManager.Init();
 

@@ -13,6 +13,8 @@ namespace Example
             SceneManager.Register("BackendTest", BackendTest);
             SceneManager.Register("FirstSplash", FirstSplash);
             SceneManager.Register("LoadingScene", LoadingScene);
+            SceneManager.Register("MainMenu", MainMenuScene.Build);
+            SceneManager.Register("Samples", SamplesScene.Build);
             SceneManager.Register("WorkWithHouseScene", HouseScene.Build);
             SceneManager.Register("Scenes/Puzzles/Crossword", PuzzleScene.Build);
         }

@@ -23,9 +23,48 @@ public class AchievementsManager : MonoBehaviour
         get { return achievements ?? new List<AchievementResult>(); }
     }
 
+    /// <summary>
+    /// A completed achievement waits to be claimed.
+    /// </summary>
+    public bool AchievementClaimable
+    {
+        get { return Achievements.Any(a => a.Completed && !a.Claimed); }
+    }
+
     void Awake()
     {
         Instance = this;
+    }
+
+    /// <summary>
+    /// The scene's achievements load once when it starts.
+    /// </summary>
+    void Start()
+    {
+        Refresh();
+    }
+
+    /// <summary>
+    /// Claims the bonus for the three claimed achievements of the current group; on success the
+    /// next group is loaded by the caller's Refresh.
+    /// </summary>
+    public void ClaimAchievementGroup(Action<ClaimAchievementResults> onDone)
+    {
+        WordMemoriesBackend.ClaimAchievementGroup((result) =>
+        {
+            if (result == null)
+            {
+                result = new ClaimAchievementResults();
+            }
+            onDone(result);
+        });
+    }
+
+    // The callbacks are static, so a handler destroyed with its scene stays assigned to them; only
+    // a live one is called.
+    static bool Alive(Delegate callback)
+    {
+        return callback != null && (!(callback.Target is UnityEngine.Object) || (UnityEngine.Object)callback.Target != null);
     }
 
     /// <summary>
@@ -44,7 +83,7 @@ public class AchievementsManager : MonoBehaviour
             if (success)
             {
                 achievements = results.Achievements;
-                if (RefreshCallback != null)
+                if (Alive(RefreshCallback))
                 {
                     RefreshCallback();
                 }
@@ -84,7 +123,7 @@ public class AchievementsManager : MonoBehaviour
                 }
                 achievement.UserCount = result.UserValue;
                 achievement.Completed = result.Completed;
-                if (ProgressCallback != null)
+                if (Alive(ProgressCallback))
                 {
                     ProgressCallback(achievement);
                 }

@@ -169,6 +169,8 @@ public class BasePuzzleHandler : MonoBehaviour
 
                 // Reset only after logging, so the counters sent are this level's values.
                 Data.Reset();
+                // One more finished level toward the daily chest.
+                PlayerPrefs.SetInt("DAILY_MEMORIES_PLAYED", PlayerPrefs.GetInt("DAILY_MEMORIES_PLAYED", 0) + 1);
             }
         });
 

@@ -490,6 +490,7 @@ public class BrickSpawner : MonoBehaviour
     {
         handler.completedWords[index] = aw.Word = handler.activeWords[index];
         aw.completed = true;
+        AchievementsManager.Instance.SolvedWord(aw.Word, handler.imageInformation.clr.CoinWord == index + 1);
         completeOrder++;
 
         for (int i = 0; i < shown.Count; i++)

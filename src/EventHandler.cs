@@ -288,8 +288,48 @@ public class EventHandler : MonoBehaviour
         Invoke("LoadGame", 0.5f); //Scale ani yaklasik olarak ne zaman bitiyorsa onu giriyoruz.
     }
 
+    /// <summary>
+    /// The event level being played in the puzzle scene, whose win is recorded for the event.
+    /// </summary>
+    private static CurrentLevelResults playingLevel;
+
+    /// <summary>
+    /// Plays the event's next level in the puzzle scene (WwwManager serves it, as a custom level);
+    /// the win is recorded for the event and the main menu opens the event again.
+    /// </summary>
     void LoadGame()
     {
+        playingLevel = NextLevel;
+        // No level left: nothing to play, so the menu view comes back.
+        if (playingLevel == null)
+        {
+            ShowMenuView();
+            return;
+        }
+        WwwManager.Instance.customLevel = playingLevel;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += PuzzleLoaded;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Scenes/Puzzles/Crossword");
+    }
+
+    static void PuzzleLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= PuzzleLoaded;
+        GameHandler.Instance.customLevel = true;
+        GameHandler.Instance.puzzleHandler.AfterWonDelegate = EventLevelWon;
+    }
+
+    /// <summary>
+    /// The event's win takes over from the puzzle, which would go on to the player's next level.
+    /// </summary>
+    static void EventLevelWon()
+    {
+        GameHandler.Instance.puzzleHandler.StopAllCoroutines();
+        WordMemoriesBackend.SaveEventLevelResults(playingLevel, Data.EventClues, (bool success) =>
+        {
+            Data.EventReset();
+            GameHandler.AUTO_OPEN_EVENT = true;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        });
     }
 
     public void ClickedClose()

@@ -45,13 +45,35 @@ public class GameHandler : MonoBehaviour
     }
 
     /// <summary>
+    /// The language the player picked on the main menu, made current by changeLanguage.
+    /// </summary>
+    public string changeToLanguage;
+
+    public void changeLanguage()
+    {
+        I2.Loc.LocalizationManager.CurrentLanguage = changeToLanguage;
+    }
+
+    /// <summary>
+    /// Saved level progress holds the old language's words, which the new language's levels no
+    /// longer fit.
+    /// </summary>
+    public void ClearProgress()
+    {
+        BasePuzzleHandler.ClearAllProgress();
+    }
+
+    /// <summary>
     /// The level being played.
     /// </summary>
     public ImageInformation activeImageInformation
     {
         get
         {
-            return puzzleHandler != null ? puzzleHandler.imageInformation : null;
+            // Outside the puzzle: the level fetched last, or the level information's defaults.
+            if (puzzleHandler == null)
+                return WwwManager.Instance != null && WwwManager.Instance.levelBuffer.Count > 0 ? WwwManager.Instance.levelBuffer[WwwManager.Instance.levelBuffer.Count - 1] : new ImageInformation();
+            return puzzleHandler.imageInformation;
         }
     }
 
@@ -133,5 +155,88 @@ public class GameHandler : MonoBehaviour
         {
             UIHandler.Instance.AddCoins(amount, addTime, delay);
         }
+    }
+
+    /// <summary>
+    /// The main menu's event entry, shown while an event runs.
+    /// </summary>
+    public GameObject eventEntry;
+
+    /// <summary>
+    /// The event popup the entry opens on the popup canvas.
+    /// </summary>
+    public EventHandler eventPopupPrefab;
+
+    /// <summary>
+    /// Set when leaving for the main menu from an event level: the menu opens the event again.
+    /// </summary>
+    public static bool AUTO_OPEN_EVENT = false;
+
+    private MainMenuResult mainMenuInfo;
+
+    /// <summary>
+    /// When the running event ends, by the device clock.
+    /// </summary>
+    public System.DateTime EventEndDate { get; private set; }
+
+    public string EventTimeLeft
+    {
+        get
+        {
+            return WordMemoriesBackend.GetTimeLeftString(EventEndDate);
+        }
+    }
+
+    /// <summary>
+    /// Only the main menu's GameHandler has an event entry to fill.
+    /// </summary>
+    void Start()
+    {
+        if (eventEntry != null)
+        {
+            LoadMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// Asks what the main menu shows; a running event keeps its end date and shows its entry.
+    /// </summary>
+    public void LoadMainMenu()
+    {
+        WordMemoriesBackend.GetMainMenuInfo((MainMenuResult menu) =>
+        {
+            bool reopenEvent = AUTO_OPEN_EVENT;
+            AUTO_OPEN_EVENT = false;
+            mainMenuInfo = menu;
+            if (menu == null || !menu.EventActive)
+            {
+                return;
+            }
+            EventEndDate = menu.EventEnds;
+            eventEntry.SetActive(true);
+            if (reopenEvent)
+            {
+                OpenEvent();
+            }
+        });
+    }
+
+    /// <summary>
+    /// The event entry's button: fetches the event's details and opens its popup with them.
+    /// </summary>
+    public void OpenEvent()
+    {
+        LoadingHandler.instance.Show(false, false, true);
+        WordMemoriesBackend.GetEventDetails(mainMenuInfo.EventId, (EventResult er) =>
+        {
+            if (er == null)
+            {
+                LoadingHandler.instance.Hide();
+                return;
+            }
+            EventHandler popup = Instantiate(eventPopupPrefab, PopupHandler.Instance.transform);
+            popup.gameObject.SetActive(true);
+            popup.SetEvent(er);
+        });
     }
 }

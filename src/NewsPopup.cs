@@ -19,7 +19,7 @@ public class NewsPopup : MonoBehaviour {
         
         WordMemoriesBackend.GetNews((NewsResults news) => {
             if (news != null) {
-                results = news.News;
+                results = news.News as List<NewsResult>;
                 StartCoroutine(loadNews());
             }
         });

@@ -38,6 +38,9 @@ public class SplashScript : MonoBehaviour
                     ShowNoInternet();
                     return;
                 }
+                Firebase.Messaging.FirebaseMessaging.TokenReceived += (sender, e) => WordMemoriesBackend.SaveFirebaseToken(e.Token);
+                Firebase.Messaging.FirebaseMessaging.MessageReceived -= WordMemoriesBackend.OnMessageReceived;
+                Firebase.Messaging.FirebaseMessaging.MessageReceived += WordMemoriesBackend.OnMessageReceived;
 
                 WordMemoriesBackend.LogActivity((rewarded, day, reward, rewards) =>
                 {

@@ -15,6 +15,11 @@ public class WwwManager : MonoBehaviour
     public List<ImageInformation> levelBuffer = new List<ImageInformation>();
 
     /// <summary>
+    /// A level to serve once instead of the player's current one (an event's level).
+    /// </summary>
+    public CurrentLevelResults customLevel;
+
+    /// <summary>
     /// The language levels are fetched in, kept in PlayerPrefs.
     /// </summary>
     public static string LANGUAGE
@@ -60,6 +65,12 @@ public class WwwManager : MonoBehaviour
 
         while (loading)
             yield return null;
+
+        if (customLevel != null)
+        {
+            level = customLevel;
+            customLevel = null;
+        }
 
         ImageInformation imageInformation = new ImageInformation();
 

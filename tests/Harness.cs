@@ -51,6 +51,7 @@ namespace Tests
             EnginePlayer.Reset();
             Server.Dispose();
             foreach (var (field, value) in freshStatics) field.SetValue(null, value);
+            Facebook.Unity.FacebookStandIn.Reset();
         }
     }
 }

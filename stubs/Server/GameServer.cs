@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Hosting.Server.Features;
 
 namespace Server;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
     // Codes of UserMetaGameCompleteTodoResultType (src/UserMetaGameCompleteTodoResultType.cs).
     const int TodoUnknownError = -1, TodoSuccess = 0, TodoNotEnoughStars = 1, TodoNotEnoughCoins = 2;
@@ -18,10 +18,16 @@ public sealed class GameServer : IDisposable
     readonly object gate = new object();
     readonly Dictionary<string, UserState> users = new Dictionary<string, UserState>();
     readonly Dictionary<string, Func<Dictionary<string, string>, JsonObject>> handlers;
+    // The player state that holds each Facebook user's session (the cloud save), by Facebook id.
+    readonly Dictionary<string, UserState> facebookSessions = new Dictionary<string, UserState>();
     long nextUserId = 1001;
 
     readonly JsonArray levels, content, onboarding, achievements, shop;
     readonly JsonObject userDataTexts;
+    readonly JsonArray events, news;
+
+    /// <summary>When each event (events.json id) ends: its seconds_left after the server's start; a test may change it.</summary>
+    public Dictionary<long, DateTime> EventEnds { get; } = new Dictionary<long, DateTime>();
 
     /// <summary>The store versions and force-update flags get_app_settings answers with (data/app_settings.json); a test may change them.</summary>
     public JsonObject AppSettings { get; }
@@ -44,6 +50,9 @@ public sealed class GameServer : IDisposable
         shop = Load(dir, "shop.json");
         AppSettings = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "app_settings.json"))).AsObject();
         userDataTexts = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "user_data_texts.json"))).AsObject();
+        events = Load(dir, "events.json");
+        news = Load(dir, "news.json");
+        foreach (var e in events) EventEnds[Long(e, "id")] = DateTime.Now.AddSeconds(Long(e, "seconds_left"));
 
         handlers = new Dictionary<string, Func<Dictionary<string, string>, JsonObject>>
         {
@@ -67,9 +76,21 @@ public sealed class GameServer : IDisposable
             ["get_extra_word_progress"] = GetExtraWordProgress,
             ["log_extra_word"] = LogExtraWord,
             ["log_achievement"] = LogAchievement,
+            ["claim_reward_chest"] = ClaimRewardChest,
+            ["claim_achievement"] = ClaimAchievement,
+            ["claim_achievement_group"] = ClaimAchievementGroup,
             ["get_app_settings"] = GetAppSettings,
             ["user_data_texts"] = UserDataTexts,
             ["purchase"] = Purchase,
+            ["get_main_menu"] = GetMainMenu,
+            ["get_event"] = GetEvent,
+            ["save_event_level_results"] = SaveEventLevelResults,
+            ["claim_event_reward"] = ClaimEventReward,
+            ["claim_event_link_reward"] = ClaimEventLinkReward,
+            ["get_news"] = GetNews,
+            ["save_facebook_user"] = SaveFacebookUser,
+            ["disconnect_from_facebook"] = DisconnectFromFacebook,
+            ["save_firebase_token"] = SaveFirebaseToken,
         };
     }
 
@@ -258,6 +279,7 @@ public sealed class GameServer : IDisposable
             u.Stars += 1;
             u.TotalStars += 1;
             u.LevelIndex++;
+            Rewards(u).LevelsSinceDailyChest++;
         }
         var data = Currency(u);
         data["coins_gained"] = coinsGained;
@@ -455,7 +477,7 @@ public sealed class GameServer : IDisposable
         {
             if (list.Count >= count) break;
             var p = u.Achievement(Long(a, "id"));
-            if (p.Claimed) continue;
+            if (GroupClaimed(u, Long(a, "id"))) continue;
             list.Add(new JsonObject
             {
                 ["id"] = Long(a, "id"),
@@ -490,5 +512,169 @@ public sealed class GameServer : IDisposable
             }
         }
         return Reply(code, new JsonObject { ["user_value"] = p.Value });
+    }
+
+    // FbConnectType (src/FbConnectType.cs) as fb_device sends it.
+    const long FbDevice = 2, FbServer = 3;
+
+    /// <summary>Links the Facebook user to this device's player (code 0). When another player holds that user's
+    /// session, Unknown answers code 1 with the cloud save; Server makes this device play the cloud save;
+    /// Device links the Facebook user to this device's progress instead.</summary>
+    JsonObject SaveFacebookUser(Dictionary<string, string> f)
+    {
+        string uid = Str(f, "uid"), fbid = Str(f, "fbid");
+        if (uid == "" || fbid == "") return new JsonObject { ["success"] = false };
+        var u = User(uid);
+        facebookSessions.TryGetValue(fbid, out var cloud);
+        if (cloud != null && cloud != u)
+        {
+            long type = Num(f, "fb_device");
+            if (type == FbServer)
+            {
+                users[uid] = cloud;
+                cloud.LastChange = DateTime.UtcNow;
+                return Reply(0, Currency(cloud));
+            }
+            if (type != FbDevice)
+            {
+                var data = Currency(cloud);
+                data["last_change_date"] = new DateTimeOffset(cloud.LastChange).ToUnixTimeSeconds();
+                return Reply(1, data);
+            }
+            cloud.FacebookId = "";
+        }
+        u.FacebookId = fbid;
+        u.LastChange = DateTime.UtcNow;
+        facebookSessions[fbid] = u;
+        return Reply(0, Currency(u));
+    }
+
+    JsonObject DisconnectFromFacebook(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        if (u.FacebookId != "" && facebookSessions.TryGetValue(u.FacebookId, out var held) && held == u)
+            facebookSessions.Remove(u.FacebookId);
+        u.FacebookId = "";
+        return Reply(0, null);
+    }
+
+    JsonObject SaveFirebaseToken(Dictionary<string, string> f)
+    {
+        User(f).FirebaseToken = Str(f, "t");
+        return Reply(0, null);
+    }
+
+    // ---- events and news (data/events.json, data/news.json) ----
+
+    /// <summary>An answer the client reads as failed (it has no "success"), with the reason's code.</summary>
+    static JsonObject Failure(int code)
+    {
+        return new JsonObject { ["code"] = code };
+    }
+
+    bool EventRunning(JsonObject e)
+    {
+        return EventEnds[Long(e, "id")] > DateTime.Now;
+    }
+
+    long EventSecondsLeft(JsonObject e)
+    {
+        return Math.Max(0, (long)(EventEnds[Long(e, "id")] - DateTime.Now).TotalSeconds);
+    }
+
+    static JsonArray EventLevels(JsonObject e)
+    {
+        return e["levels"].AsArray();
+    }
+
+    static bool EventComplete(UserState u, JsonObject e)
+    {
+        return EventLevels(e).All(l => u.EventLevelsDone.Contains(Long(l, "id")));
+    }
+
+    /// <summary>The menu's summary: when the newest news came out, and the running event with the player's share of its levels won.</summary>
+    JsonObject GetMainMenu(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var data = new JsonObject { ["last_news_publish"] = news.Count == 0 ? 0 : news.Max(n => Long(n, "published")) };
+        var e = events.Select(n => n.AsObject()).FirstOrDefault(EventRunning);
+        if (e == null)
+        {
+            data["event"] = null;
+            return Reply(0, data);
+        }
+        var levels = EventLevels(e);
+        long id = Long(e, "id");
+        data["event"] = new JsonObject
+        {
+            ["id"] = id,
+            ["icon_image_url"] = e["icon_image_url"].DeepClone(),
+            ["seconds_left"] = EventSecondsLeft(e),
+            ["complete_percent"] = levels.Count == 0 ? 0 : (double)levels.Count(l => u.EventLevelsDone.Contains(Long(l, "id"))) / levels.Count,
+            ["event_claimed"] = u.EventRewardsClaimed.Contains(id) ? 1 : 0,
+        };
+        return Reply(0, data);
+    }
+
+    /// <summary>Event e with its countdown, the player's claims and its levels, each marked completed once won.</summary>
+    JsonObject GetEvent(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var e = FindById(events, Num(f, "e"));
+        if (e == null) return Failure(1);
+        long id = Long(e, "id");
+        var ev = new JsonObject();
+        foreach (var p in e)
+            if (p.Key != "levels") ev[p.Key] = p.Value?.DeepClone();
+        ev["seconds_left"] = EventSecondsLeft(e);
+        ev["event_claimed"] = u.EventRewardsClaimed.Contains(id) ? 1 : 0;
+        ev["event_link_claimed"] = u.EventLinksClaimed.Contains(id) ? 1 : 0;
+        var levels = new JsonArray();
+        foreach (var l in EventLevels(e))
+        {
+            var level = l.DeepClone().AsObject();
+            level["completed"] = u.EventLevelsDone.Contains(Long(l, "id")) ? 1 : 0;
+            levels.Add(level);
+        }
+        return Reply(0, new JsonObject { ["event"] = ev, ["levels"] = levels });
+    }
+
+    /// <summary>Records a won level (l) of a running event; code 1 when it was won before. Not a running event's level: failure.</summary>
+    JsonObject SaveEventLevelResults(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        long levelId = Num(f, "l");
+        var e = events.Select(n => n.AsObject()).FirstOrDefault(o => EventLevels(o).Any(l => Long(l, "id") == levelId));
+        if (e == null || !EventRunning(e)) return Failure(1);
+        return Reply(u.EventLevelsDone.Add(levelId) ? 0 : 1, null);
+    }
+
+    /// <summary>Pays event e's complete_reward once every level is won; failure when not complete (1) or already claimed (2).</summary>
+    JsonObject ClaimEventReward(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var e = FindById(events, Num(f, "e"));
+        if (e == null || !EventComplete(u, e)) return Failure(1);
+        if (!u.EventRewardsClaimed.Add(Long(e, "id"))) return Failure(2);
+        long coins = Long(e, "complete_reward");
+        u.Coins += coins;
+        return Reply(0, new JsonObject { ["coins"] = coins });
+    }
+
+    /// <summary>Pays event e's link_reward for visiting its link, once; failure (2) when already claimed.</summary>
+    JsonObject ClaimEventLinkReward(Dictionary<string, string> f)
+    {
+        var u = User(f);
+        var e = FindById(events, Num(f, "e"));
+        if (e == null) return Failure(1);
+        if (!u.EventLinksClaimed.Add(Long(e, "id"))) return Failure(2);
+        long coins = Long(e, "link_reward");
+        u.Coins += coins;
+        return Reply(0, new JsonObject { ["coins"] = coins });
+    }
+
+    JsonObject GetNews(Dictionary<string, string> f)
+    {
+        return Reply(0, news.DeepClone());
     }
 }

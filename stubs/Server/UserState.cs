@@ -22,6 +22,15 @@ public sealed class UserState
 
     public Dictionary<long, AchievementProgress> Achievements = new Dictionary<long, AchievementProgress>();
 
+    // Events: the event levels won, and the events whose complete reward and link reward were paid.
+    public HashSet<long> EventLevelsDone = new HashSet<long>();
+    public HashSet<long> EventRewardsClaimed = new HashSet<long>();
+    public HashSet<long> EventLinksClaimed = new HashSet<long>();
+
+    public string FacebookId = "";                 // the Facebook user whose session this is
+    public DateTime LastChange = DateTime.UtcNow;  // when the session was last saved
+    public string FirebaseToken = "";              // the device's push token
+
     public CompletedTodo FindCompleted(long todoId)
     {
         return CompletedTodos.FirstOrDefault(c => c.TodoId == todoId);

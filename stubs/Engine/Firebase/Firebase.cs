@@ -1,5 +1,6 @@
 // Stand-in for the Firebase SDK for Unity (Firebase.Analytics, Firebase.Messaging), not the SDK:
-// analytics prints one line a screen; messaging only declares the message event arguments.
+// analytics prints one line a screen; messaging hands each new token handler this install's token at
+// once (as the SDK does once registered) and raises messages only when Deliver is called.
 using UnityEngine;
 
 namespace Firebase
@@ -30,5 +31,37 @@ namespace Firebase.Messaging
     {
         public MessageReceivedEventArgs(FirebaseMessage message) { Message = message; }
         public FirebaseMessage Message { get; private set; }
+    }
+
+    public sealed class TokenReceivedEventArgs : System.EventArgs
+    {
+        public TokenReceivedEventArgs(string token) { Token = token; }
+        public string Token { get; private set; }
+    }
+
+    public static class FirebaseMessaging
+    {
+        /// <summary>This install's registration token (a setting; one per run of the process).</summary>
+        public static string StandInToken = "fcm-" + System.Guid.NewGuid().ToString("N").Substring(0, 16);
+
+        static System.EventHandler<TokenReceivedEventArgs> tokenReceived;
+
+        /// <summary>A handler added gets the current token at once.</summary>
+        public static event System.EventHandler<TokenReceivedEventArgs> TokenReceived
+        {
+            add { tokenReceived += value; Debug.Log("Firebase messaging: token " + StandInToken); value(null, new TokenReceivedEventArgs(StandInToken)); }
+            remove { tokenReceived -= value; }
+        }
+
+        public static event System.EventHandler<MessageReceivedEventArgs> MessageReceived;
+
+        /// <summary>A push message arriving from the sender (the host or a test sends it).</summary>
+        public static void Deliver(string from)
+        {
+            MessageReceived?.Invoke(null, new MessageReceivedEventArgs(new FirebaseMessage { From = from }));
+        }
+
+        /// <summary>Forgets the handlers (a fresh app start, for tests).</summary>
+        public static void Reset() { tokenReceived = null; MessageReceived = null; }
     }
 }

@@ -46,6 +46,10 @@ namespace I2.Loc
 
         public static bool IsRight2Left { get { return false; } }
 
+        /// <summary>The languages of the terms table, in its column order.</summary>
+        public static List<string> GetAllLanguages(bool SkipDisabled = true) { Load(); return new List<string>(languages); }
+        public static string GetLanguageCode(string language) { return CodeOf(language); }
+
         /// <summary>The term's text in the current language (or overrideLanguage); null when the term is unknown.</summary>
         public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true,
             bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)

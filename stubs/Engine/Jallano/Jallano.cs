@@ -1,7 +1,7 @@
 // Stand-in for the Jallano publisher SDK (Jallano, JallanoSalesCampaign, JallanoUtils), not the SDK:
 // events print one line each; sales campaigns are picked by level order from the data file
 // Jallano/sales_campaigns.json beside this assembly; invite links are built from their arguments;
-// data requests and the share sheet answer success at once.
+// data requests (unless a test makes them fail) and the share sheet answer success at once.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -43,16 +43,19 @@ public static class Jallano
         onLink?.Invoke(link);
     }
 
+    /// <summary>Only a test's own call sets this: the data requests then answer failure.</summary>
+    public static bool DataRequestsFailForTests;
+
     public static void RequestDataInfo(long userId, Dictionary<string, string> parameters, Action<bool> callback)
     {
         Print("request_data_info", new Dictionary<string, string>(parameters ?? new Dictionary<string, string>()) { ["user_id"] = userId.ToString() });
-        callback?.Invoke(true);
+        callback?.Invoke(!DataRequestsFailForTests);
     }
 
     public static void RequestDataRemoval(long userId, Dictionary<string, string> parameters, Action<bool> callback)
     {
         Print("request_data_removal", new Dictionary<string, string>(parameters ?? new Dictionary<string, string>()) { ["user_id"] = userId.ToString() });
-        callback?.Invoke(true);
+        callback?.Invoke(!DataRequestsFailForTests);
     }
 
     /// <summary>
