@@ -159,7 +159,18 @@ namespace Example
                     taskName = "next step", EnableSetPlayerPref = true, playerPrefName = "META_ONBOARDING_STEP",
                     playerPrefValue = s.next.ToString(), playerPrefIsInteger = true,
                 });
+                // The welcome and the to-do list lead straight into the next step.
+                if (i < 2)
+                    chain.PreTasks.Add(new WorldEmmaTask { taskName = "go on", EnableExecuteTaskChain = true, taskChainID = "onboarding_" + (i + 1) });
             }
+        }
+
+        /// <summary>The step that sends the player to earn stars ends with the play button shown.</summary>
+        static void ShowPlayAfterEarnStars(UIHandler ui)
+        {
+            var show = new WorldEmmaTask { taskName = "show play", taskEvent = new UnityEngine.Events.UnityEvent() };
+            show.taskEvent.AddPersistentListener(ui.playButton, "SetActive", "true");
+            GameObject.Find("OnboardingStep2").GetComponent<WorldEmmaTaskChain>().PreTasks.Add(show);
         }
 
         static void Camera(HouseHandler handler)
@@ -243,6 +254,7 @@ namespace Example
             ui.playButton = Button("PlayLevelButton", hud.transform, handler, "PressedPlayButton").gameObject;
             ui.playButton.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
             ui.playButton.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(handler, "PressedPlayButton", "0");
+            ShowPlayAfterEarnStars(ui);
             var timePasser = Child("TimePasser", hud.transform).AddComponent<TimePasser>();
             timePasser.gameObject.SetActive(false);
             var loader = Child("ClickLoader", hud.transform).AddComponent<ClickLoader>();

@@ -45,6 +45,7 @@ namespace Example
             counters.starsText = Child("Stars", menu.transform).AddComponent<TextMeshProUGUI>();
             counters.enabled = false;
             LanguageParts.Build(menu.transform);
+            AlbumParts.Build(menu.transform, game);
 
             var entry = Button("EventButton", menu.transform, game, "OpenEvent").gameObject;
             var countdown = entry.AddComponent<EventUpdateTime>();

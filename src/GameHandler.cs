@@ -239,4 +239,21 @@ public class GameHandler : MonoBehaviour
             popup.SetEvent(er);
         });
     }
+
+    /// <summary>
+    /// The main menu's room collection.
+    /// </summary>
+    public RoomPopup roomPopup;
+
+    /// <summary>
+    /// The room collection entry: the collection opens on the player's level (its room and
+    /// painting), with the rooms' items.
+    /// </summary>
+    public void OpenRooms()
+    {
+        WwwManager.Instance.GetLevel((ImageInformation info) =>
+        {
+            StartCoroutine(roomPopup.initialize(true));
+        });
+    }
 }

@@ -135,7 +135,7 @@ public class Room : MonoBehaviour
                 yield break;
             }
 
-            string url = "http://game-api.example/get_painting_image.php" +
+            string url = IxsavelWWW.API_URL + "get_painting_image.php" +
                 "?r=" + listIndex +
                 "&ri=" + rps.pictureIndex +
                 "&l=" + GameHandler.Get("LocaleID");

@@ -47,7 +47,7 @@ public class RoomPaintingSlot : MonoBehaviour
             yield break;
         }
 
-        string url = "http://game-api.example/get_painting_image.php" +
+        string url = IxsavelWWW.API_URL + "get_painting_image.php" +
             "?r=" + r.listIndex +
             "&ri=" + pictureIndex +
             "&l=" + GameHandler.Get("LocaleID");
@@ -76,7 +76,7 @@ public class RoomPaintingSlot : MonoBehaviour
         int ti = GameHandler.Instance.activeImageInformation.clr.RoomPaintingTotalIndex;
         int ri = (int)GameHandler.Instance.activeImageInformation.clr.Room;
 
-        string url = "http://game-api.example/get_painting_image.php" +
+        string url = IxsavelWWW.API_URL + "get_painting_image.php" +
            "?r=" + r.listIndex +
            "&ri=" + pictureIndex +
            "&l=" + GameHandler.Get("LocaleID");

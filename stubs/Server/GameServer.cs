@@ -91,6 +91,9 @@ public sealed partial class GameServer : IDisposable
             ["save_facebook_user"] = SaveFacebookUser,
             ["disconnect_from_facebook"] = DisconnectFromFacebook,
             ["save_firebase_token"] = SaveFirebaseToken,
+            ["get_packages"] = GetPackages,
+            ["get_friends_progress"] = GetFriendsProgress,
+            ["get_user_items"] = GetUserItems,
         };
     }
 
@@ -128,6 +131,7 @@ public sealed partial class GameServer : IDisposable
         string path = ctx.Request.Path.Value ?? "";
         string name = path.TrimStart('/');
         if (name.EndsWith(".php")) name = name.Substring(0, name.Length - 4);
+        if (name == "get_painting_image") { await PaintingImageAsync(ctx); return; }
 
         if (!handlers.TryGetValue(name, out var handler))
         {

@@ -16,6 +16,8 @@ namespace Facebook.Unity
         public static string FirstName = "Test";
         public static string LastName = "User";
         public static string Email = "test.user@example.com";
+        /// <summary>Facebook ids of the test user's friends who play (the server stand-in knows their progress).</summary>
+        public static string[] FriendIds = { "10002", "10003", "10004", "10005", "10006", "10007" };
 
         /// <summary>Forgets initialisation and login (a fresh app start, for tests).</summary>
         public static void Reset() { FB.initialized = false; FB.loggedIn = false; }
@@ -86,7 +88,7 @@ namespace Facebook.Unity
             Debug.Log("Facebook: logged out");
         }
 
-        /// <summary>Answers "me?fields=...", "me/friends..." (no friends) and "me/permissions" DELETE (logs out) for the test user.</summary>
+        /// <summary>Answers "me?fields=...", "me/friends..." (FacebookStandIn.FriendIds) and "me/permissions" DELETE (logs out) for the test user.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
             var result = new Result();
@@ -103,7 +105,7 @@ namespace Facebook.Unity
                 result.ResultDictionary = fields == null ? user : user.Where(p => p.Key == "id" || fields.Contains(p.Key)).ToDictionary(p => p.Key, p => p.Value);
             }
             else if (path == "me/friends" && method == HttpMethod.GET)
-                result.ResultDictionary = new Dictionary<string, object> { { "data", new List<object>() } };
+                result.ResultDictionary = new Dictionary<string, object> { { "data", FacebookStandIn.FriendIds.Select(id => (object)new Dictionary<string, object> { { "id", id } }).ToList() } };
             else if (path == "me/permissions" && method == HttpMethod.DELETE)
                 result.ResultDictionary = new Dictionary<string, object> { { "success", true } };
             else result.Error = "Unsupported graph request: " + method + " " + query;
