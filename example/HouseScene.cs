@@ -20,7 +20,8 @@ namespace Example
             ("table", 1, new Vector3(7, 1, 0)), ("plant", 1, new Vector3(9, 1, 0)), ("clock", 1, new Vector3(8, 3, 0)),
         };
 
-        public static void Build()
+        /// <summary>The meta game's owner with every popup prefab, as each scene that may come first holds it (a duplicate destroys itself).</summary>
+        internal static MetaGameManager MetaGame()
         {
             var meta = new GameObject("MetaGameManager");
             meta.AddComponent<MetaGameCurrency>();
@@ -36,6 +37,12 @@ namespace Example
             (manager.shopPrefab, manager.noAdsPrefab) = (Prefabs.ShopPopup(), Prefabs.NoAdsPopup());
             manager.dailyPrefab = RewardParts.DailyRewardPopup();
             SettingsPrefabs.SetPrefabs(manager);
+            return manager;
+        }
+
+        public static void Build()
+        {
+            MetaGame();
             Resources.Register("Prefabs/Emma/EmmaSpeechBubble", Prefabs.EmmaSpeechBubble());
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
 
@@ -200,20 +207,7 @@ namespace Example
         /// <summary>Emma's dialogue overlay (inactive until a chain talks; a tap on it continues) and the pointing hand.</summary>
         static void EmmaPopup(PopupHandler popups)
         {
-            var go = Child("EmmaPopup", popups.transform);
-            var text = Child("SpeechText", go.transform);
-            text.AddComponent<TextMeshProUGUI>();
-            text.AddComponent<AudioSource>();
-            text.AddComponent<TextMeshProWriter>();
-            var popup = go.AddComponent<EmmaPopup>();
-            popup.speechText = text.GetComponent<TextMeshProUGUI>();
-            popup.layoutButton = go.AddComponent<UnityEngine.UI.Button>();
-            popup.layoutButton.onClick.AddPersistentListener(popup, "Continue");
-            popup.dialogueObject = Child("Dialogue", go.transform);
-            popup.dialogueObject.AddComponent<CanvasGroup>();
-            Fill(popup);
-            go.SetActive(false);
-            popups.EmmaPopup = go;
+            Scenes.EmmaPopup(popups);
 
             var hand = Child("HandPopup", popups.transform);
             hand.AddComponent<CanvasGroup>().alpha = 0f;

@@ -22,7 +22,7 @@ namespace Example
             Fill(loading);
 
             var popups = Scenes.PopupCanvas();
-            EmmaPopup(popups);
+            Scenes.EmmaPopup(popups);
             HouseScene.CoinVisual(popups.transform);
             RewardParts.ChestItems();
             RewardParts.ChestPopup(popups.transform);
@@ -58,25 +58,6 @@ namespace Example
             news.name = "NewsPopup";
             news.SetActive(false);
             Child("NewsButton", menu.transform).AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(news, "SetActive", "true");
-        }
-
-        /// <summary>Emma's dialogue overlay, inactive until the game makes her talk; a tap on it continues.</summary>
-        static void EmmaPopup(PopupHandler popups)
-        {
-            var go = Child("EmmaPopup", popups.transform);
-            var text = Child("SpeechText", go.transform);
-            text.AddComponent<TextMeshProUGUI>();
-            text.AddComponent<AudioSource>();
-            text.AddComponent<TextMeshProWriter>();
-            var popup = go.AddComponent<EmmaPopup>();
-            popup.speechText = text.GetComponent<TextMeshProUGUI>();
-            popup.layoutButton = go.AddComponent<UnityEngine.UI.Button>();
-            popup.layoutButton.onClick.AddPersistentListener(popup, "Continue");
-            popup.dialogueObject = Child("Dialogue", go.transform);
-            popup.dialogueObject.AddComponent<CanvasGroup>();
-            Fill(popup);
-            go.SetActive(false);
-            popups.EmmaPopup = go;
         }
     }
 }

@@ -12,15 +12,7 @@ namespace Example
     {
         public static void Build()
         {
-            var meta = new GameObject("MetaGameManager");
-            meta.AddComponent<MetaGameCurrency>();
-            meta.AddComponent<MetaGameOnboarding>();
-            var manager = meta.AddComponent<MetaGameManager>();
-            manager.commonPrefab = Prefabs.CommonPopup();
-            manager.afterPuzzlePrefab = PuzzlePrefabs.AfterPuzzlePopup();
-            manager.extraWordPrefab = PuzzlePrefabs.ExtraWordPopup();
-            manager.extraWordProgressPrefab = PuzzlePrefabs.ExtraWordProgressPopup();
-            (manager.shopPrefab, manager.noAdsPrefab) = (Prefabs.ShopPopup(), Prefabs.NoAdsPopup());
+            HouseScene.MetaGame();
             new GameObject("WwwManager").AddComponent<WwwManager>();
             RewardParts.Puzzle();
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());

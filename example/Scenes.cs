@@ -1,5 +1,6 @@
 // The scene builders: short code that creates each scene's root objects with their components and
 // sets the references a Unity scene would hold; every other engine reference gets a placeholder.
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using static Example.Placeholders;
@@ -72,6 +73,25 @@ namespace Example
             script.forceUpdatePopup = update;
             splash.AddComponent<FirstSplashScript>().splashScreen = script;
             splash.AddComponent<Animator>().AddEvent("", 1.5f, "LoadMain");
+        }
+
+        /// <summary>Emma's dialogue overlay, inactive until the game makes her talk; a tap on it continues.</summary>
+        internal static void EmmaPopup(PopupHandler popups)
+        {
+            var go = Child("EmmaPopup", popups.transform);
+            var text = Child("SpeechText", go.transform);
+            text.AddComponent<TextMeshProUGUI>();
+            text.AddComponent<AudioSource>();
+            text.AddComponent<TextMeshProWriter>();
+            var popup = go.AddComponent<EmmaPopup>();
+            popup.speechText = text.GetComponent<TextMeshProUGUI>();
+            popup.layoutButton = go.AddComponent<UnityEngine.UI.Button>();
+            popup.layoutButton.onClick.AddPersistentListener(popup, "Continue");
+            popup.dialogueObject = Child("Dialogue", go.transform);
+            popup.dialogueObject.AddComponent<CanvasGroup>();
+            Fill(popup);
+            go.SetActive(false);
+            popups.EmmaPopup = go;
         }
 
         /// <summary>The canvas that PopupHandler opens popups on, with its loading overlay.</summary>
