@@ -2,29 +2,19 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+using static Tests.PuzzleTests;
+
 namespace Tests
 {
     /// <summary>The puzzle's boosters, its bonus words and the first level's tutorial, played through the host.</summary>
-    public class BoosterTests : System.IDisposable
+    public class BoosterTests
     {
-        /// <summary>An enlarged booster or an open popup leaves clicks off (a static) for the tests after.</summary>
-        public void Dispose()
-        {
-            RaycastHandler.CAN_CLICK = true;
-            Booster.isShowingBooster = false;
-        }
-
         const string Crossword = "Scenes/Puzzles/Crossword";
         const string Uid = "boosters";
 
         /// <summary>The crossword at a level past the tutorial (index 1: dog, god, dogs, gods; the clue costs 120), the player holding these coins.</summary>
         static Game Level(long coins, int levelIndex = 1, params string[] extraWords)
         {
-            BasePuzzleHandler.starGoal = 0;
-            HouseHandler.AUTO_OPEN_TODO = false;
-            // Statics a test before may have left: an open popup or an enlarged booster blocks the swipes.
-            RaycastHandler.CAN_CLICK = true;
-            Booster.isShowingBooster = false;
             var game = new Game();
             PlayerPrefs.SetString("uid", Uid);
             PlayerPrefs.Save();
@@ -39,23 +29,6 @@ namespace Tests
         static BasePuzzleHandler Handler { get { return Object.FindObjectOfType<BasePuzzleHandler>(); } }
         static BoosterHandler Boosters { get { return BoosterHandler.instance; } }
         static string Run(string command) { return Example.Host.Command(command); }
-
-        static void Swipe(string word)
-        {
-            var bricks = Object.FindObjectsOfType<BrickLetter>().Where(b => b.canCollideWithLine).ToList();
-            var names = word.Select(c =>
-            {
-                var b = bricks.First(x => x.Letter == c);
-                bricks.Remove(b);
-                return b.name;
-            }).ToList();
-            Run("swipe " + string.Join(" ", names));
-        }
-
-        static int FilledTiles()
-        {
-            return Handler.answerSpawner.activePool.Where(t => t.GetComponent<AnswerLetter>().brickLetter != null).Select(t => t.transform.localPosition).Distinct().Count();
-        }
 
         [Fact]
         public void ClueFirstTapShowsThePriceSecondChargesAndPlacesALetterCloseCancelsAndTooFewCoinsChargeNothing()
@@ -205,10 +178,6 @@ namespace Tests
         [Fact]
         public void FirstLevelTutorialHoldsTheWordsBackShowsTheHandAndAdvancesAsTheyAreSolved()
         {
-            BasePuzzleHandler.starGoal = 0;
-            HouseHandler.AUTO_OPEN_TODO = false;
-            RaycastHandler.CAN_CLICK = true;
-            Booster.isShowingBooster = false;
             using (new Game(Crossword))
             {
                 var onboarding = PuzzleOnboarding.instance;

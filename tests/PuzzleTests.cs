@@ -11,15 +11,13 @@ namespace Tests
 
         static Game Puzzle()
         {
-            BasePuzzleHandler.starGoal = 0;
-            HouseHandler.AUTO_OPEN_TODO = false;
             return new Game(Crossword);
         }
 
         static BasePuzzleHandler Handler { get { return Object.FindObjectOfType<BasePuzzleHandler>(); } }
 
         /// <summary>Swipes the word over the circle's bricks, by their names, as the host's player does.</summary>
-        static void Swipe(string word)
+        internal static void Swipe(string word)
         {
             var bricks = Object.FindObjectsOfType<BrickLetter>().Where(b => b.canCollideWithLine).ToList();
             var names = word.Select(c =>
@@ -32,7 +30,7 @@ namespace Tests
         }
 
         /// <summary>The grid's cells showing a letter (a crossing's two tiles are one cell).</summary>
-        static int FilledTiles()
+        internal static int FilledTiles()
         {
             return Handler.answerSpawner.activePool.Where(t => t.GetComponent<AnswerLetter>().brickLetter != null).Select(t => t.transform.localPosition).Distinct().Count();
         }
