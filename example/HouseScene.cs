@@ -80,6 +80,8 @@ namespace Example
             var end = new WorldEmmaTask { taskName = "to be continued", taskEvent = new UnityEngine.Events.UnityEvent() };
             end.taskEvent.AddPersistentListener(popups, "ShowToBeContinuedPopup");
             objects["clock"].GetComponent<WorldEmmaTaskChain>().PostTasks.Add(end);
+            // After the lamp's story Emma asks the player to rate the game.
+            objects["lamp"].GetComponent<WorldEmmaTaskChain>().PostTasks.Add(new WorldEmmaTask { taskName = "ask for a rating", ShowRatePopup = true });
         }
 
         static HouseRoom Room(string name, Transform parent, Vector3 iso)

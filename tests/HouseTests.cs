@@ -71,8 +71,9 @@ namespace Tests
 
                 Example.Host.Command("tap EmmaPopup");
                 Example.Host.Command("tap EmmaPopup");
-                Assert.Equal(new[] { "walk to lamp", "look at it", "tell the story" }, done);
+                Assert.Equal(new[] { "walk to lamp", "look at it", "tell the story", "ask for a rating" }, done);
                 Assert.True(ended);
+                Assert.NotNull(Example.Host.Find("RatePopup(Clone)"));
                 Assert.False(WorldEmmaTaskChain.IsRunningTaskchain());
             }
         }

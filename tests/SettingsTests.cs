@@ -327,7 +327,10 @@ namespace Tests
             using (Started())
             {
                 Do("tap PlayButton");
-                UnityEngine.Object.Instantiate(MetaGameManager.instance.ratePrefab, PopupHandler.Instance.transform);
+                // The lamp's story ends by asking for a rating.
+                WorldEmmaTaskChain.GetTaskChain("task_lamp").Execute(HouseHandler.instance.worldEmma, null, null);
+                Do("wait 3");
+                while (Example.Host.Find("RatePopup(Clone)") == null) Do("tap EmmaPopup");
                 var output = new System.IO.StringWriter();
                 var console = Console.Out;
                 Console.SetOut(output);
