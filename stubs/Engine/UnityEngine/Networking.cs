@@ -1,4 +1,4 @@
-// Stand-in for Unity's web requests (UnityWebRequest, WWW, WWWForm): real HTTP through HttpClient,
+// Stand-in for Unity's web requests (UnityWebRequest, WWW, WWWForm): real HTTP to this machine through HttpClient,
 // finished on the main thread by the frame loop. A downloaded image becomes a blank texture of the
 // image's size.
 using System;
@@ -98,6 +98,9 @@ namespace UnityEngine.Networking
 
         static async Task<(long, byte[], string)> Send(HttpRequestMessage message)
         {
+            // Only this machine is reachable here: a request elsewhere (e.g. a social network's
+            // picture) fails as a device without that connection does, without leaving the machine.
+            if (!message.RequestUri.IsLoopback) return (0, null, "Cannot resolve destination host");
             try
             {
                 using var response = await client.SendAsync(message).ConfigureAwait(false);
