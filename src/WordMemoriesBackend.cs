@@ -53,6 +53,7 @@ public class WordMemoriesBackend : MonoBehaviour
             go.name = "WordMemoriesBackend";
             var script = go.AddComponent<WordMemoriesBackend>();
             Instance = script;
+            DontDestroyOnLoad(go);
 
             IAPManager.Init();
 
