@@ -51,17 +51,23 @@ namespace Tests
             }
         }
 
+        /// <summary>In the backend test screen: its levels solved, the three stars the house keeps stored, and the server's to-do list.</summary>
+        internal static UserMetaGameTodo TodoAfterThreeLevels()
+        {
+            EnginePlayer.RunUntilIdle(5f);
+            PlayerPrefs.SetString("STARS", "3");
+            UserMetaGameTodo todo = null;
+            WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
+            Game.Settle();
+            return todo;
+        }
+
         [Fact]
         public void TodoCompletionChargesStarsAndRefusesWhenShort()
         {
             using (new Game("BackendTest"))
             {
-                EnginePlayer.RunUntilIdle(5f);
-                // The stars the house keeps once it has loaded the currency: three levels were solved.
-                PlayerPrefs.SetString("STARS", "3");
-                UserMetaGameTodo todo = null;
-                WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
-                Game.Settle();
+                var todo = TodoAfterThreeLevels();
                 var results = new List<UserMetaGameCompleteTodoResultType>();
                 foreach (var item in todo.Items) item.Complete(0, 0, r => results.Add(r));
                 Game.Settle();

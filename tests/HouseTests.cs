@@ -19,11 +19,7 @@ namespace Tests
         {
             using (new Game("BackendTest"))
             {
-                EnginePlayer.RunUntilIdle(5f);
-                PlayerPrefs.SetString("STARS", "3");
-                UserMetaGameTodo todo = null;
-                WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
-                Game.Settle();
+                var todo = BackendTests.TodoAfterThreeLevels();
                 var result = UserMetaGameCompleteTodoResultType.UnknownError;
                 System.Linq.Enumerable.First(todo.Items, i => i.ItemId == "sofa").Complete(2, 0, r => result = r);
                 Game.Settle();
