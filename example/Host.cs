@@ -55,8 +55,15 @@ namespace Example
                     call.AddPersistentListener(receiver, words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                     try { call.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
                     break;
+                case "move":
+                    // What moving an object in the editor's scene view does while the game plays.
+                    var moved = Find(words[1]);
+                    if (moved == null) return "no active object " + words[1];
+                    moved.transform.position = new Vector3(float.Parse(words[2], CultureInfo.InvariantCulture),
+                        float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
+                    break;
                 default:
-                    return "commands: tap NAME | hold NAME SECONDS | swipe NAME NAME ... | send NAME METHOD [ARG] | wait SECONDS | look | quit";
+                    return "commands: tap NAME | hold NAME SECONDS | swipe NAME NAME ... | send NAME METHOD [ARG] | move NAME X Y Z | wait SECONDS | look | quit";
             }
             EnginePlayer.RunUntilIdle();
             return result;
@@ -151,6 +158,12 @@ namespace Example
             }
             var bricks = UnityEngine.Object.FindObjectsOfType<BrickLetter>().Where(b => b.canCollideWithLine && b.Alpha > 0f).OrderBy(b => b.name).Select(b => b.name + "=" + b.Letter).ToList();
             if (bricks.Count > 0) sb.AppendLine("Letters: " + string.Join(" ", bricks));
+            // The samples: the face HighlightNearestFace colours, and whether TestSpriteCull's sprite is loaded.
+            foreach (var h in UnityEngine.Object.FindObjectsOfType<HighlightNearestFace>())
+                foreach (var plane in UnityEngine.Object.FindObjectsOfType<ProBuilder2.Common.pb_Object>())
+                    sb.AppendLine(h.name + " at " + h.transform.position + ": face " + Array.FindIndex(plane.faces, f => f.color.Equals(Color.blue)) + " blue");
+            foreach (var c in UnityEngine.Object.FindObjectsOfType<TestSpriteCull>())
+                sb.AppendLine(c.name + ": " + c.spriteRenderer.name + " at " + c.spriteRenderer.transform.position + (c.spriteRenderer.sprite != null ? " loaded" : " unloaded"));
             foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
                 if (!string.IsNullOrEmpty(text.text) && text.GetComponentInParent<BrickLetter>() == null) sb.AppendLine(text.name + ": " + text.text);
             return sb.ToString().TrimEnd();

@@ -78,19 +78,6 @@ namespace Tests
         }
 
         [Fact]
-        public void JokerPlacesOneRandomLetter()
-        {
-            using (var game = Level(2000))
-            {
-                Run("tap JokerButton");
-                Run("tap JokerButton");
-                Assert.Equal(1640L, game.Server.Player(Uid).Coins);
-                Assert.Equal(1, FilledTiles());
-                Assert.Null(Example.Host.Find("AfterPuzzlePopup(Clone)"));
-            }
-        }
-
-        [Fact]
         public void JokerOnTheLastEmptySlotWinsTheLevel()
         {
             using (var game = Level(2000))

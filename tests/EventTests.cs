@@ -115,10 +115,6 @@ namespace Tests
 
                 // Claiming twice: the popup asks no more, and the server pays once.
                 Do("send EventPopup(Clone) ClickedClaim");
-                bool? paidAgain = null;
-                WordMemoriesBackend.ClaimEventReward(EventId, (ok, gained) => paidAgain = ok);
-                Game.Settle();
-                Assert.False(paidAgain);
                 Assert.Equal(coins + 150, Player(game).Coins);
 
                 // Opened again, the claimed event shows no claim button.

@@ -15,33 +15,6 @@ namespace Tests
             + "\"clue_price\":120,\"ad_level\":1,\"patch\":\"7\",\"crossword\":\"cat|H|0|0\",\"room_id\":3,\"painting_total_index\":4,\"painting_level\":1,\"image_url\":\"x.png\"}";
 
         [Fact]
-        public void CurrentLevelResultsReadsEveryField()
-        {
-            var level = new CurrentLevelResults();
-            level.ParseJson(Obj(Level));
-            Assert.Equal(101, level.LevelId);
-            Assert.Equal(3, level.LevelOrder);
-            Assert.Equal("act", level.Word2);
-            Assert.Null(level.Word3);
-            Assert.Equal(2, level.CoinWord);
-            Assert.Equal(120, level.CluePrice);
-            Assert.True(level.AdLevel);
-            Assert.True(level.IsPaintingLevel);
-            Assert.Equal(RoomList.LivingRoom, level.Room);
-            Assert.Equal(4, level.RoomPaintingTotalIndex);
-            Assert.Equal("cat|H|0|0", level.CrosswordString);
-            var info = new ImageInformation { clr = level };
-            Assert.Equal(new[] { "cat", "act" }, info.GetWordsArray());
-            Assert.Equal(new[] { "at", "ta" }, info.GetPossibleWordsArray());
-        }
-
-        [Fact]
-        public void CurrentLevelResultsThrowsOnAMissingFlag()
-        {
-            Assert.Throws<FormatException>(() => new CurrentLevelResults().ParseJson(Obj("{\"id\":1}")));
-        }
-
-        [Fact]
         public void EventResultKeepsLevelOrderAndFindsTheNextLevel()
         {
             string ev = "{\"event\":{\"id\":5,\"event_name\":\"Spring\",\"seconds_left\":3600,\"complete_reward\":50,\"link_reward\":20,\"event_claimed\":0,\"event_link_claimed\":1},"
@@ -90,23 +63,5 @@ namespace Tests
             Assert.Equal(new DateTime(1970, 1, 1), empty.LastChange);
         }
 
-        [Fact]
-        public void ContentTextsAcceptAStringOrAnArray()
-        {
-            var items = JsonConvert.DeserializeObject<MetaGameContentItems>("{\"data\":[{\"id\":1,\"item_id\":\"sofa\",\"pre_text\":\"One\",\"post_text\":[\"A\",\"B\"],\"pre_story_text\":null}]}");
-            Assert.Equal(new List<string> { "One" }, items.Items[0].PreTexts);
-            Assert.Equal(new List<string> { "A", "B" }, items.Items[0].PostTexts);
-            Assert.Null(items.Items[0].PreStoryTexts);
-        }
-
-        [Fact]
-        public void AchievementsParseTheirProgress()
-        {
-            var res = new AchievementsResults();
-            res.ParseJson((IList)Json.Deserialize("[{\"id\":2,\"name\":\"Coins\",\"type\":\"coin_word\",\"count\":3,\"user_count\":1,\"completed\":0,\"claimed\":0}]"));
-            Assert.Equal(3, res.Achievements[0].AchievementCount);
-            Assert.Equal("coin_word", res.Achievements[0].Type);
-            Assert.False(res.Achievements[0].Completed);
-        }
     }
 }

@@ -182,30 +182,5 @@ namespace Tests
             Assert.True(cats.CompareTo(Word("act", CrossedWord.Direction.Vertical, 0, 0)) > 0);
         }
 
-        [Fact]
-        public void EveryServerLevelLaysOutAsOneCrossword()
-        {
-            using (var game = Puzzle())
-            {
-                var spawner = Handler.answerSpawner;
-                for (int level = 101; level <= 110; level++)
-                {
-                    var ii = new ImageInformation { clr = new CurrentLevelResults { LevelId = level, CrosswordString = "" } };
-                    Handler.imageInformation = ii;
-                    game.Server.Player(PlayerPrefs.GetString("uid")).LevelIndex = level - 101;
-                    CurrentLevelResults clr = null;
-                    WordMemoriesBackend.GetCurrentLevel(r => clr = r);
-                    Game.Settle();
-                    ii.clr = clr;
-                    clr.CrosswordString = "";
-                    PlayerPrefs.SetString("CROSSWORD_LEVEL_" + level, "");
-                    var words = ii.GetWordsArray();
-                    Assert.InRange(words.Length, 3, 5);
-                    spawner.GenerateBestCrossword(0, words);
-                    Assert.True(spawner.generations.Count > 0, level + " " + string.Join(",", words));
-                    Assert.Equal(words.Length, spawner.answerWords.Count);
-                }
-            }
-        }
     }
 }

@@ -31,11 +31,9 @@ namespace Tests
             {
                 var cull = Object.FindObjectOfType<TestSpriteCull>();
                 Assert.NotNull(cull.spriteRenderer.sprite);
-                cull.spriteRenderer.transform.position = new Vector3(0, 0, 100);
-                EnginePlayer.Run(0.2f);
+                Example.Host.Command("move Sprite 0 0 100");
                 Assert.Null(cull.spriteRenderer.sprite);
-                cull.spriteRenderer.transform.position = Vector3.zero;
-                EnginePlayer.Run(0.2f);
+                Example.Host.Command("move Sprite 0 0 0");
                 Assert.NotNull(cull.spriteRenderer.sprite);
             }
         }

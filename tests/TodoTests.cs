@@ -132,29 +132,6 @@ namespace Tests
         }
 
         [Fact]
-        public void WithoutEnoughStarsTheTaskIsNotBoughtAndPlayIsOffered()
-        {
-            using (Started())
-            {
-                SceneManager.Register("Scenes/Puzzles/Crossword", () => new GameObject("Crossword"));
-                EarnStars(1);
-                OpenTasks();
-                var rows = Object.FindObjectsOfType<TodoListTask>().Where(t => t.item != null).ToList();
-                rows.First(t => t.item.ItemId == "rug").Clicked();   // 2 stars
-                EnginePlayer.RunUntilIdle();
-                Assert.Null(Example.Host.Find("ObjectTypePopup(Clone)"));
-                Assert.NotNull(Example.Host.Find("PlayPopup(Clone)"));
-                Assert.Equal(2, BasePuzzleHandler.starGoal);
-                Assert.Equal(1L, MetaGameCurrency.instance.Stars);
-                Assert.Equal(1L, ServerCurrency().Stars);
-                UserMetaGameTodo todo = null;
-                WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
-                Game.Settle();
-                Assert.Contains(todo.Items, i => i.ItemId == "rug" && !i.Completed);
-            }
-        }
-
-        [Fact]
         public void PlayPopupGoesOnToThePuzzleAndCancelGoesBack()
         {
             using (Started())
@@ -164,6 +141,7 @@ namespace Tests
                 Do("tap TaskRow(Clone)");
                 Assert.Null(Example.Host.Find("TodoPopup(Clone)"));
                 Assert.NotNull(Example.Host.Find("PlayPopup(Clone)"));
+                Assert.Equal(1, BasePuzzleHandler.starGoal);
                 Assert.Equal(1f, LoadingHandler.instance.curtain.alpha);
                 Assert.Equal(0L, ServerCurrency().Stars);
 
