@@ -24,7 +24,7 @@ namespace Example
                 }
             }
 
-            using var server = api == null ? Server.GameServer.Start() : null;
+            using var server = api == null ? Server.GameServer.Start(0, data) : null;
             Host.Start(api ?? server.Url, data, scene);
             string line;
             while ((line = Console.ReadLine()) != null)

@@ -29,11 +29,12 @@ namespace Tests
                 .Select(f => (f, f.GetValue(null))).ToList();
         }
 
-        public Game(string scene = null)
+        /// <summary>A game on a fresh data folder, or a restart on the folder a game before left (PlayerPrefs and the server's players).</summary>
+        public Game(string scene = null, string data = null)
         {
             EnginePlayer.Reset();
-            Server = global::Server.GameServer.Start();
-            string data = Path.Combine(Path.GetTempPath(), "wordgame-test-" + Guid.NewGuid().ToString("N"));
+            data ??= Path.Combine(Path.GetTempPath(), "wordgame-test-" + Guid.NewGuid().ToString("N"));
+            Server = global::Server.GameServer.Start(0, data);
             if (scene != null) Example.Host.Start(Server.Url, data, scene);
             else
             {

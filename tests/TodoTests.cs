@@ -98,7 +98,9 @@ namespace Tests
         [Fact]
         public void SpendingStarsCompletesTheTaskWithTheChosenLookAndARestartKeepsIt()
         {
-            using (var game = Started())
+            string data;
+            long coins;
+            using (Started())
             {
                 EarnStars(2);
                 OpenTasks();
@@ -122,9 +124,16 @@ namespace Tests
                 Assert.Contains("Replace the lamp", Example.Host.Look());
 
                 PlayerPrefs.Save();
-                EnginePlayer.Reset();
-                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                data = PlayerPrefs.DataFolder;
+                coins = MetaGameCurrency.instance.Coins;
+            }
+            // A restart of the app and the server on the same folder keeps the look, the coins, the star and the level.
+            using (var game = new Game("FirstSplash", data))
+            {
                 Assert.Equal(HouseRoomObject.Type.SECOND, HouseHandler.instance.GetObject("sofa").SelectedType);
+                Assert.Equal(coins, MetaGameCurrency.instance.Coins);
+                Assert.Equal(1L, MetaGameCurrency.instance.Stars);
+                Assert.Equal(2, game.Server.Player(PlayerPrefs.GetString("uid")).LevelIndex);
                 Do("tap PlayButton");
                 Do("tap TodoButton");
                 Assert.DoesNotContain("Fix the sofa", Example.Host.Look());

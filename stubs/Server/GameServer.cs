@@ -1,9 +1,11 @@
 // Stand-in for the game's PHP server: answers the *.php endpoints that WordMemoriesBackend posts to,
-// in the JSON shape its parsers read ({"success":true,"code":N,"data":...}), from per-uid state in
-// memory and the small data files in data/*.json. Binds 127.0.0.1 only and runs in-process.
+// in the JSON shape its parsers read ({"success":true,"code":N,"data":...}), from per-uid state
+// (kept in players.json in the data folder it is given, between starts) and the small data files in
+// data/*.json. Binds 127.0.0.1 only and runs in-process.
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 
@@ -97,8 +99,8 @@ public sealed partial class GameServer : IDisposable
         };
     }
 
-    /// <summary>Starts the server on http://127.0.0.1:port (0 = a free port) and returns once it listens.</summary>
-    public static GameServer Start(int port = 0)
+    /// <summary>Starts the server on http://127.0.0.1:port (0 = a free port) with its players kept in dataFolder (null: in memory), and returns once it listens.</summary>
+    public static GameServer Start(int port = 0, string dataFolder = null)
     {
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
         builder.WebHost.UseUrls("http://127.0.0.1:" + port);
@@ -106,6 +108,7 @@ public sealed partial class GameServer : IDisposable
 
         var app = builder.Build();
         var server = new GameServer(app);
+        if (dataFolder != null) server.LoadPlayers(Path.Combine(dataFolder, "players.json"));
         app.Run(server.HandleAsync);
         app.StartAsync().GetAwaiter().GetResult();
 
@@ -152,9 +155,39 @@ public sealed partial class GameServer : IDisposable
         lock (gate)
         {
             answer = handler(fields);
+            SavePlayers();
         }
         ctx.Response.ContentType = "application/json";
         await ctx.Response.WriteAsync(answer.ToJsonString(JsonOut));
+    }
+
+    // ---- the players kept between starts ----
+
+    static readonly JsonSerializerOptions PlayersJson = new JsonSerializerOptions { IncludeFields = true, ReferenceHandler = ReferenceHandler.Preserve };
+    string playersFile, playersSaved;
+
+    void LoadPlayers(string file)
+    {
+        playersFile = file;
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        if (!File.Exists(file)) return;
+        var saved = JsonSerializer.Deserialize<SavedPlayers>(playersSaved = File.ReadAllText(file), PlayersJson);
+        nextUserId = saved.NextUserId;
+        foreach (var p in saved.Users)
+        {
+            users[p.Key] = p.Value;
+            rewardStates[p.Value] = saved.Rewards[p.Key];
+            if (p.Value.FacebookId != "") facebookSessions[p.Value.FacebookId] = p.Value;
+        }
+    }
+
+    /// <summary>Writes the players' state to the data folder when a request has changed it.</summary>
+    void SavePlayers()
+    {
+        if (playersFile == null) return;
+        var saved = new SavedPlayers { NextUserId = nextUserId, Users = users, Rewards = users.ToDictionary(p => p.Key, p => Rewards(p.Value)) };
+        string json = JsonSerializer.Serialize(saved, PlayersJson);
+        if (json != playersSaved) File.WriteAllText(playersFile, playersSaved = json);
     }
 
     // ---- helpers ----

@@ -1,4 +1,4 @@
-// Stand-in for the game's PHP server: one player's state, kept in memory and keyed by the uid the client sends.
+// Stand-in for the game's PHP server: one player's state, keyed by the uid the client sends and kept in the data folder between starts.
 namespace Server;
 
 public sealed class UserState
@@ -58,4 +58,12 @@ public sealed class AchievementProgress
     public long Value;
     public bool Completed;
     public bool Claimed;
+}
+
+/// <summary>What players.json in the data folder holds: each uid's state and rewards, and the next user id.</summary>
+public sealed class SavedPlayers
+{
+    public long NextUserId;
+    public Dictionary<string, UserState> Users;
+    public Dictionary<string, RewardState> Rewards;
 }
