@@ -267,8 +267,8 @@ public class BasePuzzleHandler : MonoBehaviour
         ClueCost = ii.clr.CluePrice;
         GetComponent<BoosterHandler>().BaseCost = ii.clr.CluePrice;
 
-        // The interstitial shows once per level id and is skipped right after a rewarded ad.
-        if (ii.clr.AdLevel && IxsavelSupersonicManager.Instance != null && PlayerPrefs.GetInt("LEVEL_AD_SEEN_" + ii.clr.LevelId, 0) == 0 && !justWatchedAd)
+        // The interstitial shows once per level id and is skipped right after a rewarded ad and once the ads are removed.
+        if (ii.clr.AdLevel && IxsavelSupersonicManager.Instance != null && PlayerPrefs.GetInt("LEVEL_AD_SEEN_" + ii.clr.LevelId, 0) == 0 && !justWatchedAd && !WordMemoriesBackend.HasAdFree())
         {
             PlayerPrefs.SetInt("LEVEL_AD_SEEN_" + ii.clr.LevelId, 1);
             IxsavelSupersonicManager.Instance.ShowInterstitial();
