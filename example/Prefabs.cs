@@ -288,12 +288,17 @@ namespace Example
             });
         }
 
-        /// <summary>The puzzle's sale offer: the popup waits inactive on the popup canvas and the sale button opens it,
+        /// <summary>The puzzle's sale offer: the sale button opens a fresh popup from the prefab on the popup canvas,
         /// showing the campaign for the level (offer, icon with bonus, price, struck default price, countdown with its clock).</summary>
-        public static GameObject SaleOffer(Transform popups)
+        public static void SaleOffer(Transform popups)
         {
-            var popup = Child("SalePopup", popups);
-            popup.SetActive(false);
+            var prefab = EnginePlayer.BuildAsset(() => SalePopup());
+            Child("SaleButton", popups).AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => Object.Instantiate(prefab, popups));
+        }
+
+        static GameObject SalePopup()
+        {
+            var popup = new GameObject("SalePopup", typeof(RectTransform));
             popup.AddComponent<Animator>().AddEvent("TriggerClose", 0.3f, "SetActiveFalse");
             var close = popup.AddComponent<ClosePopup>();
             var sale = popup.AddComponent<global::SalePopup>();
@@ -318,7 +323,6 @@ namespace Example
             sale.priceText = Child("SalePrice", buy.transform).AddComponent<TextMeshProUGUI>();
             Button("CloseButton", popup.transform, close, "Close");
             Fill(sale);
-            Child("SaleButton", popups).AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(popup, "SetActive", "true");
             return popup;
         }
     }
