@@ -320,7 +320,7 @@ public class WorldEmmaTaskChain : MonoBehaviour
         }
         if (task.EnableCompleteTodoListItem)
             yield return waitFor(done => completeTodoItem(task.completeTodoListItemID, task.completeTodoListItemType, done));
-        if (task.ShowRatePopup && MetaGameManager.instance.ratePrefab != null)
+        if (task.ShowRatePopup && PlayerPrefs.GetInt("CAN_SEE_RATE", 0) == 1 && MetaGameManager.instance.ratePrefab != null)
             Instantiate(MetaGameManager.instance.ratePrefab, PopupHandler.Instance.transform);
 
         if (task.EnableOnscreenSpeech)

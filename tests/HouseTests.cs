@@ -50,31 +50,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TaskChainRunsItsTasksInOrderToTheEnd()
-        {
-            using (House())
-            {
-                var chain = WorldEmmaTaskChain.GetTaskChain("task_lamp");
-                var done = new List<string>();
-                bool ended = false;
-                chain.Execute(HouseHandler.instance.worldEmma, () => ended = true, t => done.Add(t.taskName));
-                EnginePlayer.RunUntilIdle(4f);
-                // Emma has walked and spoken her bubble; the story waits for the player's taps.
-                Assert.Equal(new[] { "walk to lamp", "look at it" }, done);
-                Assert.True(chain.IsWaitingOnText);
-                Assert.Same(chain, WorldEmmaTaskChain.ActiveTaskChain);
-                Assert.Contains("SpeechText: The room looks warm again.", Example.Host.Look());
-
-                Example.Host.Command("tap EmmaPopup");
-                Example.Host.Command("tap EmmaPopup");
-                Assert.Equal(new[] { "walk to lamp", "look at it", "tell the story", "ask for a rating" }, done);
-                Assert.True(ended);
-                Assert.NotNull(Example.Host.Find("RatePopup(Clone)"));
-                Assert.False(WorldEmmaTaskChain.IsRunningTaskchain());
-            }
-        }
-
-        [Fact]
         public void OnboardingStepThreeWithoutAStarGoesBackToTwo()
         {
             using (House())

@@ -32,6 +32,9 @@ public sealed partial class GameServer : IDisposable
     /// <summary>The store versions and force-update flags get_app_settings answers with (data/app_settings.json); a test may change them.</summary>
     public JsonObject AppSettings { get; }
 
+    /// <summary>The levels in play order (data/levels.json); a test may change them.</summary>
+    public JsonArray Levels { get { return levels; } }
+
     static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
     // The server's notion of "today" for daily activity.
