@@ -38,7 +38,8 @@ public class SplashScript : MonoBehaviour
                     ShowNoInternet();
                     return;
                 }
-                Firebase.Messaging.FirebaseMessaging.TokenReceived += (sender, e) => WordMemoriesBackend.SaveFirebaseToken(e.Token);
+                Firebase.Messaging.FirebaseMessaging.TokenReceived -= WordMemoriesBackend.OnTokenReceived;
+                Firebase.Messaging.FirebaseMessaging.TokenReceived += WordMemoriesBackend.OnTokenReceived;
                 Firebase.Messaging.FirebaseMessaging.MessageReceived -= WordMemoriesBackend.OnMessageReceived;
                 Firebase.Messaging.FirebaseMessaging.MessageReceived += WordMemoriesBackend.OnMessageReceived;
 
@@ -78,7 +79,15 @@ public class SplashScript : MonoBehaviour
         return (ios ? settings.ForceIos : settings.ForceAndroid)
             && Version.TryParse(ios ? settings.IosVersion : settings.AndroidVersion, out storeVersion)
             && Version.TryParse(Application.version, out gameVersion)
-            && storeVersion > gameVersion;
+            && Full(storeVersion) > Full(gameVersion);
+    }
+
+    /// <summary>
+    /// The version with its missing parts as zero, so "1.0" and "1.0.0" compare equal.
+    /// </summary>
+    private static Version Full(Version v)
+    {
+        return new Version(v.Major, v.Minor, Math.Max(v.Build, 0), Math.Max(v.Revision, 0));
     }
 
     private IEnumerator askConsentAndContinue()

@@ -1716,6 +1716,11 @@ public class WordMemoriesBackend : MonoBehaviour
         }, false, false);
     }
 
+    public static void OnTokenReceived(object sender, Firebase.Messaging.TokenReceivedEventArgs e)
+    {
+        SaveFirebaseToken(e.Token);
+    }
+
     public static void OnMessageReceived(object sender, Firebase.Messaging.MessageReceivedEventArgs e)
     {
         UnityEngine.Debug.Log("Received a new message from: " + e.Message.From);

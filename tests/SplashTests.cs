@@ -89,8 +89,8 @@ namespace Tests
                 try { Example.Host.Command("tap UpdateButton"); } finally { System.Console.SetOut(console); }
                 Assert.Contains("OpenURL: https://play.example/word-game", printed.ToString());
 
-                // The same version as the game's is not forced.
-                game.Server.AppSettings["android_version"] = Application.version;
+                // The same version as the game's, written with more parts, is not forced.
+                game.Server.AppSettings["android_version"] = Application.version + ".0";
                 EnginePlayer.Reset();
                 Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
                 Assert.Null(Find<ForceUpdatePopup>());

@@ -1,6 +1,7 @@
 // Stand-in for the Firebase SDK for Unity (Firebase.Analytics, Firebase.Messaging), not the SDK:
 // analytics prints one line a screen; messaging hands each new token handler this install's token at
-// once (as the SDK does once registered) and raises messages only when Deliver is called.
+// once (as the SDK does once registered), hands a refreshed token to every handler when RefreshToken is called
+// and raises messages only when Deliver is called.
 using UnityEngine;
 
 namespace Firebase
@@ -59,6 +60,13 @@ namespace Firebase.Messaging
         public static void Deliver(string from)
         {
             MessageReceived?.Invoke(null, new MessageReceivedEventArgs(new FirebaseMessage { From = from }));
+        }
+
+        /// <summary>The SDK refreshes this install's token and hands it to every handler (a test refreshes it).</summary>
+        public static void RefreshToken(string token)
+        {
+            StandInToken = token;
+            tokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
         }
 
         /// <summary>Forgets the handlers (a fresh app start, for tests).</summary>
