@@ -58,7 +58,7 @@ public static class IxsavelWWW
     {
         using (var sha1 = SHA1.Create())
         {
-            return Convert.ToHexString(sha1.ComputeHash(encoding.GetBytes(text)));
+            return BitConverter.ToString(sha1.ComputeHash(encoding.GetBytes(text))).Replace("-", string.Empty);
         }
     }
 }

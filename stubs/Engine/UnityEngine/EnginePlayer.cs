@@ -212,7 +212,10 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance(FrameTime);
-            foreach (var a in frameStartActions.ToList()) a();
+            foreach (var a in frameStartActions.ToList())
+            {
+                try { a(); } catch (Exception ex) { Debug.LogException(ex); }
+            }
             var behaviours = new List<Behaviour>();
             foreach (var go in GameObject.all.ToList())
                 if (go.Live) behaviours.AddRange(go.components.OfType<Behaviour>());
