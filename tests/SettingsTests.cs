@@ -318,25 +318,62 @@ namespace Tests
                 Assert.Equal(Firebase.Messaging.FirebaseMessaging.StandInToken, game.Server.Player(Uid).FirebaseToken);
                 var logs = Logs(() => Firebase.Messaging.FirebaseMessaging.Deliver("sender-1"));
                 Assert.Single(logs, l => l == "Received a new message from: sender-1");
+
+                // After the splash has run again (a language change), a refreshed token is saved once.
+                OpenSettings();
+                Do("tap LanguageButton");
+                Do("tap German");
+                logs = Logs(() => { Firebase.Messaging.FirebaseMessaging.RefreshToken("fcm-refreshed"); Game.Settle(); });
+                Assert.Single(logs, l => l == "Successfully saved token");
+                Assert.Equal("fcm-refreshed", game.Server.Player(Uid).FirebaseToken);
             }
         }
 
         [Fact]
-        public void TheRatePopupsButtonOpensTheStore()
+        public void AfterLevel16TheLampsStoryEndsInTheRatePopupWhoseButtonOpensTheStore()
         {
-            using (Started())
+            foreach (long order in new long[] { 16, 17 })
             {
-                Do("tap PlayButton");
-                // The lamp's story ends by asking for a rating.
-                WorldEmmaTaskChain.GetTaskChain("task_lamp").Execute(HouseHandler.instance.worldEmma, null, null);
-                Do("wait 3");
-                while (Example.Host.Find("RatePopup(Clone)") == null) Do("tap EmmaPopup");
-                var output = new System.IO.StringWriter();
-                var console = Console.Out;
-                Console.SetOut(output);
-                try { Do("tap RateButton"); } finally { Console.SetOut(console); }
-                Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.ixsavel.wordington", output.ToString());
-                Assert.Null(Example.Host.Find("RatePopup(Clone)"));
+                // A player with the sofa done and a star plays a level of that order, then buys the lamp.
+                using (var game = Started(g =>
+                {
+                    PlayerPrefs.SetString("uid", "rater");
+                    PlayerPrefs.Save();
+                    var player = g.Server.Player("rater");
+                    (player.Stars, player.LevelIndex) = (1, 1);
+                    player.CompletedTodos.Add(new Server.CompletedTodo { TodoId = 1, SelectedType = 1 });
+                    g.Server.Levels[1]["order"] = order;
+                }))
+                {
+                    Do("tap PlayButton");
+                    if (Example.Host.Find("TodoPopup(Clone)") != null) Do("tap CloseButton");
+                    Do("tap PlayLevelButton");
+                    Do("tap PlayPopup(Clone)/PlayButton");
+                    Assert.Equal("Scenes/Puzzles/Crossword", SceneManager.GetActiveScene().name);
+                    Do("tap BackButton");
+                    if (Example.Host.Find("PlayButton") != null) Do("tap PlayButton");
+                    Do("tap TodoButton");
+                    Do("tap TaskRow(Clone)");
+                    Do("tap Type2");
+                    Do("tap ConfirmButton");
+                    // Emma walks to the lamp and speaks her bubble, then tells its story; the rating comes last.
+                    Assert.Equal("task_lamp", WorldEmmaTaskChain.ActiveTaskChain.TaskChainID);
+                    Assert.Contains("Text: Let there be light!", Example.Host.Look());
+                    Do("wait 3");
+                    Assert.Contains("SpeechText: The room looks warm again.", Example.Host.Look());
+                    Assert.Null(Example.Host.Find("RatePopup(Clone)"));
+                    while (Example.Host.Find("EmmaPopup") != null) Do("tap EmmaPopup");
+                    Assert.False(WorldEmmaTaskChain.IsRunningTaskchain());
+                    Assert.Equal(order > 16, Example.Host.Find("RatePopup(Clone)") != null);
+                    if (order <= 16) continue;
+
+                    var output = new System.IO.StringWriter();
+                    var console = Console.Out;
+                    Console.SetOut(output);
+                    try { Do("tap RateButton"); } finally { Console.SetOut(console); }
+                    Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.ixsavel.wordington", output.ToString());
+                    Assert.Null(Example.Host.Find("RatePopup(Clone)"));
+                }
             }
         }
     }

@@ -77,6 +77,16 @@ namespace Tests
                 Assert.Equal(450L, ServerCoins(game));
                 Assert.Equal(450L, MetaGameCurrency.instance.Coins);
                 Assert.True(WordMemoriesBackend.HasAdFree());
+
+                // The ad level then shows no interstitial and no ad removal offer.
+                game.Server.Player("shopper").LevelIndex = 5;
+                var logs = Logs(() =>
+                {
+                    UnityEngine.SceneManagement.SceneManager.LoadScene(Crossword);
+                    EnginePlayer.RunUntilIdle(3f);
+                });
+                Assert.DoesNotContain(logs, l => l.Contains("interstitial shown"));
+                Assert.Null(Example.Host.Find("NoAdsPopup(Clone)"));
             }
         }
 
@@ -93,11 +103,17 @@ namespace Tests
                 Assert.Contains("SackBonus: +50%", look);
                 Assert.Contains("SaleTimeLeft: 23<size=80%>H</size> 59<size=80%>M</size>", look);
 
-                Example.Host.Command("tap SalePopup/BuyButton");
+                // Closed, the offer opens again.
+                Example.Host.Command("tap SalePopup(Clone)/CloseButton");
+                Assert.Null(Example.Host.Find("SalePopup(Clone)"));
+                Example.Host.Command("tap SaleButton");
+                Assert.Contains("SaleCoins: 600", Example.Host.Look());
+
+                Example.Host.Command("tap SalePopup(Clone)/BuyButton");
                 Assert.Equal(200L, ServerCoins(game));
 
                 StoreStandIn.PaysForTests = true;
-                try { Example.Host.Command("tap SalePopup/BuyButton"); }
+                try { Example.Host.Command("tap SalePopup(Clone)/BuyButton"); }
                 finally { StoreStandIn.PaysForTests = false; }
                 Assert.Equal(800L, ServerCoins(game));
             }
