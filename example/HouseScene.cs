@@ -238,7 +238,7 @@ namespace Example
             Fill(visual);
         }
 
-        /// <summary>The HUD: counters, the to-do and play buttons, the click loader, and the start screen (built last: its Awake may start onboarding).</summary>
+        /// <summary>The HUD: counters, the to-do and play buttons, the click loader, and the start screen (inactive until SetUpHouse shows it after the splash).</summary>
         static void Hud(PopupHandler popups, HouseHandler handler)
         {
             var hud = new GameObject("HUD", typeof(RectTransform));
@@ -265,6 +265,7 @@ namespace Example
             screen.PlayButton = Button("PlayButton", start.transform, screen, "PressedPlay").gameObject;
             screen.ConnectButton = Button("ConnectButton", start.transform, screen, "PressedConnect").gameObject;
             ui.startScreen = start;
+            start.SetActive(false);
             SettingsPrefabs.FacebookOffer(popups.transform, hud.transform);
         }
     }

@@ -21,6 +21,8 @@ public class StartScreen : MonoBehaviour
             Destroy(gameObject);
             return;
         }
+        // The start screen shows once after the splash; the house's later loads go straight in.
+        SplashScript.ComingFromSplash = false;
         
         // A player already linked through Facebook is not offered the connect button again.
         if (PlayerPrefs.GetInt("FBConnected", 0) == 1)

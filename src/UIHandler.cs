@@ -29,8 +29,13 @@ public class UIHandler : MonoBehaviour
     /// </summary>
     void Start()
     {
-        // The house loads the player's content and progress once each time it comes up.
-        StartCoroutine(MetaGameManager.instance.InitiateMetaGame());
+        // After the splash (or on the first load) the house loads the player's content and
+        // progress and shows the start screen; coming back from a level it syncs the currency and
+        // progress and goes straight in.
+        if (SplashScript.ComingFromSplash || !MetaGameManager.instance.Loaded)
+            StartCoroutine(MetaGameManager.instance.InitiateMetaGame());
+        else
+            MetaGameManager.instance.currency.Sync(() => StartCoroutine(MetaGameManager.instance.SyncMetaGameProgress(null)), true);
 
         if (LoadingHandler.instance != null)
             LoadingHandler.instance.PlayThirdAnimation(() =>

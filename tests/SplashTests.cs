@@ -28,7 +28,7 @@ namespace Tests
                 Example.Host.Command("tap FirstToggle");
                 Example.Host.Command("tap OkButton");
                 Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
-                Assert.True(SplashScript.ComingFromSplash);
+                Assert.True(UIHandler.Instance.startScreen.activeSelf);
                 Assert.Equal(1, PlayerPrefs.GetInt("ACCEPTED_GDPR"));
 
                 // A second start goes straight to the house.

@@ -155,11 +155,10 @@ namespace Tests
         }
 
         [Fact]
-        public void PlayPopupGoesOnToThePuzzleAndCancelGoesBack()
+        public void PlayPopupGoesOnToThePuzzleWhoseWinOpensTheTodoListAndCancelGoesBack()
         {
             using (Started())
             {
-                SceneManager.Register("Scenes/Puzzles/Crossword", () => new GameObject("Crossword"));
                 OpenTasks();
                 Do("tap TaskRow(Clone)");
                 Assert.Null(Example.Host.Find("TodoPopup(Clone)"));
@@ -177,6 +176,13 @@ namespace Tests
                 Do("tap PlayButton");
                 Assert.Equal("Scenes/Puzzles/Crossword", SceneManager.GetActiveScene().name);
                 Assert.NotNull(LoadingHandler.instance);
+
+                // The won star reaches the task's goal: back in the house the to-do list opens, without the start screen.
+                foreach (var word in new[] { "cat", "act", "cats", "cast", "scat" }) PuzzleTests.Swipe(word);
+                Do("wait 2");
+                Do("tap ContinueButton");
+                Assert.NotNull(Example.Host.Find("TodoPopup(Clone)"));
+                Assert.Null(Example.Host.Find("StartScreen"));
             }
         }
 
