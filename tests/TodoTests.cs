@@ -108,6 +108,11 @@ namespace Tests
                 Assert.Equal("1", UIHandler.Instance.starsText.text);
                 Assert.NotNull(Example.Host.Find("ObjectTypePopup(Clone)"));
                 Assert.NotNull(Example.Host.Find("Type3"));
+                // Closing the looks gives the star back, and the task can still be bought.
+                Do("tap ObjectTypePopup(Clone)/CloseButton");
+                Assert.Equal("2", UIHandler.Instance.starsText.text);
+                Do("tap TodoButton");
+                Do("tap TaskRow(Clone)");
                 Do("tap Type2");
                 Do("tap ConfirmButton");
                 var sofa = HouseHandler.instance.GetObject("sofa");
