@@ -42,6 +42,8 @@ namespace Example
                     int missing = objects.FindIndex(o => o == null);
                     if (objects.Count == 0 || missing >= 0) return "no active object " + (missing >= 0 ? words[missing + 1] : "named");
                     float seconds = words[0] == "hold" ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f;
+                    var overlay = objects[0].transform is RectTransform ? Overlay(objects[0].transform) : null;
+                    if (overlay != null) return overlay.name + " blocks raycasts over " + words[1];
                     if (objects[0].transform is RectTransform) PressUI(objects[0], seconds);
                     else PressWorld(objects, seconds);
                     break;
@@ -86,6 +88,32 @@ namespace Example
                 return;
             }
         }
+
+        /// <summary>An active overlay over the whole canvas, drawn over the target, whose CanvasGroups let it block raycasts: Unity's raycast stops there.</summary>
+        static GameObject Overlay(Transform target)
+        {
+            foreach (var group in UnityEngine.Object.FindObjectsOfType<CanvasGroup>())
+            {
+                var rect = group.transform as RectTransform;
+                if (rect == null || rect.anchorMin != Vector2.zero || rect.anchorMax != Vector2.one || target.IsChildOf(rect) || !BlocksRaycasts(rect)) continue;
+                var (over, under) = (rect.root.GetComponent<Canvas>(), target.root.GetComponent<Canvas>());
+                if (rect.root == target.root ? string.CompareOrdinal(DrawOrder(rect), DrawOrder(target)) > 0 : over != null && under != null && over.sortingOrder > under.sortingOrder)
+                    return rect.gameObject;
+            }
+            return null;
+        }
+        static bool BlocksRaycasts(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                foreach (var g in t.GetComponents<CanvasGroup>().Where(g => g.enabled))
+                {
+                    if (!g.blocksRaycasts) return false;
+                    if (g.ignoreParentGroups) return true;
+                }
+            return true;
+        }
+        /// <summary>Later siblings and children are drawn over earlier ones.</summary>
+        static string DrawOrder(Transform t) { return t.parent == null ? "" : DrawOrder(t.parent) + (char)('0' + t.GetSiblingIndex()); }
 
         /// <summary>A world press at the first object's screen point, moved over the others, released after the given time.</summary>
         static void PressWorld(System.Collections.Generic.List<GameObject> objects, float seconds)

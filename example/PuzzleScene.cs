@@ -128,6 +128,10 @@ namespace Example
             onboarding.basePuzzleHandler = handler;
             onboarding.cg = overlay.AddComponent<CanvasGroup>();
             onboarding.cg.alpha = 0f;
+            // Hidden over the whole screen until ShowOnboarding makes it block raycasts.
+            onboarding.cg.blocksRaycasts = false;
+            ((RectTransform)overlay.transform).anchorMin = Vector2.zero;
+            ((RectTransform)overlay.transform).anchorMax = Vector2.one;
             var hand = new GameObject("HelpHand").AddComponent<HelpHandOnboarding>();
             hand.handler = handler;
             hand.gameObject.SetActive(false);

@@ -94,11 +94,11 @@ namespace Example
             popups.EmmaPopup = go;
         }
 
-        /// <summary>The canvas that PopupHandler opens popups on, with its loading overlay.</summary>
+        /// <summary>The canvas that PopupHandler opens popups on, over the HUD, with its loading overlay.</summary>
         internal static PopupHandler PopupCanvas()
         {
             var popups = new GameObject("PopupCanvas", typeof(RectTransform)).AddComponent<PopupHandler>();
-            popups.gameObject.AddComponent<Canvas>();
+            popups.gameObject.AddComponent<Canvas>().sortingOrder = 1;
             popups.loadingPopup = Child("LoadingPopup", popups.transform);
             foreach (var part in new[] { "Quote", "Background", "Spinner" }) Child(part, popups.loadingPopup.transform);
             popups.loadingPopup.SetActive(false);

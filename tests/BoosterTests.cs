@@ -184,6 +184,8 @@ namespace Tests
                 Assert.Equal(1f, onboarding.cg.alpha);
                 Assert.Equal("TutorialStep0", onboarding.currentDialogue.name);
                 Assert.Equal(0, onboarding.helpHandOnboarding.wordIndex);
+                // The overlay blocks raycasts: a booster under it cannot be tapped until the tutorial ends.
+                Assert.Contains("PuzzleOnboarding blocks raycasts over BombButton", Run("tap BombButton"));
 
                 // The second word waits for its step.
                 Swipe("act");
@@ -197,6 +199,8 @@ namespace Tests
                 Swipe("act");
                 Assert.Equal("act", Handler.completedWords[1]);
                 Assert.Equal(0f, onboarding.cg.alpha);
+                Run("tap BombButton");
+                Assert.True(Boosters.bombButton.PopupText.activeSelf);
             }
         }
     }

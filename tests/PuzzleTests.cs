@@ -80,13 +80,14 @@ namespace Tests
             using (Puzzle())
             {
                 Swipe("cat");
+                Swipe("act"); // the tutorial's overlay holds the back button until its two words are solved
                 Example.Host.Command("tap BackButton");
                 Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
 
                 SceneManager.LoadScene(Crossword);
                 EnginePlayer.RunUntilIdle(3f);
                 Assert.Equal("cat", Handler.completedWords[0]);
-                Assert.Equal(3, FilledTiles());
+                Assert.Equal(5, FilledTiles());
 
                 // A save of words that are not this level's is dropped.
                 PlayerPrefs.SetString("LEVEL_PROGRESS_101", "dog,,,,;0,d,dog-1,o,dog-2,g,dog-");

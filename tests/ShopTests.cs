@@ -106,7 +106,7 @@ namespace Tests
         [Fact]
         public void ACoinsVideoAddsTwentyCoinsAndTheWheelVideoLoadsTheWheelScene()
         {
-            using (var game = Puzzle())
+            using (var game = Puzzle(1))
             {
                 Example.Host.Command("send PopupCanvas ShowShopPopup");
                 Example.Host.Command("tap FreeCoinsButton");
