@@ -110,6 +110,11 @@ namespace Tests
                 Assert.Equal("1", UIHandler.Instance.starsText.text);
                 Assert.NotNull(Example.Host.Find("ObjectTypePopup(Clone)"));
                 Assert.NotNull(Example.Host.Find("Type3"));
+                // Closing the looks gives the star back, and the task can still be bought.
+                Do("tap ObjectTypePopup(Clone)/CloseButton");
+                Assert.Equal("2", UIHandler.Instance.starsText.text);
+                Do("tap TodoButton");
+                Do("tap TaskRow(Clone)");
                 Do("tap Type2");
                 Do("tap ConfirmButton");
                 var sofa = HouseHandler.instance.GetObject("sofa");
@@ -141,11 +146,10 @@ namespace Tests
         }
 
         [Fact]
-        public void PlayPopupGoesOnToThePuzzleAndCancelGoesBack()
+        public void PlayPopupGoesOnToThePuzzleWhoseWinOpensTheTodoListAndCancelGoesBack()
         {
             using (Started())
             {
-                SceneManager.Register("Scenes/Puzzles/Crossword", () => new GameObject("Crossword"));
                 OpenTasks();
                 Do("tap TaskRow(Clone)");
                 Assert.Null(Example.Host.Find("TodoPopup(Clone)"));
@@ -164,6 +168,13 @@ namespace Tests
                 Do("tap PlayButton");
                 Assert.Equal("Scenes/Puzzles/Crossword", SceneManager.GetActiveScene().name);
                 Assert.NotNull(LoadingHandler.instance);
+
+                // The won star reaches the task's goal: back in the house the to-do list opens, without the start screen.
+                foreach (var word in new[] { "cat", "act", "cats", "cast", "scat" }) PuzzleTests.Swipe(word);
+                Do("wait 2");
+                Do("tap ContinueButton");
+                Assert.NotNull(Example.Host.Find("TodoPopup(Clone)"));
+                Assert.Null(Example.Host.Find("StartScreen"));
             }
         }
 
