@@ -139,6 +139,7 @@ namespace Example
             var sprites = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.enabled && r.transform.parent != null && r.transform.parent.parent != null)
                 .Select(r => r.transform.parent.name + "/" + r.name).ToList();
             if (sprites.Count > 0) sb.AppendLine("World: " + string.Join(", ", sprites));
+            if (NightAndDayController.Instance != null) sb.AppendLine("Time of day: " + NightAndDayController.Instance.ShownDayTime);
             foreach (var text in GUI.Shown) sb.AppendLine(text);
             // The puzzle: the crossword's cells row by row ('_' empty), and the swipeable letter bricks.
             var tiles = UnityEngine.Object.FindObjectsOfType<AnswerLetter>().Where(a => a.Alpha > 0f).ToList();

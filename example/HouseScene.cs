@@ -54,13 +54,20 @@ namespace Example
             var handler = house.AddComponent<HouseHandler>();
             handler.IntroStartPosition = Child("IntroStartPosition", house.transform);
             handler.IntroStartPosition.transform.position = IsoWorld.Project(new Vector3(5, 2, 0));
-            Fill(house.AddComponent<NightAndDayController>());
+            NightOverlay(house);
             Fill(new GameObject("Roof").AddComponent<HouseRoofController>());
 
             var rooms = new[] { Room("LivingRoom", house.transform, new Vector3(3, 2, 0)), Room("DiningRoom", house.transform, new Vector3(8, 2, 0)) };
             handler.StartRoom = rooms[0];
+            // The living room is open from the start; the dining room waits for the task chain that opens it.
+            rooms[0].Unlocked = true;
+            LockedRoom(rooms[1]);
             var objects = new Dictionary<string, HouseRoomObject>();
             foreach (var f in Furniture) objects[f.id] = Object(f.id, rooms[f.room], f.iso);
+            // The table opens the dining room; the lamp is lit in the evening.
+            objects["table"].shouldUnlockRoom = true;
+            objects["table"].roomToUnlock = rooms[1];
+            objects["lamp"].DayTimeWhenActive = DayOrNight.Evening;
 
             var emma = new GameObject("Emma").AddComponent<IsoObject>();
             emma.position = new Vector3(5, 2, 0);
@@ -82,6 +89,43 @@ namespace Example
             objects["clock"].GetComponent<WorldEmmaTaskChain>().PostTasks.Add(end);
             // After the lamp's story Emma asks the player to rate the game.
             objects["lamp"].GetComponent<WorldEmmaTaskChain>().PostTasks.Add(new WorldEmmaTask { taskName = "ask for a rating", ShowRatePopup = true });
+            // The living room's last story ends the day: night falls, then morning comes.
+            objects["rug"].GetComponent<WorldEmmaTaskChain>().PostTasks.Add(new WorldEmmaTask { taskName = "night falls", changeDayTime = true, ChangeToTimeStatus = DayOrNight.Night, completeDelay = 4f });
+            objects["rug"].GetComponent<WorldEmmaTaskChain>().PostTasks.Add(new WorldEmmaTask { taskName = "morning comes", changeDayTime = true, ChangeToTimeStatus = DayOrNight.Day });
+            // Tapped, the sofa runs its idle chain: Emma walks there and reads a book until another piece is tapped.
+            var book = Child("Book", handler.worldEmma.hand);
+            book.AddComponent<SpriteRenderer>();
+            book.SetActive(false);
+            objects["sofa"].GetComponent<WorldEmmaTaskChain>().IdleTasks = new List<WorldEmmaTask>
+            {
+                new WorldEmmaTask { taskName = "walk to sofa", WalkToThisObject = true },
+                new WorldEmmaTask { taskName = "read", ActivateEmmaItem = true, EmmaItem = book, EnableSimpleAnimation = true, simpleAnimationTrigger = "Read", animationLoops = 10, TimeBetweenAnimations = 3f },
+            };
+        }
+
+        /// <summary>The night overlay with its evening and night shades (clear by day), and the sun that rises in the morning.</summary>
+        static void NightOverlay(GameObject house)
+        {
+            var controller = house.AddComponent<NightAndDayController>();
+            controller.NightOverlay = new GameObject("NightOverlay");
+            var night = Fill(controller.NightOverlay.AddComponent<NightObject>());
+            night.nightFade.color = night.eveningFade.color = new Color(0f, 0f, 0.2f, 0f);
+            controller.NightOverlay.SetActive(false);
+            Fill(controller);
+            controller.SunriseObject.AddComponent<UnityEngine.UI.Image>();
+            controller.SunriseObject.AddComponent<AlphaScript>();
+        }
+
+        /// <summary>A room that a task chain unlocks with its animation: the roof lock, the roof cover, the particles, and a cover over the room while it is locked.</summary>
+        static void LockedRoom(HouseRoom room)
+        {
+            Fill(room).UnlocksFromTaskChain = true;
+            room.RoomRoofLock.AddComponent<Animator>();
+            room.RoomRoofFade.AddComponent<AlphaScript>();
+            var cover = Child("LockedCover", room.transform);
+            cover.AddComponent<SpriteRenderer>();
+            cover.AddComponent<AlphaScript>();
+            room.unlockedParts = new[] { cover };
         }
 
         static HouseRoom Room(string name, Transform parent, Vector3 iso)

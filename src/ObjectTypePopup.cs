@@ -99,7 +99,7 @@ public class ObjectTypePopup : MonoBehaviour
                 HouseRoomObjectVariant.playFirstAnimation = true;
                 WorldEmmaTaskChain chain = WorldEmmaTaskChain.GetTaskChain(todoItem.TaskId, null);
                 if (chain != null)
-                    chain.Execute(HouseHandler.instance.worldEmma, null, null, PreOrPostTask.Post);
+                    chain.Execute(HouseHandler.instance.worldEmma, NextTask, null, PreOrPostTask.Post);
                 Close(false);
             });
             return;
@@ -122,6 +122,20 @@ public class ObjectTypePopup : MonoBehaviour
             }
             Owned(type, selected.changeCost);
             Close(false);
+        });
+    }
+
+    /// <summary>
+    /// After the bought item's story the list's next item becomes the current task; a room that it
+    /// opens and that a task chain unlocks opens with its animation.
+    /// </summary>
+    static void NextTask()
+    {
+        MetaGameManager.instance.GetTodoList((todo) =>
+        {
+            HouseRoomObject next = MetaGameManager.instance.CurrentRoomObject;
+            if (next != null && next.shouldUnlockRoom && next.unlockWithAnimation && next.roomToUnlock.UnlocksFromTaskChain && !next.roomToUnlock.Unlocked)
+                next.roomToUnlock.UnlockRoomWithAnimation(() => { });
         });
     }
 

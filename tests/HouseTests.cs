@@ -75,6 +75,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TappingTheSofaRunsItsIdleChainUntilAnotherPieceIsTapped()
+        {
+            using (TodoTests.Started())
+            {
+                Example.Host.Command("tap PlayButton");
+                Example.Host.Command("tap TodoPopup(Clone)/CloseButton");
+                Example.Host.Command("tap sofa");
+                var sofa = WorldEmmaTaskChain.GetTaskChain("task_sofa");
+                Assert.True(sofa.IsRunning && sofa.IsIdleChain);
+                Assert.Contains("hand/Book", Example.Host.Look());
+
+                Example.Host.Command("tap lamp");
+                Assert.False(sofa.IsRunning);
+                Assert.DoesNotContain("hand/Book", Example.Host.Look());
+                Assert.Contains("Text: It is so dark in here.", Example.Host.Look());
+            }
+        }
+
+        [Fact]
         public void OnboardingStepThreeWithoutAStarGoesBackToTwo()
         {
             using (House())

@@ -10,7 +10,7 @@ namespace Tests
         static readonly string[] Items = { "sofa", "lamp", "rug", "table", "plant", "clock" };
 
         /// <summary>A player past onboarding who has seen every task's story starts the game from the splash.</summary>
-        static Game Started()
+        internal static Game Started()
         {
             var game = new Game();
             PlayerPrefs.SetInt("ACCEPTED_GDPR", 1);
@@ -202,6 +202,49 @@ namespace Tests
                 Do("wait 2");
                 Assert.Equal(225L, MetaGameCurrency.instance.Coins);
                 Assert.Equal(225L, ServerCurrency().Coins);
+            }
+        }
+
+        [Fact]
+        public void TheLivingRoomsLastTaskBringsNightAndMorningAndOpensTheDiningRoom()
+        {
+            using (var game = Started())
+            {
+                EarnStars(4);
+                void Load(string done)
+                {
+                    UserMetaGameTodo todo = null;
+                    WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
+                    Game.Settle();
+                    if (done != null) todo.Items.First(i => i.ItemId == done).Complete(1, 0, r => Assert.Equal(UserMetaGameCompleteTodoResultType.Success, r));
+                    Game.Settle();
+                    PlayerPrefs.Save();
+                    EnginePlayer.Reset();
+                    Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                }
+                // The lamp as the current task lights the house in the evening.
+                Load("sofa");
+                Assert.Contains("Time of day: Evening", Example.Host.Look());
+                Load("lamp");
+                Assert.Contains("DiningRoom/LockedCover", Example.Host.Look());
+
+                // The rug, the living room's last task: its story ends in the night, then morning comes and the dining room opens.
+                OpenTasks();
+                Do("tap TaskRow(Clone)");
+                Do("tap Type1");
+                Do("tap ConfirmButton");
+                for (int i = 0; i < 15 && !Example.Host.Look().Contains("Time of day: Night"); i++) Example.Host.Command(Example.Host.Find("EmmaPopup") != null ? "tap EmmaPopup" : "wait 1");
+                Assert.Contains("Time of day: Night", Example.Host.Look());
+                for (int i = 0; i < 30 && Example.Host.Look().Contains("LockedCover"); i++) Do("wait 1");
+                Assert.Contains("Time of day: Day", Example.Host.Look());
+                Assert.DoesNotContain("LockedCover", Example.Host.Look());
+                Do("tap table");
+                Assert.Contains("Text: The table wobbles.", Example.Host.Look());
+
+                // A later load keeps it open.
+                Load(null);
+                Assert.True(HouseHandler.instance.GetObject("table").ParentHouseRoom.Unlocked);
+                Assert.DoesNotContain("LockedCover", Example.Host.Look());
             }
         }
 
