@@ -50,6 +50,15 @@ public class SplashScript : MonoBehaviour
                         TodoListDailyRewardTab.CurrentDay = day;
                         TodoListDailyRewardTab.CurrentReward = (int)reward;
                         TodoListDailyRewardTab.CurrentRewards = rewards;
+                        // Only the day's first report brings the week, so a later start the same day reads it here.
+                        PlayerPrefs.SetInt("DAILY_REWARD_DAY", day);
+                        PlayerPrefs.SetString("DAILY_REWARD_WEEK", MiniJSON.Json.Serialize(rewards));
+                    }
+                    else if (PlayerPrefs.HasKey("DAILY_REWARD_WEEK"))
+                    {
+                        // That first report gave the day's reward, so it shows as claimed.
+                        TodoListDailyRewardTab.CurrentDay = PlayerPrefs.GetInt("DAILY_REWARD_DAY");
+                        TodoListDailyRewardTab.CurrentRewards = (IList)MiniJSON.Json.Deserialize(PlayerPrefs.GetString("DAILY_REWARD_WEEK"));
                     }
                 });
 

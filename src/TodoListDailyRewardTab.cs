@@ -63,6 +63,9 @@ public class TodoListDailyRewardTab : MonoBehaviour
 		
 		PushManager.SchedulePush(PushTypes.Other, "DailyRewardPush", body, now);
 
+		// The server gave the day's reward with the activity; the counter shows it once it is claimed.
+		if (CurrentReward > 0)
+			MetaGameCurrency.instance.Coins = MetaGameCurrency.instance.Coins - CurrentReward;
 		long coins = MetaGameCurrency.instance.Coins;
 		long frozenCoins = coins;
 		// The shown balance is limited to the range 0 to 100000.

@@ -105,7 +105,7 @@ public class UIHandler : MonoBehaviour
     // The daily tab of the to-do popup (tasks, daily reward, settings).
     public const int DailyRewardTab = 1;
 
-    // The splash's reward shown already, so each reward opens the popup once.
+    // The splash's reward shown already, so each unclaimed reward opens the popup once.
     private static IList shownRewards;
 
     /// <summary>
@@ -114,13 +114,10 @@ public class UIHandler : MonoBehaviour
     /// </summary>
     public void ShowDailyReward()
     {
-        if (TodoListDailyRewardTab.CurrentDay < 0 || TodoListDailyRewardTab.CurrentRewards == shownRewards)
+        if (TodoListDailyRewardTab.CurrentDay < 0 || TodoListDailyRewardTab.CurrentReward == 0 || TodoListDailyRewardTab.CurrentRewards == shownRewards)
             return;
 
         shownRewards = TodoListDailyRewardTab.CurrentRewards;
-        // The server gave the day's reward with the activity; the counter shows it when it is claimed.
-        if (TodoListDailyRewardTab.CurrentReward > 0)
-            MetaGameCurrency.instance.Coins = MetaGameCurrency.instance.Coins - TodoListDailyRewardTab.CurrentReward;
         PlayerPrefs.SetString("DAILY_REWARD_DATE", DateTime.Now.ToString());
         PlayerPrefs.Save();
 

@@ -45,6 +45,15 @@ namespace Tests
         /// <summary>Runs frames until the web requests are answered.</summary>
         public static void Settle() { EnginePlayer.RunUntilIdle(0.5f); }
 
+        /// <summary>Quits and starts the app again on the same server and data folder, with fresh statics.</summary>
+        public void Restart(string scene)
+        {
+            PlayerPrefs.Save();
+            EnginePlayer.Reset();
+            foreach (var (field, value) in freshStatics) field.SetValue(null, value);
+            Example.Host.Start(Server.Url, PlayerPrefs.DataFolder, scene);
+        }
+
         /// <summary>Ends the game; the next one starts as the app does, with fresh statics.</summary>
         public void Dispose()
         {

@@ -183,12 +183,17 @@ namespace Tests
         [Fact]
         public void TheDaysRewardIsClaimedOnceAndItsCoinsAreOnTheServer()
         {
-            using (Started())
+            using (var game = Started())
             {
                 Do("tap PlayButton");
                 Assert.NotNull(Example.Host.Find("DailyRewardTab"));
                 var days = Object.FindObjectsOfType<TodoListDailyRewardDay>();
                 Assert.Equal(7, days.Length);
+                Assert.Equal("200", UIHandler.Instance.coinsText.text);
+                // Closed unclaimed and opened again by hand, the tab still shows the balance without the reward.
+                Do("tap TodoPopup(Clone)/CloseButton");
+                Do("tap TodoButton");
+                Do("tap DailyRewardTabButton");
                 Assert.Equal("200", UIHandler.Instance.coinsText.text);
 
                 Do("tap ClaimButton");
@@ -202,6 +207,18 @@ namespace Tests
                 Do("wait 2");
                 Assert.Equal(225L, MetaGameCurrency.instance.Coins);
                 Assert.Equal(225L, ServerCurrency().Coins);
+                Assert.Equal("225", UIHandler.Instance.coinsText.text);
+
+                // A later start the same day shows the week with the day claimed.
+                game.Restart("FirstSplash");
+                Do("tap PlayButton");
+                Assert.Null(Example.Host.Find("TodoPopup(Clone)"));
+                Do("tap TodoButton");
+                Do("tap DailyRewardTabButton");
+                Assert.Equal(7, Object.FindObjectsOfType<TodoListDailyRewardDay>().Length);
+                Assert.Contains("DayState: Claimed\nDayName: Day 1", Example.Host.Look().Replace("\r", ""));
+                Assert.Null(Example.Host.Find("ClaimButton"));
+                Assert.Equal("225", UIHandler.Instance.coinsText.text);
             }
         }
 
