@@ -159,8 +159,13 @@ namespace Example
             (handler.achievementName, handler.barProgress) = (new TextMeshProUGUI[n], new TextMeshProUGUI[n]);
             (handler.barSize, handler.lockedParent, handler.claimParent, handler.unlockedParent) = (new GameObject[n], new GameObject[n], new GameObject[n], new GameObject[n]);
             handler.achievementPanel = new AchievementPanel[n];
-            var claimed = Child("ClaimedMarker", panel.transform);
-            claimed.AddComponent<DestroyAfterTime>().count = 60;
+            // A claim flies to the group bar, which grows by one and shows the group chest at three.
+            var claimed = Child("ClaimedProgress", panel.transform);
+            var claimedProgress = claimed.AddComponent<AchievementProgressObj>();
+            (claimedProgress.lastBarProgress, claimedProgress.achievementHandler) = (true, handler);
+            claimedProgress.particle = Child("ClaimedParticle", claimed.transform);
+            claimedProgress.particle.AddComponent<DestroyAfterTime>().count = 30;
+            claimedProgress.particle.SetActive(false);
             claimed.SetActive(false);
             for (int i = 0; i < n; i++)
             {
@@ -195,6 +200,7 @@ namespace Example
             ready.SetActive(false);
             handler.lastBar = Child("GroupBar", panel.transform);
             handler.lastBarProgress = Child("GroupProgress", panel.transform).AddComponent<TextMeshProUGUI>();
+            (claimedProgress.target, claimedProgress.barMask) = (handler.lastBar.transform, (RectTransform)handler.lastBar.transform);
             panel.SetActive(false);
 
             var fly = Child("AchievementProgress", go.transform);
