@@ -37,15 +37,12 @@ public class ChestHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// The items wait hidden in the popup until the chest opens; items set earlier and not yet
-    /// shown are dropped.
+    /// The items wait hidden in the popup until the chest opens; items set earlier, shown or not,
+    /// are dropped.
     /// </summary>
     public void SetItems(ChestItem[] chestItems)
     {
-        if (!opened)
-        {
-            DestroyItems();
-        }
+        DestroyItems();
         items = chestItems;
         foreach (var item in items)
         {

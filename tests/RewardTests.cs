@@ -162,15 +162,26 @@ namespace Tests
         [Fact]
         public void ThreeClaimedAchievementsOpenTheGroupChest()
         {
-            using (var game = Started(g => { Achievement(g, 1, 10, true); Achievement(g, 2, 3, true); Achievement(g, 3, 5, true); }))
+            using (var game = Started(g => { Achievement(g, 1, 10, true); Achievement(g, 2, 3, true); Achievement(g, 3, 5); }))
             {
                 Do("tap AchievementsButton");
+                Assert.Equal("2/3", Text("GroupProgress"));
+                Assert.Null(Example.Host.Find("GroupChestButton"));
+                // The third claim flies to the group bar, which shows the chest.
+                Do("tap ClaimButton3");
                 Assert.Equal("3/3", Text("GroupProgress"));
+
+                // A chest opened and still shown leaves none of its items in the next chest's popup.
+                Do("tap ChestsButton");
+                Do("tap DailyRewardPopup(Clone)/Chest1");
+                Do("tap OpenChestButton");
                 long before = ServerCoins(game);
                 Do("tap GroupChestButton");
                 Assert.Equal(before + 150, ServerCoins(game));
+                Assert.DoesNotContain("ChestGoldAmount", Example.Host.Look());
                 Do("tap OpenChestButton");
                 Assert.Contains("ChestGoldAmount: +150", Example.Host.Look());
+                Assert.DoesNotContain("ChestGoldAmount: +25", Example.Host.Look());
                 Do("wait 5");
                 Assert.Equal(ServerCoins(game) + "", Text("Coins"));
                 // The next three goals.
