@@ -94,6 +94,22 @@ public class AlbumHandler : MonoBehaviour
         {
             GetFriendsProgress();
         }
+        LoadPagesFriends();
+    }
+
+    /// <summary>
+    /// A page can start its downloads only while it is shown, so the pages of a hidden tab load
+    /// their friends when the tab is shown again.
+    /// </summary>
+    void LoadPagesFriends()
+    {
+        for (int i = 0; i < pages.Length && i < packages.Count; i++)
+        {
+            if (pages[i].gameObject.activeInHierarchy)
+            {
+                pages[i].LoadFriends(friends);
+            }
+        }
     }
 
     /// <summary>
@@ -105,10 +121,7 @@ public class AlbumHandler : MonoBehaviour
         WordMemoriesBackend.GetFriendsProgress((FriendsProgressResults results) =>
         {
             friends = results != null && results.Friends != null ? new List<FriendProgressResult>(results.Friends) : new List<FriendProgressResult>();
-            for (int i = 0; i < pages.Length && i < packages.Count; i++)
-            {
-                pages[i].LoadFriends(friends);
-            }
+            LoadPagesFriends();
             if (toplist != null && toplist.gameObject.activeInHierarchy)
             {
                 toplist.CreateToplist(friends);
@@ -155,7 +168,8 @@ public class AlbumHandler : MonoBehaviour
         {
             if (ok && currency != null)
             {
-                GameHandler.Instance.Coins = currency.Coins;
+                // The counter counts up to the server's new total.
+                GameHandler.Instance.Coins = currency.Coins - shareCoins;
                 GameHandler.Instance.AddCoins(shareCoins, 1f, 0f);
             }
             onDone(true);

@@ -38,9 +38,11 @@ namespace Tests
                 Do("tap AlbumEntry");
                 Assert.True(Chapter(1).completedObject.activeSelf);
                 long coins = Player(game).Coins;
+                Assert.Contains("Coins: " + coins, Do("look"));
 
                 Do("tap Chapter1/InstagramButton");
                 Assert.Equal(coins + 25, Player(game).Coins);
+                Assert.Contains("Coins: " + (coins + 25), Do("look"));
                 Assert.False(Chapter(1).coinsIcon.gameObject.activeSelf);
                 Assert.Equal(1, PlayerPrefs.GetInt("SHARED_PACK_1_l_" + GameHandler.Get("LocaleID")));
 
@@ -69,6 +71,8 @@ namespace Tests
                 Assert.Equal("720", rows[0].scoreText.text);
                 Assert.Equal("David Holm", rows[1].nameText.text);
                 Assert.Contains("PageNumber: 1 / 2", Do("look"));
+                Do("tap ChaptersTab");
+                Assert.Equal(5, Chapter(1).friendObjects.Count(f => f.activeSelf));
             }
         }
 
@@ -98,19 +102,23 @@ namespace Tests
         [Fact]
         public void ANewPaintingIsRevealedAndTheNextRoomUnlocks()
         {
-            using (new Game("MainMenu"))
+            using (var game = new Game("MainMenu"))
             {
+                Player(game).LevelIndex = 10; // room 2's painting level is won: level 111 is in room 3
                 Do("tap RoomsEntry");
                 var popup = RoomPopup.Instance;
-                Room room3 = popup.rooms.First(r => r.listIndex == 3);
-                Assert.True(room3.Locked);
-                popup.StartCoroutine(popup.showNewPaintingPopup(2, 5, true, 3));
+                Room room2 = popup.rooms.First(r => r.listIndex == 2), room3 = popup.rooms.First(r => r.listIndex == 3);
                 for (int i = 0; i < 20 && !Do("look").Contains("Popup: EmmaPopup"); i++) Do("wait 1");
-                Assert.Contains("Popup: EmmaPopup", Do("look"));
-                for (int i = 0; i < 10 && Example.Host.Find("EmmaPopup") != null; i++) Do("tap EmmaPopup");
-                for (int i = 0; i < 20 && room3.Locked; i++) Do("wait 1");
-                Assert.Equal(1f, popup.rooms.First(r => r.listIndex == 2).GetPaintingSlotFromIndex(5).paintingImage.color.a, 2);
+                Assert.True(room3.Locked);
+                for (int i = 0; i < 30 && (room3.Locked || Example.Host.Find("EmmaPopup") != null); i++) Do(Example.Host.Find("EmmaPopup") != null ? "tap EmmaPopup" : "wait 1");
+                Assert.Equal(1f, room2.GetPaintingSlotFromIndex(5).paintingImage.color.a, 2);
+                Assert.Equal("5/5", room2.paintingsAmountText.text);
                 Assert.False(room3.Locked);
+
+                Do("tap RoomsCloseButton");
+                Do("tap RoomsEntry");
+                Do("wait 5");
+                Assert.DoesNotContain("Popup: EmmaPopup", Do("look"));
             }
         }
 
