@@ -1,4 +1,4 @@
-// The main menu (MainMenu): GameHandler with the menu's entries, the menu canvas (the event entry
+// The main menu (MainMenu): the meta game's owner with the balances, GameHandler with the menu's entries, the menu canvas (the event entry
 // with its countdown, the news button; the album, room collection and language change parts go
 // under the same MenuCanvas), the news list, and the popup canvas with the loading overlay, Emma's
 // dialogue, the coin visual and the chest popup. WwwManager and AudioHandler persist from it.
@@ -14,6 +14,7 @@ namespace Example
         {
             Resources.Register("Sprites/NewsIcon_Default", Sprite.Create(new Texture2D(128, 128), new Rect(0, 0, 128, 128), new Vector2(0.5f, 0.5f)));
 
+            HouseScene.MetaGame();
             new GameObject("WwwManager").AddComponent<WwwManager>();
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
 
@@ -41,7 +42,6 @@ namespace Example
             // The coin counter the menu's rewards count up and fly to; the house's start (its content) stays off.
             var counters = menu.AddComponent<UIHandler>();
             counters.coinsText = Child("Coins", menu.transform).AddComponent<TextMeshProUGUI>();
-            counters.coinsText.text = PlayerPrefs.GetString("COINS", "0");
             counters.starsText = Child("Stars", menu.transform).AddComponent<TextMeshProUGUI>();
             counters.enabled = false;
             LanguageParts.Build(menu.transform);

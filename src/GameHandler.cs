@@ -199,10 +199,15 @@ public class GameHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Asks what the main menu shows; a running event keeps its end date and shows its entry.
+    /// Asks what the main menu shows (the balances, the event); a running event keeps its end date and shows its entry.
     /// </summary>
     public void LoadMainMenu()
     {
+        // The menu's counters show the server's balances.
+        if (MetaGameCurrency.instance != null)
+        {
+            MetaGameCurrency.instance.Sync(null, true);
+        }
         WordMemoriesBackend.GetMainMenuInfo((MainMenuResult menu) =>
         {
             bool reopenEvent = AUTO_OPEN_EVENT;
@@ -253,7 +258,16 @@ public class GameHandler : MonoBehaviour
     {
         WwwManager.Instance.GetLevel((ImageInformation info) =>
         {
-            StartCoroutine(roomPopup.initialize(true));
+            StartCoroutine(openRooms());
         });
+    }
+
+    /// <summary>
+    /// Once the collection is open, what was earned since it was last shown is revealed.
+    /// </summary>
+    System.Collections.IEnumerator openRooms()
+    {
+        yield return roomPopup.initialize(true);
+        yield return roomPopup.showEarned();
     }
 }
