@@ -76,7 +76,7 @@ public class ChestItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Only gold chests grant anything here; item chests do nothing on reward.
+    /// Gold counts up on the coin display; a room item waits for its reveal in the room collection.
     /// </summary>
     public void GiveReward()
     {
@@ -84,6 +84,12 @@ public class ChestItem : MonoBehaviour
         {
             GameHandler.Instance.AddCoins(amount, 1f, 1.2f);
             AddCoinVisual.instance.AddCoins3D(8, 3);
+        }
+        else
+        {
+            PlayerPrefs.SetInt("NEW_ITEM_ROOM", roomIndex);
+            PlayerPrefs.SetInt("NEW_ITEM_INDEX", itemIndex);
+            PlayerPrefs.Save();
         }
     }
 

@@ -135,6 +135,12 @@ public class Room : MonoBehaviour
                 yield break;
             }
 
+            // A painting earned since the collection last showed it waits for its reveal.
+            if (rps == popup.newPaintingSlot)
+            {
+                yield break;
+            }
+
             string url = IxsavelWWW.API_URL + "get_painting_image.php" +
                 "?r=" + listIndex +
                 "&ri=" + rps.pictureIndex +

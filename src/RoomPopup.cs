@@ -32,6 +32,11 @@ public class RoomPopup : MonoBehaviour
     private bool initiatedPaintings;
     public bool initiatedItems;
 
+    // A painting earned since the collection last showed the player's level, waiting for its
+    // reveal, and the room a finished room unlocks with it.
+    [HideInInspector] public RoomPaintingSlot newPaintingSlot;
+    private int newRoomIndex;
+
     public List<Room> rooms = new List<Room>();
 
     void Awake()
@@ -320,12 +325,30 @@ public class RoomPopup : MonoBehaviour
             yield break;
         }
 
+        // The room and painting last shown are kept across starts; a later painting of the
+        // player's level (or the last of the room before, which unlocks this one) is revealed.
+        CurrentLevelResults clr = GameHandler.Instance.activeImageInformation.clr;
+        int paintingIndex = clr.RoomPaintingTotalIndex + (clr.IsPaintingLevel ? -1 : 0);
+        if (activeRoomIndex > PlayerPrefs.GetInt("ROOM_SHOWN", 1))
+        {
+            Room finished = GetRoomFromIndex(activeRoomIndex - 1);
+            newPaintingSlot = finished.GetPaintingSlotFromIndex(finished.paintingSlots.Length);
+            newRoomIndex = activeRoomIndex;
+        }
+        else if (activeRoomIndex == PlayerPrefs.GetInt("ROOM_SHOWN", 1) && paintingIndex > PlayerPrefs.GetInt("ROOM_PAINTING_SHOWN", 1))
+        {
+            newPaintingSlot = activeRoom.GetPaintingSlotFromIndex(paintingIndex);
+        }
+        PlayerPrefs.SetInt("ROOM_SHOWN", activeRoomIndex);
+        PlayerPrefs.SetInt("ROOM_PAINTING_SHOWN", paintingIndex);
+        PlayerPrefs.Save();
+
         for (int i = 0; i < rooms.Count; i++)
         {
             Room r = rooms[i];
 
 			// Rooms 1 and 2 are always unlocked; for example active room 5 unlocks rooms 1 to 5.
-			if (r.listIndex > Mathf.Clamp(activeRoomIndex, 2, 999))
+			if (r.listIndex > Mathf.Clamp(activeRoomIndex, 2, 999) || (r.listIndex == newRoomIndex && newRoomIndex > 2))
             {
                 r.Locked = true;
             }
@@ -345,6 +368,46 @@ public class RoomPopup : MonoBehaviour
             AudioHandler.Instance.FadeRoomMusic(true);
             LeanTween.alphaCanvas(this.GetComponent<CanvasGroup>(), 1, 0.15f);
         }
+    }
+
+    /// <summary>
+    /// Reveals once what was earned since the collection last showed it: an item won from a chest,
+    /// then the new painting (for a finished room with the next room's unlock); input comes back
+    /// afterwards.
+    /// </summary>
+    public IEnumerator showEarned()
+    {
+        if (PlayerPrefs.HasKey("NEW_ITEM_ROOM"))
+        {
+            int roomIndex = PlayerPrefs.GetInt("NEW_ITEM_ROOM");
+            PlayerPrefs.DeleteKey("NEW_ITEM_ROOM");
+            PlayerPrefs.Save();
+
+            // The loaded items already count the won one.
+            while (!initiatedItems)
+            {
+                yield return null;
+            }
+            yield return showNewItemPopup(roomIndex, PlayerPrefs.GetInt("NEW_ITEM_INDEX"), false);
+        }
+
+        if (newPaintingSlot != null)
+        {
+            Room r = newPaintingSlot.GetComponentInParent<Room>();
+            int paintingIndex = newPaintingSlot.pictureIndex;
+            newPaintingSlot = null;
+            yield return showNewPaintingPopup(r.listIndex, paintingIndex, newRoomIndex > 0, newRoomIndex);
+
+            // The unlocked room's paintings come in once it is open.
+            if (newRoomIndex > 2)
+            {
+                yield return GetRoomFromIndex(newRoomIndex).ActivatePaintingSlots();
+            }
+            newRoomIndex = 0;
+        }
+
+        canClick = true;
+        ActivateScrollList();
     }
 
     /// <summary>

@@ -146,7 +146,7 @@ namespace Tests
             {
                 PlayerPrefs.SetString("uid", "done");
                 PlayerPrefs.Save();
-                game.Server.Player("done").LevelIndex = 10;
+                game.Server.Player("done").LevelIndex = 11;
                 Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, Crossword);
                 string look = Example.Host.Look();
                 Assert.True(look.Contains("Title: No more levels"), look);
