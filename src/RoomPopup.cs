@@ -211,7 +211,7 @@ public class RoomPopup : MonoBehaviour
 
                     if (newRoom)
                     {
-                        PopupHandler.Instance.EmmaPopup.GetComponent<EmmaPopup>().AddSpeechText(r.postTexts);
+                        PopupHandler.Instance.EmmaPopup.GetComponent<EmmaPopup>().SetSpeechText(r.postTexts);
                     }
 
                     // Polls every 0.1 s until the speech popup has been closed.

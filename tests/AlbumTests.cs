@@ -110,6 +110,8 @@ namespace Tests
                 Room room2 = popup.rooms.First(r => r.listIndex == 2), room3 = popup.rooms.First(r => r.listIndex == 3);
                 for (int i = 0; i < 20 && !Do("look").Contains("Popup: EmmaPopup"); i++) Do("wait 1");
                 Assert.True(room3.Locked);
+                Do("wait 2");
+                Assert.Contains("SpeechText: " + GameHandler.Get("RoomFinished"), Do("look"));
                 for (int i = 0; i < 30 && (room3.Locked || Example.Host.Find("EmmaPopup") != null); i++) Do(Example.Host.Find("EmmaPopup") != null ? "tap EmmaPopup" : "wait 1");
                 Assert.Equal(1f, room2.GetPaintingSlotFromIndex(5).paintingImage.color.a, 2);
                 Assert.Equal("5/5", room2.paintingsAmountText.text);
