@@ -1,7 +1,8 @@
-// The main menu (MainMenu): the meta game's owner with the balances, GameHandler with the menu's entries, the menu canvas (the event entry
+// The main menu (MainMenu): GameHandler with the menu's entries, the menu canvas (the event entry
 // with its countdown, the news button; the album, room collection and language change parts go
 // under the same MenuCanvas), the news list, and the popup canvas with the loading overlay, Emma's
-// dialogue, the coin visual and the chest popup. WwwManager and AudioHandler persist from it.
+// dialogue, the coin visual and the chest popup. The meta game's owner (the balances), WwwManager and
+// AudioHandler persist from it.
 using TMPro;
 using UnityEngine;
 using static Example.Placeholders;

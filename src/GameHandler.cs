@@ -199,7 +199,7 @@ public class GameHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Asks what the main menu shows (the balances, the event); a running event keeps its end date and shows its entry.
+    /// Asks what the main menu shows; a running event keeps its end date and shows its entry.
     /// </summary>
     public void LoadMainMenu()
     {
