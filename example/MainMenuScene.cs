@@ -1,7 +1,8 @@
 // The main menu (MainMenu): GameHandler with the menu's entries, the menu canvas (the event entry
 // with its countdown, the news button; the album, room collection and language change parts go
 // under the same MenuCanvas), the news list, and the popup canvas with the loading overlay, Emma's
-// dialogue, the coin visual and the chest popup. WwwManager and AudioHandler persist from it.
+// dialogue, the coin visual and the chest popup. The meta game's owner (the balances), WwwManager and
+// AudioHandler persist from it.
 using TMPro;
 using UnityEngine;
 using static Example.Placeholders;
@@ -14,6 +15,7 @@ namespace Example
         {
             Resources.Register("Sprites/NewsIcon_Default", Sprite.Create(new Texture2D(128, 128), new Rect(0, 0, 128, 128), new Vector2(0.5f, 0.5f)));
 
+            HouseScene.MetaGame();
             new GameObject("WwwManager").AddComponent<WwwManager>();
             Fill(new GameObject("AudioHandler").AddComponent<AudioHandler>());
 
@@ -41,7 +43,6 @@ namespace Example
             // The coin counter the menu's rewards count up and fly to; the house's start (its content) stays off.
             var counters = menu.AddComponent<UIHandler>();
             counters.coinsText = Child("Coins", menu.transform).AddComponent<TextMeshProUGUI>();
-            counters.coinsText.text = PlayerPrefs.GetString("COINS", "0");
             counters.starsText = Child("Stars", menu.transform).AddComponent<TextMeshProUGUI>();
             counters.enabled = false;
             LanguageParts.Build(menu.transform);

@@ -203,6 +203,11 @@ public class GameHandler : MonoBehaviour
     /// </summary>
     public void LoadMainMenu()
     {
+        // The menu's counters show the server's balances.
+        if (MetaGameCurrency.instance != null)
+        {
+            MetaGameCurrency.instance.Sync(null, true);
+        }
         WordMemoriesBackend.GetMainMenuInfo((MainMenuResult menu) =>
         {
             bool reopenEvent = AUTO_OPEN_EVENT;
@@ -253,7 +258,16 @@ public class GameHandler : MonoBehaviour
     {
         WwwManager.Instance.GetLevel((ImageInformation info) =>
         {
-            StartCoroutine(roomPopup.initialize(true));
+            StartCoroutine(openRooms());
         });
+    }
+
+    /// <summary>
+    /// Once the collection is open, what was earned since it was last shown is revealed.
+    /// </summary>
+    System.Collections.IEnumerator openRooms()
+    {
+        yield return roomPopup.initialize(true);
+        yield return roomPopup.showEarned();
     }
 }
