@@ -42,9 +42,12 @@ namespace Example
                     int missing = objects.FindIndex(o => o == null);
                     if (objects.Count == 0 || missing >= 0) return "no active object " + (missing >= 0 ? words[missing + 1] : "named");
                     float seconds = words[0] == "hold" ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f;
-                    var overlay = objects[0].transform is RectTransform ? Overlay(objects[0].transform) : null;
-                    if (overlay != null) return overlay.name + " blocks raycasts over " + words[1];
-                    if (objects[0].transform is RectTransform) PressUI(objects[0], seconds);
+                    if (objects[0].transform is RectTransform)
+                    {
+                        var overlay = Overlay(objects[0].transform);
+                        if (overlay != null) return overlay.name + " blocks raycasts over " + words[1];
+                        PressUI(objects[0], seconds);
+                    }
                     else PressWorld(objects, seconds);
                     break;
                 case "send":

@@ -160,11 +160,13 @@ public class ObjectTypePopup : MonoBehaviour
     /// </summary>
     public void Cancel()
     {
-        // TodoListTask took the to-do item's stars off only locally; the server still holds them.
-        if (!confirmed && todoItem != null)
-            MetaGameCurrency.instance.Sync(null, true);
         if (!confirmed)
+        {
+            // TodoListTask took the to-do item's stars off only locally; the server still holds them.
+            if (todoItem != null)
+                MetaGameCurrency.instance.Sync(null, true);
             Close(true);
+        }
     }
 
     void Close(bool revert)

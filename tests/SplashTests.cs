@@ -32,9 +32,7 @@ namespace Tests
                 Assert.Equal(1, PlayerPrefs.GetInt("ACCEPTED_GDPR"));
 
                 // A second start goes straight to the house.
-                PlayerPrefs.Save();
-                EnginePlayer.Reset();
-                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                game.Restart("FirstSplash");
                 Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
             }
         }
@@ -78,8 +76,7 @@ namespace Tests
             {
                 game.Server.AppSettings["force_android"] = 1;
                 game.Server.AppSettings["android_version"] = "2.0";
-                EnginePlayer.Reset();
-                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                game.Restart("FirstSplash");
                 var update = Find<ForceUpdatePopup>();
                 Assert.Equal("https://play.example/word-game", update.StoreUrl);
                 Assert.Null(Find<GDPRPopup>());
@@ -91,8 +88,7 @@ namespace Tests
 
                 // The same version as the game's, written with more parts, is not forced.
                 game.Server.AppSettings["android_version"] = Application.version + ".0";
-                EnginePlayer.Reset();
-                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                game.Restart("FirstSplash");
                 Assert.Null(Find<ForceUpdatePopup>());
                 Assert.NotNull(Find<GDPRPopup>());
             }
