@@ -1,5 +1,5 @@
-// The host's start: starts the server stand-in, sets the game's settings, registers the scenes,
-// loads the first one and runs frames, reading typed commands.
+// The host's start: starts the server stand-in (its clock moving with the simulated time), sets the
+// game's settings, registers the scenes, loads the first one and runs frames, reading typed commands.
 using System;
 using System.IO;
 using UnityEngine;
@@ -25,6 +25,7 @@ namespace Example
             }
 
             using var server = api == null ? Server.GameServer.Start(0, data) : null;
+            if (server != null) server.Clock = () => DateTime.Now.AddSeconds(Time.time);
             Host.Start(api ?? server.Url, data, scene);
             string line;
             while ((line = Console.ReadLine()) != null)

@@ -300,12 +300,6 @@ public class EventHandler : MonoBehaviour
     void LoadGame()
     {
         playingLevel = NextLevel;
-        // No level left: nothing to play, so the menu view comes back.
-        if (playingLevel == null)
-        {
-            ShowMenuView();
-            return;
-        }
         WwwManager.Instance.customLevel = playingLevel;
         UnityEngine.SceneManagement.SceneManager.sceneLoaded += PuzzleLoaded;
         UnityEngine.SceneManagement.SceneManager.LoadScene("Scenes/Puzzles/Crossword");

@@ -54,17 +54,16 @@ namespace Tests
         [Fact]
         public void TheFriendsTabOffersFacebookThenListsFriendsByScore()
         {
-            using (new Game("MainMenu"))
+            using (var game = new Game("FirstSplash"))
             {
+                Do("tap OkButton");
+                game.Restart("MainMenu");
                 Do("tap AlbumEntry");
                 Do("tap FriendsTab");
                 Assert.Contains("Popup: FacebookPopup", Do("look"));
                 Assert.Contains("EmptyText: No friends yet", Do("look"));
 
-                Do("tap SkipButton");
-                Facebook.Unity.FB.LogInWithReadPermissions();
-                Do("tap ChaptersTab");
-                Do("tap FriendsTab");
+                Do("tap ConnectButton");
                 var rows = Object.FindObjectsOfType<AlbumListObject>().OrderBy(r => r.rankText.text).ToList();
                 Assert.Equal(5, rows.Count);
                 Assert.Equal("Bo Lind", rows[0].nameText.text);

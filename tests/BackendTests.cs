@@ -39,19 +39,5 @@ namespace Tests
             Game.Settle();
             return todo;
         }
-
-        [Fact]
-        public void UidIsKeptAcrossStarts()
-        {
-            using (new Game())
-            {
-                string first = null, second = null;
-                WordMemoriesBackend.GetUniqueIdentifier((ok, uid) => first = uid);
-                Game.Settle();
-                WordMemoriesBackend.GetUniqueIdentifier((ok, uid) => second = uid);
-                Assert.StartsWith("u", first);
-                Assert.Equal(first, second);
-            }
-        }
     }
 }

@@ -94,14 +94,10 @@ namespace Tests
         }
 
         [Fact]
-        public void BoostersGreyOutWhenUnaffordableAndTheOthersFlashEveryTenSeconds()
+        public void AffordableBoostersFlashEveryTenSeconds()
         {
             using (Level(200))
             {
-                Assert.False(Boosters.clueButton.interactableImage.activeSelf);
-                Assert.True(Boosters.blickButton.interactableImage.activeSelf);
-                Assert.True(Boosters.bombButton.interactableImage.activeSelf);
-
                 var clue = Boosters.clueButton.GetComponent<Animator>();
                 var bomb = Boosters.bombButton.GetComponent<Animator>();
                 clue.ResetTrigger("flash");

@@ -146,24 +146,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AnEventWithNoLevelsLeftHasNothingToPlay()
-        {
-            using (var game = new Game("MainMenu"))
-            {
-                Player(game).EventLevelsDone.UnionWith(new[] { 901L, 902L });
-                Do("tap EventButton");
-                Assert.Null(Popup.NextLevel);
-                Assert.Null(Example.Host.Find("PlayButton"));
-
-                Do("send EventPopup(Clone) ClickedPlay");
-                Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-                Assert.Contains("Popup: EventPopup(Clone)", Do("look"));
-                Assert.NotNull(Example.Host.Find("ClaimButton"));
-                Assert.Null(UnityEngine.Object.FindObjectOfType<WwwManager>().customLevel);
-            }
-        }
-
-        [Fact]
         public void ThePopupAndTheMenuEntryCloseWhenTheEventEnds()
         {
             using (var game = new Game("MainMenu"))

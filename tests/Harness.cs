@@ -35,6 +35,7 @@ namespace Tests
             EnginePlayer.Reset();
             data ??= Path.Combine(Path.GetTempPath(), "wordgame-test-" + Guid.NewGuid().ToString("N"));
             Server = global::Server.GameServer.Start(0, data);
+            Server.Clock = () => DateTime.Now.AddSeconds(Time.time);
             if (scene != null) Example.Host.Start(Server.Url, data, scene);
             else
             {

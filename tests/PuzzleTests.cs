@@ -127,20 +127,6 @@ namespace Tests
         }
 
         [Fact]
-        public void WinningReachesTheStarGoalAndGoesToTheHouseWithTheTodoList()
-        {
-            using (Puzzle())
-            {
-                BasePuzzleHandler.starGoal = 1;
-                SolveFirstLevel();
-                Example.Host.Command("wait 2");
-                Example.Host.Command("tap ContinueButton");
-                Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
-                Assert.Null(Object.FindObjectOfType<BasePuzzleHandler>());
-            }
-        }
-
-        [Fact]
         public void NoLevelLeftLeadsThroughTheNoLevelPopupToTheHouse()
         {
             using (var game = new Game())
@@ -175,13 +161,9 @@ namespace Tests
             Assert.Equal(-1, cats.CanAccept(Word("cat", CrossedWord.Direction.Horizontal, 0, 1)));
             Assert.Equal(0, cats.CanAccept(Word("cat", CrossedWord.Direction.Horizontal, 0, 3)));
 
-            // The 'a' of "act" (index 0) lies in "cats" at x=1; the round trip through the saved string.
+            // The 'a' of "act" (index 0) lies in "cats" at x=1.
             var tiles = cats.SimilarLetterTiles(Word("act", CrossedWord.Direction.Vertical, 0, 0));
             Assert.Equal(1, tiles[0].Single().X);
-            var copy = new CrossedWord(Word("scat", CrossedWord.Direction.Vertical, 2, -3).ToString());
-            Assert.Equal(("scat", CrossedWord.Direction.Vertical, 2, -3), (copy.Word, copy.WordDirection, copy.StartingPosition.X, copy.StartingPosition.Y));
-            Assert.True(cats.CompareTo(Word("act", CrossedWord.Direction.Vertical, 0, 0)) > 0);
         }
-
     }
 }

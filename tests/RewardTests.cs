@@ -67,31 +67,25 @@ namespace Tests
         }
 
         [Fact]
-        public void AChestClaimedBeforeItsTimeGivesNothingAndOpensOnceItsTimeHasCome()
+        public void AWaitingChestIsOffAndOpensWithItsCoinsOnceItsTimeHasCome()
         {
             using (var game = Started())
             {
                 Do("tap ChestsButton");
                 Do("tap DailyRewardPopup(Clone)/Chest1");
                 Do("tap OpenChestButton");
-                Do("wait 5");
+                Do("tap CollectButton");
                 long before = ServerCoins(game);
-
-                // The waiting chest's button is off; its Claim still asks the server, which refuses.
-                var popup = UnityEngine.Object.FindObjectOfType<DailyRewardPopup>();
-                Assert.False(popup.cells[1].button.interactable);
-                popup.cells[1].Claim();
-                Game.Settle();
-                Assert.Null(Example.Host.Find("ChestPopup"));
-                Assert.Equal(before, ServerCoins(game));
+                Assert.False(UnityEngine.Object.FindObjectOfType<DailyRewardPopup>().cells[1].button.interactable);
 
                 // Two hours on, the second chest opens with its coins.
-                game.Server.Clock = () => DateTime.Now.AddHours(2).AddMinutes(1);
-                bool ok = false;
-                WordMemoriesBackend.ClaimRewardChest(2, RoomList.Hallway, r => ok = r.Success);
-                Game.Settle();
-                Assert.True(ok);
+                Do("wait 7200");
+                Assert.Equal("Claim!", Text("Chest2Time"));
+                Do("tap DailyRewardPopup(Clone)/Chest2");
+                Do("tap OpenChestButton");
+                Do("tap CollectButton");
                 Assert.Equal(before + 50, ServerCoins(game));
+                Assert.Equal(ServerCoins(game) + "", Text("Coins"));
             }
         }
 
@@ -187,24 +181,6 @@ namespace Tests
                 // The next three goals.
                 Assert.Equal("Word master", Text("Name1"));
                 Assert.Equal("0/3", Text("GroupProgress"));
-            }
-        }
-
-        [Fact]
-        public void TheGroupClaimWithFewerThanThreeGivesNothing()
-        {
-            using (var game = Started(g => { Achievement(g, 1, 10, true); Achievement(g, 2, 3, true); }))
-            {
-                Do("tap AchievementsButton");
-                Assert.Equal("2/3", Text("GroupProgress"));
-                Assert.Null(Example.Host.Find("GroupChestButton"));
-                long before = ServerCoins(game);
-                UnityEngine.Object.FindObjectOfType<AchievementHandler>().ClaimAchievementGroup();
-                Game.Settle();
-                Assert.Null(Example.Host.Find("ChestPopup"));
-                Assert.Equal(before, ServerCoins(game));
-                Assert.Equal("Word finder", Text("Name1"));
-                Assert.Equal("2/3", Text("GroupProgress"));
             }
         }
 

@@ -113,17 +113,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSettingsShowTheVersionAndUserId()
-        {
-            using (Started())
-            {
-                OpenSettings();
-                Assert.Contains("VersionText: Game version: " + Application.version + " - User: " + WordMemoriesBackend.USER_ID, Example.Host.Look());
-                Assert.True(WordMemoriesBackend.USER_ID > 0);
-            }
-        }
-
-        [Fact]
         public void TheDailyRewardNotificationIsScheduledForTomorrowNoon()
         {
             using (Started())

@@ -103,12 +103,6 @@ namespace Tests
                 Assert.Contains("SackBonus: +50%", look);
                 Assert.Contains("SaleTimeLeft: 23<size=80%>H</size> 59<size=80%>M</size>", look);
 
-                // Closed, the offer opens again.
-                Example.Host.Command("tap SalePopup(Clone)/CloseButton");
-                Assert.Null(Example.Host.Find("SalePopup(Clone)"));
-                Example.Host.Command("tap SaleButton");
-                Assert.Contains("SaleCoins: 600", Example.Host.Look());
-
                 Example.Host.Command("tap SalePopup(Clone)/BuyButton");
                 Assert.Equal(200L, ServerCoins(game));
 

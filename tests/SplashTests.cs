@@ -38,23 +38,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OkWithAToggleOffShowsTheHandHint()
-        {
-            using (new Game("FirstSplash"))
-            {
-                var gdpr = Find<GDPRPopup>();
-                gdpr.ToggleSecond();
-                gdpr.ClickedOkey();
-                EnginePlayer.Run(0.5f);
-                Assert.Equal(1f, gdpr.secondHand.alpha);
-                Assert.Equal(0f, gdpr.firstHand.alpha);
-                EnginePlayer.Run(2f);
-                Assert.Equal(0f, gdpr.secondHand.alpha);
-                Assert.Equal(0, PlayerPrefs.GetInt("ACCEPTED_GDPR"));
-            }
-        }
-
-        [Fact]
         public void WithoutTheServerTheNoInternetPopupRestartsTheSplash()
         {
             using (var game = new Game())

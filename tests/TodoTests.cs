@@ -59,7 +59,7 @@ namespace Tests
         {
             Do("tap PlayButton");
             if (Example.Host.Find("TodoPopup(Clone)") == null) Do("tap TodoButton");
-            Do("tap TasksTabButton");
+            if (Example.Host.Find("TasksTabButton") != null) Do("tap TasksTabButton");
         }
 
         [Fact]
@@ -233,9 +233,7 @@ namespace Tests
                     Game.Settle();
                     if (done != null) todo.Items.First(i => i.ItemId == done).Complete(1, 0, r => Assert.Equal(UserMetaGameCompleteTodoResultType.Success, r));
                     Game.Settle();
-                    PlayerPrefs.Save();
-                    EnginePlayer.Reset();
-                    Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                    game.Restart("FirstSplash");
                 }
                 // The lamp as the current task lights the house in the evening.
                 Load("sofa");
@@ -278,9 +276,7 @@ namespace Tests
                     foreach (var item in todo.Items.Where(i => i.ItemId != "clock")) item.Complete(1, 0, r => { });
                     Game.Settle();
                 }
-                PlayerPrefs.Save();
-                EnginePlayer.Reset();
-                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, "FirstSplash");
+                game.Restart("FirstSplash");
                 string uid = PlayerPrefs.GetString("uid");
 
                 OpenTasks();

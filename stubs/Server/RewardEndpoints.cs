@@ -7,7 +7,7 @@ namespace Server;
 
 public sealed partial class GameServer
 {
-    /// <summary>The server's clock for the chests' waiting times; a test may move it on.</summary>
+    /// <summary>The server's clock for the chests' waiting times; the example host moves it with its simulated time.</summary>
     public Func<DateTime> Clock = () => DateTime.Now;
 
     JsonObject chestData;
