@@ -131,16 +131,18 @@ public class AlbumHandler : MonoBehaviour
 
     public void ShareInstagram(long packId, Action<bool> onDone)
     {
-        PackageResult package = GetPackage(packId);
-        if (package == null)
-        {
-            onDone(false);
-            return;
-        }
-        JallanoUtils.ShareText("Share via:", package.Name, package.InstagramImageUrl, (success) => Shared(packId, success, onDone), null);
+        Share(packId, p => p.InstagramImageUrl, onDone);
     }
 
     public void ShareFacebook(long packId, Action<bool> onDone)
+    {
+        Share(packId, p => p.FacebookShareUrl, onDone);
+    }
+
+    /// <summary>
+    /// Shares the chapter's name with the link the network takes.
+    /// </summary>
+    void Share(long packId, Func<PackageResult, string> url, Action<bool> onDone)
     {
         PackageResult package = GetPackage(packId);
         if (package == null)
@@ -148,7 +150,7 @@ public class AlbumHandler : MonoBehaviour
             onDone(false);
             return;
         }
-        JallanoUtils.ShareText("Share via:", package.Name, package.FacebookShareUrl, (success) => Shared(packId, success, onDone), null);
+        JallanoUtils.ShareText("Share via:", package.Name, url(package), (success) => Shared(packId, success, onDone), null);
     }
 
     /// <summary>
