@@ -28,6 +28,7 @@ public class AlphaScript : MonoBehaviour
 	/// the value to the children.
 	/// </summary>
 	private float lastSetValue = -1f;
+	Coroutine fade;
 
 	// Use this for initialization
 	void Start ()
@@ -87,7 +88,9 @@ public class AlphaScript : MonoBehaviour
 	{
 		if (this.gameObject.activeInHierarchy)
 		{
-			StartCoroutine(doAnimate(from, to, time));
+			// A new fade replaces a running one, so the two do not both write alpha.
+			if (fade != null) StopCoroutine(fade);
+			fade = StartCoroutine(doAnimate(from, to, time));
 		}
 		else
 		{
@@ -180,18 +183,18 @@ public class AlphaScript : MonoBehaviour
 
 	void Update()
 	{
+		float myAlpha = alpha;
 		if (inheritParent && parentRenderer != null)
 		{
-			// The product is written back into `alpha` itself, so it compounds every frame. For
-			// example, a parent at 0.5 takes this object 1 → 0.5 → 0.25.
+			// The product is only shown, not written back into `alpha`, so it follows the parent:
+			// a parent at 0.5 shows this object at half its own alpha every frame.
 			float parentAlpha = parentRenderer.alpha;
-			float myAlpha = parentAlpha * alpha;
-			alpha = myAlpha;
+			myAlpha = parentAlpha * alpha;
 		}
 
-		// This only does work when alpha has changed, but each change searches the child hierarchy
-		// again.
-		if (lastSetValue != alpha)
+		// This only does work when the shown alpha has changed, but each change searches the child
+		// hierarchy again.
+		if (lastSetValue != myAlpha)
 		{
 			spriteRenderers = GetComponentsInChildren<SpriteRenderer>(true);
 
@@ -201,7 +204,7 @@ public class AlphaScript : MonoBehaviour
 				if (!spriteRenderers[i].tag.Equals("IgnoreAlphaScript"))
 				{
 					Color c = spriteRenderers[i].color;
-					c.a = alpha;
+					c.a = myAlpha;
 					spriteRenderers[i].color = c;
 				}
 			}
@@ -213,7 +216,7 @@ public class AlphaScript : MonoBehaviour
 				if (!images[i].tag.Equals("IgnoreAlphaScript"))
 				{
 					Color c = images[i].color;
-					c.a = alpha;
+					c.a = myAlpha;
 					images[i].color = c;
 				}
 			}
@@ -225,7 +228,7 @@ public class AlphaScript : MonoBehaviour
 				if (!textMeshPros[i].tag.Equals("IgnoreAlphaScript"))
 				{
 					Color c = textMeshPros[i].color;
-					c.a = alpha;
+					c.a = myAlpha;
 					textMeshPros[i].color = c;
 				}
 			}
@@ -240,12 +243,12 @@ public class AlphaScript : MonoBehaviour
 					if (materials[i].HasProperty("_Color"))
 					{
 						Color c = materials[i].color;
-						c.a = alpha;
+						c.a = myAlpha;
 						materials[i].color = c;
 					}
 				}
 			}
-			lastSetValue = alpha;
+			lastSetValue = myAlpha;
 		}
 	}
 }
