@@ -24,6 +24,7 @@ public class TextMeshProWriter : MonoBehaviour {
 	private Action callback;
 	public bool loop = false;
 	private float startVolume = 1f;
+	private Coroutine writing;
 
 	private void Start () {
 		
@@ -85,11 +86,23 @@ public class TextMeshProWriter : MonoBehaviour {
 		this.callback = callback;
 	}
 
+	/// <summary>
+	/// Stops a reveal still running and forgets its text, so the next reveal writes the label's new
+	/// text alone.
+	/// </summary>
 	public void Reset() {
 		
+		if (writing != null) {
+			StopCoroutine (writing);
+		}
+		loop = false;
+		textToWrite = string.Empty;
 		currentText = string.Empty;
 		startedWriting = false;
-		GetComponent<AudioSource> ().volume = startVolume;
+		AudioSource source = GetComponent<AudioSource> ();
+		if (source != null) {
+			source.volume = startVolume;
+		}
 	}
 
 	/// <summary>
@@ -127,7 +140,7 @@ public class TextMeshProWriter : MonoBehaviour {
 		} else {
 			RegularText.color = textColor;
 		}
-		StartCoroutine (writeWords ());
+		writing = StartCoroutine (writeWords ());
 	}
 
 	/// <summary>
