@@ -8,7 +8,7 @@ public class ObjectTypeExclusive : MonoBehaviour, IBeginDragHandler, IDragHandle
 	private float extraDelta;
     private float offset;
     private float goBackPos;
-    private bool canDrag;
+    private bool canDrag = true;
     private float multiplier = 1.0f;
 
     private bool mouseDown;
@@ -99,6 +99,8 @@ public class ObjectTypeExclusive : MonoBehaviour, IBeginDragHandler, IDragHandle
         if (!canDrag) return;
 
         startXPos = Content.anchoredPosition.x;
+        // Each drag starts undamped; the last one's resistance does not carry over.
+        multiplier = 1.0f;
 
         mouseDown = true;
         Vector3 worldPoint;
@@ -137,14 +139,13 @@ public class ObjectTypeExclusive : MonoBehaviour, IBeginDragHandler, IDragHandle
     }
 
 	public void OnEndDrag(PointerEventData eventData) {
-        // Short drags snap back; longer ones are handled by Update on the next frame, which runs
-        // before offset is cleared here.
+        // Short drags snap back; longer ones keep their offset for Update to snap on the next
+        // frame (ScrollTo clears it).
         if (offset < offsetReach && offset > -offsetReach) {
 			ScrollTo(goBackPos);
 		} 
 
 		mouseDown = false;
 		delta = 0;
-		offset = 0;
     }
 }

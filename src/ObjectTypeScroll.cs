@@ -22,7 +22,7 @@ public class ObjectTypeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, 
     private float extraDelta;
 
     /// <summary>
-    /// Summed world-space drag distance since the last snap; reset by both snaps and by drag end.
+    /// Summed world-space drag distance since the last snap; reset by both snaps.
     /// </summary>
     private float offset;
 
@@ -125,6 +125,8 @@ public class ObjectTypeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, 
         if (!canDrag) return;
 
         mouseDown = true;
+        // Each drag starts undamped; the last one's resistance does not carry over.
+        multiplier = 1;
 
         if (RectTransformUtility.ScreenPointToWorldPointInRectangle(Content, eventData.position, eventData.pressEventCamera, out Vector3 value))
         {
@@ -173,7 +175,8 @@ public class ObjectTypeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        // Past the threshold Update has already snapped, so only short drags are sent back here.
+        // Only short drags are sent back here; past the threshold the offset is kept for Update to
+        // snap (ScrollUp and ScrollDown clear it).
         if (offset < offsetReach && offset > -offsetReach)
         {
             if (goBackPos == 0)
@@ -189,7 +192,6 @@ public class ObjectTypeScroll : MonoBehaviour, IBeginDragHandler, IDragHandler, 
         mouseDown = false;
 
         delta = 0;
-        offset = 0;
 
 
 
