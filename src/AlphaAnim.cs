@@ -14,6 +14,6 @@ public class AlphaAnim : MonoBehaviour
 	{
 		// With alphaAmp 1 and speed 1 alpha swings between 0 and 2, and CanvasGroup clamps it to
 		// 1.
-		cg.alpha = ((alphaAmp * Mathf.Sin(Time.time)) + 1f) * speed;
+		cg.alpha = (alphaAmp * Mathf.Sin(Time.time * speed)) + 1f;
 	}
 }

@@ -35,9 +35,9 @@ public class AnchoredPosition : MonoBehaviour
         if (cam == null)
         {
             Debug.LogError("AnchoredPosition requires a camera, disabling script");
-            // The script is disabled, but Start continues, so with onlyApplyOnStart set Position
-            // still runs with a null camera.
+            // Start ends here too, so Position never runs with a null camera.
             this.enabled = false;
+            return;
         }
 
         if (onlyApplyOnStart)

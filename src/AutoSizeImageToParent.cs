@@ -18,7 +18,7 @@ public class AutoSizeImageToParent : MonoBehaviour
     /// </summary>
     private Vector2 SizeToParent(Image image, float padding = 0)
     {
-        RectTransform parent = image.transform.parent.GetComponentInParent<RectTransform>();
+        RectTransform parent = image.transform.parent == null ? null : image.transform.parent.GetComponentInParent<RectTransform>();
         RectTransform imageTransform = image.GetComponent<RectTransform>();
         if (!parent) { return imageTransform.sizeDelta; } //Check if Image has a parent, if not, then exit
 
@@ -67,9 +67,12 @@ public class AutoSizeImageToParent : MonoBehaviour
         }
 
 
-        // This overwrites the strict result too, so both modes scale both axes by the aspect
-        // ratio: for a 200x100 texture (ratio 2) and h=50, w=100 becomes 200x100.
-        imageTransform.sizeDelta = new Vector2(w * ratio, h * ratio);
+        // Only the non-strict square gets the aspect ratio, on its width: for a 200x100 texture
+        // (ratio 2) and a square of 100x100 the image becomes 200x100.
+        if (!strictSize)
+        {
+            imageTransform.sizeDelta = new Vector2(w * ratio, h);
+        }
         return imageTransform.sizeDelta;
     }
 

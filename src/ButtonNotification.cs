@@ -23,8 +23,8 @@ public class ButtonNotification : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		// cancelAll stops every LeanTween tween in the scene, not only this object's.
-		LeanTween.cancelAll ();
+		// Only this button's glow tweens are cancelled, not every tween in the scene.
+		LeanTween.cancel (glowImage.gameObject);
 		StopNotifcation ();
 	}
 

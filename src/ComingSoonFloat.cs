@@ -25,7 +25,7 @@ public class ComingSoonFloat : MonoBehaviour
                 LeanTween.alphaCanvas(cg, 0f, 0.5f);
             });
         });
-        LeanTween.moveLocalY(gameObject, gameObject.transform.position.y + 150, 3f).setOnComplete(() =>
+        LeanTween.moveLocalY(gameObject, gameObject.transform.localPosition.y + 150, 3f).setOnComplete(() =>
         {
             gameObject.transform.position = originalPos;
             gameObject.SetActive(false);

@@ -28,8 +28,8 @@ public class MoveButtonText : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
 	public void OnPointerDown (PointerEventData eventData)
 	{
-		// Non-interactable buttons skip every handler, so disabling a button while it is pressed
-		// leaves the label shifted down.
+		// Non-interactable buttons skip the handlers, except the release of a press that is down,
+		// so disabling a button while it is pressed still puts the label back.
 		if(!button.IsInteractable())
 			return;
 		
@@ -39,7 +39,7 @@ public class MoveButtonText : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
 	public void OnPointerUp (PointerEventData eventData)
 	{	
-		if(!button.IsInteractable())
+		if(!button.IsInteractable() && !down)
 			return;
 		objectToMove.transform.localPosition = new Vector3 (startPos.x, startPos.y, startPos.z);
 		down = false;

@@ -19,7 +19,7 @@ public class StarEffectObject : MonoBehaviour
         // The spawner's stagger delay runs before anything moves.
         yield return Yielders.Get(delay);
 
-        Vector3 randomControl = controlPointTransform.position + new Vector3(UnityEngine.Random.Range(-1, 0), UnityEngine.Random.Range(-0.1f, 0.1f), 0);
+        Vector3 randomControl = controlPointTransform.position + new Vector3(UnityEngine.Random.Range(-1f, 0f), UnityEngine.Random.Range(-0.1f, 0.1f), 0);
         // The two middle points are the same control point, which gives the path a single bend.
         Vector3[] path = { StarImage.position, randomControl, randomControl, targetTransform.position };
 
