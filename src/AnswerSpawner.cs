@@ -155,6 +155,7 @@ public class AnswerSpawner : MonoBehaviour
                 // Saving under the level id means later loads take the LoadCrosswordLevel path and
                 // skip generation.
                 SaveCrosswordLevel(CrToShow);
+                sv = PlayerPrefs.GetString("CROSSWORD_LEVEL_" + handler.imageInformation.clr.LevelId);
             }
             else
             {
@@ -166,8 +167,8 @@ public class AnswerSpawner : MonoBehaviour
             }
         }
 
-        // sv is still the string read before generation, so a freshly generated layout is recorded
-        // here as empty.
+        // sv is the layout drawn below, stored or freshly generated; it stays empty when generation
+        // failed.
         string savedCrossword = sv;
         string last = PlayerPrefs.GetString("LAST_CR_GEN_" + handler.imageInformation.clr.LevelOrder, savedCrossword);
         // A changed layout string means saved per-tile progress no longer matches the board, so it
@@ -642,7 +643,9 @@ public class AnswerSpawner : MonoBehaviour
     public void SpawnBasicAnswers(int coinWord, params string[] words)
     {
         this.transform.localScale = Vector3.one;
-        // Shortest words first so short words are packed together on rows.
+        // Shortest words first so short words are packed together on rows; coinWord counts in the
+        // level's own order.
+        string[] levelWords = words;
         words = words.OrderBy(s => s.Length).ToArray();
         int counter = 0;
         float localX = 0;
@@ -669,7 +672,7 @@ public class AnswerSpawner : MonoBehaviour
             removeList.Add(words[j]);
             if (j == coinWordInteger)
             {
-                startingWord = words[j];
+                startingWord = levelWords[j];
             }
         }
         BuildRow(words, removeList[0], maxLength, pairedList, pairedListInteger, removeList, 0);

@@ -172,9 +172,15 @@ public class BasePuzzleHandler : MonoBehaviour
                 // One more finished level toward the daily chest.
                 PlayerPrefs.SetInt("DAILY_MEMORIES_PLAYED", PlayerPrefs.GetInt("DAILY_MEMORIES_PLAYED", 0) + 1);
             }
+            else
+            {
+                // The level stays the server's current one, and its saved words win it again when
+                // it is played from the house.
+                GoToHouse();
+            }
         });
 
-        // Waits for a successful save; if the save fails, this coroutine waits forever.
+        // Waits for a successful save; a failed one leaves the scene for the house.
         while (!canContinue)
         {
             yield return null;
@@ -328,9 +334,11 @@ public class BasePuzzleHandler : MonoBehaviour
             completedWords = text;
         }
 
-        for (int i = 0; i < activeWords.Length; i++)
+        // A save with another number of words than the level has now is stale.
+        delete = completedWords.Length != activeWords.Length;
+
+        for (int i = 0; i < activeWords.Length && !delete; i++)
         {
-            // Assumes the saved list has at least as many entries as activeWords.
             string saveW = completedWords[i];
 
             if (saveW.Length == 0)

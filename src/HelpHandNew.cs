@@ -29,24 +29,24 @@ public class HelpHandNew : MonoBehaviour
 			LeanTween.cancel(GetComponent<RectTransform>());
 			// Each loop ends only once it draws a tile with canCollideWithLine. Without three such
 			// tiles, OnEnable never returns.
-			i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			GameObject gameObject = GameHandler.Instance.brickSpawner.activePool[i];
 			for (; !gameObject.GetComponent<BrickLetter>().canCollideWithLine; gameObject = GameHandler.Instance.brickSpawner.activePool[i])
 			{
-				i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+				i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			}
-			j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			GameObject gameObject2 = GameHandler.Instance.brickSpawner.activePool[j];
 			// Redraws on an index match too, so all three tiles differ.
 			for (; !gameObject2.GetComponent<BrickLetter>().canCollideWithLine || j == i; gameObject2 = GameHandler.Instance.brickSpawner.activePool[j])
 			{
-				j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+				j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			}
-			k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+			k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			GameObject gameObject3 = GameHandler.Instance.brickSpawner.activePool[k];
 			for (; !gameObject3.GetComponent<BrickLetter>().canCollideWithLine || k == i || k == j; gameObject3 = GameHandler.Instance.brickSpawner.activePool[k])
 			{
-				k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count - 1);
+				k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			}
 			pos1 = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, gameObject.transform.position.z);
 			pos2 = new Vector3(gameObject2.transform.position.x, gameObject2.transform.position.y, gameObject2.transform.position.z);

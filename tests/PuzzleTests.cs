@@ -96,6 +96,46 @@ namespace Tests
                 Assert.All(Handler.completedWords, w => Assert.Equal("", w));
                 Assert.Equal(0, FilledTiles());
                 Assert.Equal("", PlayerPrefs.GetString("LEVEL_PROGRESS_101"));
+
+                // So is a save of fewer words than the level has now, and the level starts.
+                PlayerPrefs.SetString("LEVEL_PROGRESS_101", "cat,act;0,c,cat-1,a,cat-2,t,cat-");
+                SceneManager.LoadScene(Crossword);
+                EnginePlayer.RunUntilIdle(3f);
+                Assert.Equal(5, Handler.completedWords.Length);
+                Assert.Equal(0, FilledTiles());
+                Assert.Contains("Letters: Brick0=", Example.Host.Look());
+            }
+        }
+
+        /// <summary>The second level as the server sends it without a stored layout, changed by change.</summary>
+        static Game UnlaidLevel(System.Action<System.Text.Json.Nodes.JsonNode> change = null)
+        {
+            var game = new Game();
+            PlayerPrefs.SetString("uid", "unlaid");
+            PlayerPrefs.Save();
+            game.Server.Player("unlaid").LevelIndex = 1;
+            game.Server.Levels[1]["crossword"] = "";
+            change?.Invoke(game.Server.Levels[1]);
+            Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, Crossword);
+            return game;
+        }
+
+        [Fact]
+        public void ALevelWithoutALayoutKeepsItsGeneratedCrosswordAndProgressAndMarksItsCoinWordInRows()
+        {
+            using (UnlaidLevel())
+            {
+                Assert.NotEqual("", PlayerPrefs.GetString("CROSSWORD_LEVEL_102"));
+                Swipe("dog");
+                SceneManager.LoadScene(Crossword);
+                EnginePlayer.RunUntilIdle(3f);
+                Assert.Equal("dog", Handler.completedWords[0]);
+                Assert.Equal(3, FilledTiles());
+            }
+            // Words that cross nowhere go in rows, shortest first; the bonus stays on the level's coin word (the first).
+            using (UnlaidLevel(level => { level["word1"] = "dogs"; level["word2"] = "cat"; level["word3"] = level["word4"] = null; level["coin_word"] = 1; }))
+            {
+                Assert.Equal("dogs", Handler.answerSpawner.answerWords.Single(w => w.bonusWord).Word);
             }
         }
 
@@ -139,6 +179,50 @@ namespace Tests
                 Assert.True(look.Contains("Title: No more levels"), look);
                 Example.Host.Command("tap OkButton");
                 Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+            }
+        }
+
+        [Fact]
+        public void AFailedSaveOfTheWinGoesBackToTheHouseAndTheLevelIsWonAndSavedAgain()
+        {
+            using (var game = new Game())
+            {
+                PlayerPrefs.SetString("uid", "unsaved");
+                PlayerPrefs.Save();
+                game.Server.Player("unsaved").LevelIndex = 1;
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, Crossword);
+                foreach (var word in new[] { "dog", "god", "dogs" }) Swipe(word);
+                // The server cannot be reached while the last word wins the level.
+                IxsavelWWW.API_URL = "http://127.0.0.1:1/";
+                Swipe("gods");
+                Example.Host.Command("wait 3");
+                IxsavelWWW.API_URL = game.Server.Url;
+                Example.Host.Command("wait 10");
+                Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+                Assert.Equal(1, game.Server.Player("unsaved").LevelIndex);
+
+                SceneManager.LoadScene(Crossword);
+                EnginePlayer.RunUntilIdle(5f);
+                Assert.NotNull(Example.Host.Find("AfterPuzzlePopup(Clone)"));
+                Assert.Equal(2, game.Server.Player("unsaved").LevelIndex);
+            }
+        }
+
+        [Fact]
+        public void TheHelpHandGoesOverEveryLetterOfTheCircle()
+        {
+            using (Puzzle())
+            {
+                // No scene of the host holds the help hand: it is put in the level as a scene would.
+                var hand = new GameObject("HelpHand", typeof(RectTransform)).AddComponent<HelpHandNew>();
+                var seen = new System.Collections.Generic.HashSet<Vector3>();
+                for (int i = 0; i < 40; i++)
+                {
+                    hand.gameObject.SetActive(false);
+                    hand.gameObject.SetActive(true);
+                    seen.UnionWith(new[] { hand.pos1, hand.pos2, hand.pos3 });
+                }
+                Assert.Equal(4, seen.Count);
             }
         }
 
