@@ -173,7 +173,8 @@ public class EventHandler : MonoBehaviour
         }
         // The chest and hand animations run only while the reward is claimable.
         if (!Completed) return;
-        shouldAnimate = false;
+        // An update of the open popup keeps the loops already running.
+        if (shouldAnimate) return;
 
         shouldAnimate = true;
         StartCoroutine(chestAnimatorRoutine());

@@ -105,7 +105,7 @@ public class EventResult
     {
         get
         {
-            return this.Levels.Any((CurrentLevelResults x) => !x.EventCompleted);
+            return this.Levels.All((CurrentLevelResults x) => x.EventCompleted);
         }
     }
 

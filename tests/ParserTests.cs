@@ -25,6 +25,8 @@ namespace Tests
             Assert.True(result.EventLinkRewardClaimed);
             Assert.Equal(102, result.NextLevel.LevelId);
             Assert.Equal(0.5f, result.PercentCompleted);
+            Assert.False(result.EventCompleted);
+            Assert.True(EventResult.Parse(Obj(ev.Replace("\"completed\":0", "\"completed\":1"))).EventCompleted);
             Assert.Throws<FormatException>(() => EventResult.Parse(Obj("{\"event\":{\"id\":5},\"levels\":[]}")));
         }
 
