@@ -62,6 +62,10 @@ public class BombBooster : Booster
         // Overrides the total letter count from above. The finish waits for one increment per
         // unanswered letter, from either the duplicate path or the flower callback.
         flowersToComplete = unansweredLetters.Count;
+        if (flowersToComplete == 0)
+        {
+            StartCoroutine(slowFinish());
+        }
 
         PuzzleUIHandler.Instance.MoveUIOut();
 
@@ -111,6 +115,10 @@ public class BombBooster : Booster
             completedFlowers++;
             brick.SetActive(false);
 
+            if (completedFlowers >= flowersToComplete)
+            {
+                StartCoroutine(slowFinish());
+            }
             yield break;
         }
 

@@ -252,10 +252,10 @@ public class Booster : MonoBehaviour
         }
 
         int totalWords = 0;
-        // Counts non-empty entries in completedWords.
+        // Counts the words not solved yet, the empty entries in completedWords.
         foreach (string word in handler.completedWords)
         {
-            if (word.Length > 0)
+            if (word.Length == 0)
             {
                 totalWords++;
             }

@@ -85,7 +85,7 @@ public class BoosterButton : MonoBehaviour {
 			}
 
 			// Second tap: the button is restored before coins are charged, and onClick only fires
-			// after the backend callback, whatever success it reports.
+			// after the backend has charged them.
 			if (clicks == 1) {
 				if (MetaGameCurrency.instance.Coins < cost) {
 					PopupHandler.Instance.ShowShopPopup ();
@@ -105,10 +105,14 @@ public class BoosterButton : MonoBehaviour {
 					}
 					WordMemoriesBackend.AddCoins (-cost, (success, ucr) => {
 						
-						PuzzleUIHandler.Instance.AddCoins(-cost, 1f, 0f);
+						if (success) {
+							PuzzleUIHandler.Instance.AddCoins(-cost, 1f, 0f);
+						}
 						canClick = true;
 						clicks = 0;
-						onClick.Invoke ();
+						if (success) {
+							onClick.Invoke ();
+						}
 						RaycastHandler.CAN_CLICK = true;
 					});
 
@@ -203,9 +207,8 @@ public class BoosterButton : MonoBehaviour {
 			}
 
 			bool canClick = false;
-			// Strictly greater: a balance exactly equal to the cost still shows the overlay,
-			// although Clicked accepts it.
-			if (MetaGameCurrency.instance.Coins > Cost && booster.CanUseBooster() == true) {
+			// A balance equal to the cost is enough, as Clicked accepts it.
+			if (MetaGameCurrency.instance.Coins >= Cost && booster.CanUseBooster() == true) {
 
 				canClick = true;
 			}
