@@ -23,8 +23,8 @@ public class ExtraWordProgress : MonoBehaviour
     /// </summary>
     public void UpdateVisuals(int progressWords, int maxWords, int reward)
     {
-        // At zero progress this is -1, giving a negative start width and a "-1" label.
-        int oldProgressWords = progressWords - 1;
+        // At zero progress the bar starts at zero too.
+        int oldProgressWords = Mathf.Max(progressWords - 1, 0);
 
         LeanTween.cancel(barText.gameObject);
         barText.transform.localScale = Vector3.one;

@@ -45,12 +45,12 @@ public class PuzzleOnboarding : MonoBehaviour
     {
         showingHands = true;
         helpHandOnboarding.wordIndex = word;
-        StartCoroutine(handLoop());
+        StartCoroutine("handLoop");
     }
 
     /// <summary>
-    /// Reactivates the hand every 4 seconds while showingHands is set; clearing the flag ends the
-    /// loop at its next check, up to 4 seconds later.
+    /// Reactivates the hand every 4 seconds while showingHands is set; started by name, so HideHand
+    /// stops it at once.
     /// </summary>
     IEnumerator handLoop()
     {
