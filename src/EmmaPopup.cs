@@ -65,7 +65,7 @@ public class EmmaPopup : MonoBehaviour
         float xScale = emmaObject.transform.localScale.x;
 
         if (rightSide)
-            xScale = -xScale;
+            xScale = -Mathf.Abs(xScale);
         else
             xScale = Mathf.Abs(xScale);
 
@@ -196,8 +196,8 @@ public class EmmaPopup : MonoBehaviour
         if (moodMatches.Count > 0)
         {
             string found = moodMatches[0].Groups[1].Value;
-            // The tag is matched in lower case but removed as lowercased, so a tag written with
-            // capitals stays in the shown text. An unknown tag shows the normal pose.
+            // The tag is matched in lower case and removed as written. An unknown tag shows the
+            // normal pose.
             found = found.ToLower();
 
             if (found == "excited")
@@ -211,7 +211,7 @@ public class EmmaPopup : MonoBehaviour
             else
                 EmmaNormal.SetActive(true);
 
-            return text.Replace("[" + found + "]", string.Empty).Trim();
+            return text.Replace(moodMatches[0].Value, string.Empty).Trim();
         }
         EmmaNormal.SetActive(true);
         return text;

@@ -29,10 +29,7 @@ public class EmmaSpeechBubble : MonoBehaviour
             speechText.text = texts[0];
         }
 
-        if (texts.Length > 1)
-        {
-            collider.enabled = true;
-        }
+        collider.enabled = texts.Length > 1;
 
         currentTextIndex = 0;
     }

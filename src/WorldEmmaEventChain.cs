@@ -19,7 +19,6 @@ public class WorldEmmaEventChain : WorldEmmaTaskChain
 
         if (
             PlayerPrefs.GetInt("SEEN_EVENT_" + TaskChainID, 0) != 1
-            || true
             )
         {
             Execute(HouseHandler.instance.worldEmma, null, null);
