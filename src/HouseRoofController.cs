@@ -74,7 +74,10 @@ public class HouseRoofController : MonoBehaviour
 
             //Ok, it also needs to activate the roof of unlocked rooms
             foreach (HouseRoom hr in HouseHandler.instance.Rooms) {
-                // Parts of every listed room are shown, including locked rooms.
+                // Only unlocked rooms have their parts shown again, as InactivateRoof hides only
+                // theirs; a locked room's parts are showing already.
+                if (!hr.Unlocked)
+                    continue;
                 foreach (GameObject part in hr.unlockedParts) {
                     if (withFading)
                     {
@@ -121,8 +124,7 @@ public class HouseRoofController : MonoBehaviour
             {
                 foreach (GameObject part in hr.unlockedParts)
                 {
-                    // Only unlocked rooms have their parts hidden, unlike activation, which shows
-                    // the parts of all rooms.
+                    // Only unlocked rooms have their parts hidden, as activation shows only theirs.
                     if (hr.Unlocked)
                     {
                         if (withFading)

@@ -153,7 +153,7 @@ public class HouseRoom : MonoBehaviour
       go.SetActive(true);
     }
 
-    if (UnlockParent != null)
+    if (RoomRoofFade != null)
     {
       RoomRoofFade.SetActive(true);
     }

@@ -138,8 +138,8 @@ public class HouseRoomObjectPrefab : MonoBehaviour
     }
 
     /// <summary>
-    /// With fading off the callback still runs right away, so callers waiting on it are not left
-    /// hanging.
+    /// With fading off, or nothing instantiated to fade, the callback still runs right away, so
+    /// callers waiting on it are not left hanging.
     /// </summary>
     public void FadePrefab(float from, float to, System.Action callback = null)
     {
@@ -157,10 +157,14 @@ public class HouseRoomObjectPrefab : MonoBehaviour
         var spriteRenderers = new List<SpriteRenderer>();
         foreach (var instantiatedObject in GetInstantiatedObjects())
         {
-            // Only the root SpriteRenderer of each instance is faded, not its children. The
+            // Every SpriteRenderer of each instance is faded, as load fades them all in. The
             // callback is tied to the last one, which fades over the same fadeTime as the rest.
-            var childSpriteRenderer = instantiatedObject.GetComponent<SpriteRenderer>();
-            spriteRenderers.Add(childSpriteRenderer);
+            spriteRenderers.AddRange(instantiatedObject.GetComponentsInChildren<SpriteRenderer>());
+        }
+
+        if (spriteRenderers.Count == 0 && callback != null)
+        {
+            callback();
         }
 
         for (int i = 0; i < spriteRenderers.Count; i++)
@@ -227,9 +231,10 @@ public class HouseRoomObjectPrefab : MonoBehaviour
             {
                 UnityEngine.Object spriteTexture = null;
                 // Only the first SpriteRenderer in the prefab decides which texture is tracked.
-                if (objectPrefab.GetComponentInChildren<SpriteRenderer>().sprite != null)
+                var firstSpriteRenderer = objectPrefab.GetComponentInChildren<SpriteRenderer>();
+                if (firstSpriteRenderer != null && firstSpriteRenderer.sprite != null)
                 {
-                    spriteTexture = objectPrefab.GetComponentInChildren<SpriteRenderer>().sprite.texture as Texture;
+                    spriteTexture = firstSpriteRenderer.sprite.texture as Texture;
                 }
                 if (addToMap && spriteTexture != null)
                 {

@@ -185,9 +185,8 @@ public class HouseRoomObjectVariant : MonoBehaviour
         {
 			List<SpriteRenderer> spriteRends = BounceObjects(this.gameObject);
 
-			if (spriteRends.Count > 0) {
-				playingAnim = true;
-			}
+			// With nothing to bounce there is no up animation to clear the flag.
+			playingAnim = spriteRends.Count > 0;
 			foreach (SpriteRenderer rend in spriteRends)
 			{
 				StartCoroutine(bounceUp(rend, () =>
@@ -516,6 +515,13 @@ public class HouseRoomObjectVariant : MonoBehaviour
                         {
                             hrov.GetComponent<AlphaScript>().StopAllCoroutines();
                             hrov.GetComponent<AlphaScript>().Animate(1f, 0, FadingSpeed);
+
+                            if (clearMemory == 1)
+                            {
+                                hrov.ClearMemory();
+                            }
+                            // Hidden once faded, as the other branches hide it.
+                            StartCoroutine(SetInactiveAfterTime(hrov.gameObject, FadingSpeed));
                         }
                         else
                         {

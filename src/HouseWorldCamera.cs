@@ -273,8 +273,6 @@ public class HouseWorldCamera : MonoBehaviour {
                 if (newHro == null) {
                     return;
                 }
-
-                hro = newHro;
             }
 
             if (pathRenderer != null) {
@@ -285,8 +283,7 @@ public class HouseWorldCamera : MonoBehaviour {
 
                 if (higher) {
                     HouseRoomObjectRelative newHLC = pathRenderer.GetComponent<HouseRoomObjectRelative>();
-                    hro = newHLC.HouseRoomObjectParent;
-                    newHro = hro;
+                    newHro = newHLC.HouseRoomObjectParent;
                 }
             }
 
@@ -306,7 +303,7 @@ public class HouseWorldCamera : MonoBehaviour {
 
 
             // The tap fires only if the release resolves to an item with the same ItemId as the
-            // press target.
+            // press target, which hro still holds.
             if (newHro.ItemId == hro.ItemId) {
                 newHro.Click(holdThing, (success) => {
 

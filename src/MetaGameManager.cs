@@ -165,9 +165,8 @@ public class MetaGameManager : MonoBehaviour {
                 UnityEngine.PlayerPrefs.SetInt("META_ONBOARDING_STEP", -1);
             }
 
-            // Counts every progress entry, but only entries with a found object start a load; an
-            // entry with no matching object keeps the count above zero and the wait below never
-            // ends.
+            // Counts every progress entry; an entry with a found object counts down when its load
+            // ends, one with no matching object at once, so the wait below ends.
             int amountToLoad = metaGameprogress.Count;
             foreach (UserMetaGameProgress progress in metaGameprogress) {
                 var hsr = HouseHandler.instance.GetObject(progress.ItemId);
@@ -199,6 +198,8 @@ public class MetaGameManager : MonoBehaviour {
                         CurrentHouseRoom = hsr.roomToUnlock;
                     }
 
+                } else {
+                    amountToLoad--;
                 }
             }
 

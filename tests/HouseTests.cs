@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -65,6 +66,132 @@ namespace Tests
                 Assert.False(sofa.IsRunning);
                 Assert.DoesNotContain("hand/Book", Example.Host.Look());
                 Assert.Contains("Text: It is so dark in here.", Example.Host.Look());
+            }
+        }
+
+        [Fact]
+        public void ProgressOfAPieceTheHouseLacksStillLoadsTheHouse()
+        {
+            using (new Game("BackendTest"))
+            {
+                BackendTests.TodoAfterThreeLevels().Items.First(i => i.ItemId == "sofa").Complete(2, 0, r => { });
+                Game.Settle();
+                SplashScript.ComingFromSplash = true;
+                SceneManager.LoadNow("WorkWithHouseScene");
+                // This house has no sofa.
+                Object.DestroyImmediate(Example.Host.Find("sofa"));
+                EnginePlayer.RunUntilIdle(3f);
+                Assert.True(MetaGameManager.instance.Loaded);
+                Assert.True(UIHandler.Instance.startScreen.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void EmmaSpeaksFromTheRightSideEachTimeATaskAsksForIt()
+        {
+            using (House())
+            {
+                foreach (var step in new[] { "OnboardingStep0", "OnboardingStep1" })
+                    GameObject.Find(step).GetComponent<WorldEmmaTaskChain>().PreTasks.First(t => t.EnableOnscreenSpeech).onscreenRightSide = true;
+                var emma = PopupHandler.Instance.EmmaPopup.GetComponent<EmmaPopup>().emmaObject.transform;
+                Example.Host.Command("tap PlayButton");
+                Assert.True(emma.localScale.x < 0);
+                for (int i = 0; i < 10 && !Example.Host.Look().Contains("SpeechText: Open the to-do list"); i++)
+                    Example.Host.Command(Example.Host.Find("EmmaPopup") != null ? "tap EmmaPopup" : "wait 1");
+                Assert.Contains("SpeechText: Open the to-do list", Example.Host.Look());
+                Assert.True(emma.localScale.x < 0);
+            }
+        }
+
+        [Fact]
+        public void AnEventChainRunsOnlyTheFirstTimeTheHouseShowsIt()
+        {
+            using (var game = House())
+            {
+                int Runs()
+                {
+                    int runs = 0;
+                    var task = new WorldEmmaTask { taskName = "spring", taskEvent = new UnityEngine.Events.UnityEvent() };
+                    task.taskEvent.AddListener(() => runs++);
+                    var chain = new GameObject("SpringEvent").AddComponent<WorldEmmaEventChain>();
+                    chain.TaskChainID = "event_spring";
+                    chain.EventTasks = new List<WorldEmmaTask> { task };
+                    Example.Host.Command("wait 1");
+                    return runs;
+                }
+                Assert.Equal(1, Runs());
+                game.Restart("WorkWithHouseScene");
+                Assert.Equal(0, Runs());
+            }
+        }
+
+        [Fact]
+        public void FurnitureWhoseLooksStreamInSwitchesFromOneToTheNext()
+        {
+            using (House())
+            {
+                // A vase whose looks load as prefabs: the default's sprite sits on a child, the first
+                // look has no sprite and fades as a whole, the second is the default's again.
+                Resources.Register("vase_0", EnginePlayer.BuildAsset(() =>
+                {
+                    var go = new GameObject("vase_0");
+                    new GameObject("Body").AddComponent<SpriteRenderer>().transform.parent = go.transform;
+                    return go;
+                }));
+                Resources.Register("vase_1", EnginePlayer.BuildAsset(() => new GameObject("vase_1")));
+                HouseRoomObject vase;
+                var looks = new GameObject[3];
+                using (EnginePlayer.DeferAwake())
+                {
+                    var go = new GameObject("vase");
+                    go.transform.parent = HouseHandler.instance.StartRoom.transform;
+                    for (int i = 0; i < 3; i++)
+                    {
+                        looks[i] = new GameObject(i == 0 ? "Default" : "vase_" + i);
+                        looks[i].transform.parent = go.transform;
+                        looks[i].AddComponent<HouseRoomObjectPrefab>().prefabsToLoad = new[] { i == 1 ? "vase_1" : "vase_0" };
+                        looks[i].AddComponent<HouseRoomObjectVariant>().usefading = i == 1;
+                    }
+                    looks[1].AddComponent<AlphaScript>();
+                    vase = go.AddComponent<HouseRoomObject>();
+                    (vase.ItemId, vase.ParentHouseRoom, vase.enterType) = ("vase", HouseHandler.instance.StartRoom, true);
+                    (vase.objectType1, vase.objectType2) = (looks[1], looks[2]);
+                }
+                vase.SetUpDefault();
+                Example.Host.Command("wait 1");
+                vase.SwitchToTypeThroughTaskChain(1);
+                Example.Host.Command("wait 1");
+                Assert.Equal(new[] { false, true, false }, looks.Select(l => l.activeSelf));
+                vase.SwitchToTypeThroughTaskChain(2);
+                Example.Host.Command("wait 1");
+                Assert.Equal(new[] { false, false, true }, looks.Select(l => l.activeSelf));
+            }
+        }
+
+        [Fact]
+        public void TheRoofOverTheHouseLeavesALockedRoomAsItIs()
+        {
+            using (House())
+            {
+                // A room with a part to open but no roof cover locks itself when it wakes.
+                var logged = new List<string>();
+                System.Action<LogType, string> log = (type, text) => { if (type == LogType.Exception) logged.Add(text); };
+                Debug.Logged += log;
+                using (EnginePlayer.DeferAwake())
+                {
+                    var attic = new GameObject("Attic").AddComponent<HouseRoom>();
+                    attic.UnlockParent = new GameObject("AtticDoor");
+                    attic.waypointsParent = new GameObject("AtticWaypoints");
+                }
+                Debug.Logged -= log;
+                Assert.Empty(logged);
+
+                // The living room's roof goes on with a fade; the dining room, still locked, keeps its cover.
+                HouseRoofController.Instance.RoofObject.AddComponent<AlphaScript>();
+                var living = HouseHandler.instance.StartRoom;
+                living.RoofOn = true;
+                living.ChangeRoof(true);
+                Assert.Equal(1f, Example.Host.Find("LockedCover").GetComponent<AlphaScript>().alpha);
             }
         }
 
