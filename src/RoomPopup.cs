@@ -411,12 +411,13 @@ public class RoomPopup : MonoBehaviour
     }
 
     /// <summary>
-    /// Fetches owned items and applies them to unlocked rooms; on failure all coroutines of this
-    /// popup stop, so the wait below never ends.
+    /// Fetches owned items and applies them to unlocked rooms; on failure the items stay as they
+    /// are, and whatever waits on this load goes on.
     /// </summary>
     IEnumerator initItems()
     {
         bool canContinue = false;
+        bool failed = false;
         WordMemoriesBackend.GetUserItems((successUir, uis) =>
         {
             if (successUir)
@@ -426,13 +427,19 @@ public class RoomPopup : MonoBehaviour
             }
             else
             {
-                StopAllCoroutines();
+                Debug.LogError("RoomPopup: the room items could not be fetched");
+                failed = true;
             }
         });
 
-        while (!canContinue)
+        while (!canContinue && !failed)
         {
             yield return null;
+        }
+
+        if (failed)
+        {
+            yield break;
         }
 
         foreach (Room r in rooms)
@@ -446,9 +453,8 @@ public class RoomPopup : MonoBehaviour
             int roomIndex = (int)_uis.Items[i].Room;
             Room r = GetRoomFromIndex(roomIndex);
 
-            // GetRoomFromIndex may return null, in which case this read throws before the null
-            // test below.
-            if (r.Locked)
+            // GetRoomFromIndex may return null; such an item is skipped by the null test below.
+            if (r != null && r.Locked)
             {
 				continue;
 			}

@@ -124,6 +124,36 @@ namespace Tests
         }
 
         [Fact]
+        public void ItemsOfRoomsTheCollectionLacksAreSkipped()
+        {
+            using (new Game("MainMenu"))
+            {
+                // A collection of eight rooms, while the server has items up to room 12.
+                RoomPopup.Instance.amountOfRooms = 8;
+                RoomPopup.Instance.Reset();
+                Do("tap RoomsEntry");
+                Assert.True(RoomPopup.Instance.initiatedItems);
+            }
+        }
+
+        [Fact]
+        public void ARoomsUnlockGoesOnWhenItsItemsCannotBeFetched()
+        {
+            using (var game = new Game("MainMenu"))
+            {
+                Player(game).LevelIndex = 10;
+                Do("tap RoomsEntry");
+                var popup = RoomPopup.Instance;
+                for (int i = 0; i < 20 && !Do("look").Contains("Popup: EmmaPopup"); i++) Do("wait 1");
+                // The connection is lost before the unlocked room fetches its items.
+                IxsavelWWW.API_URL = "http://127.0.0.1:1/";
+                for (int i = 0; i < 30 && !popup.canClick; i++) Do(Example.Host.Find("EmmaPopup") != null ? "tap EmmaPopup" : "wait 1");
+                Assert.True(popup.canClick);
+                Assert.False(popup.rooms.First(r => r.listIndex == 3).Locked);
+            }
+        }
+
+        [Fact]
         public void ChangingTheLanguageSetsTheServerLocaleAndRestartsFromTheSplash()
         {
             using (var game = new Game("MainMenu"))
