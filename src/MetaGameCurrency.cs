@@ -16,8 +16,7 @@ public class MetaGameCurrency : MonoBehaviour {
     private long currentLevel;
 
     /// <summary>
-    /// With updateUI false only the backing fields change, so the Coins and Stars getters still
-    /// return the previously stored PlayerPrefs values until the setters run.
+    /// With updateUI false the synced Coins and Stars are stored without touching the texts.
     /// </summary>
     public void Sync(Action onSynced, bool updateUI = false) {
         WordMemoriesBackend.GetUserMetaGameCurrency((umgc) => {
@@ -36,6 +35,8 @@ public class MetaGameCurrency : MonoBehaviour {
                     stars = umgc.Stars;
                     totalStars = umgc.TotalStars;
                     currentLevel = umgc.CurrentLevel;
+                    PlayerPrefs.SetString("COINS", coins + string.Empty);
+                    PlayerPrefs.SetString("STARS", stars + string.Empty);
 
                 }
 
@@ -49,9 +50,8 @@ public class MetaGameCurrency : MonoBehaviour {
 
     public long Stars {
         get {
-            // Throws a FormatException if nothing was ever stored under this key, so a setter must
-            // run before the first read.
-            return Int64.Parse(PlayerPrefs.GetString("STARS", string.Empty));
+            // Nothing stored yet reads as none.
+            return Int64.Parse(PlayerPrefs.GetString("STARS", "0"));
         }
         set {
 
@@ -68,7 +68,7 @@ public class MetaGameCurrency : MonoBehaviour {
     }
     public long Coins {
         get {
-            return Int64.Parse(PlayerPrefs.GetString("COINS", string.Empty));
+            return Int64.Parse(PlayerPrefs.GetString("COINS", "0"));
         }
         set {
             coins = value;

@@ -26,18 +26,9 @@ namespace Tests
                 Assert.Contains("Locale ID set to 2: True", log);
                 Assert.Contains("Purchasing results = False", log);
                 Assert.Contains("currency.Stars = ", log);
+                // A fresh device completes the to-do items with the stars it has not stored yet.
+                Assert.Contains("Complete results: Success", log);
             }
-        }
-
-        /// <summary>In the backend test screen: its levels solved, the three stars the house keeps stored, and the server's to-do list.</summary>
-        internal static UserMetaGameTodo TodoAfterThreeLevels()
-        {
-            EnginePlayer.RunUntilIdle(5f);
-            PlayerPrefs.SetString("STARS", "3");
-            UserMetaGameTodo todo = null;
-            WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
-            Game.Settle();
-            return todo;
         }
     }
 }

@@ -14,12 +14,30 @@ namespace Tests
             return new Game("WorkWithHouseScene");
         }
 
+        /// <summary>Three levels won on the server, the three stars the house keeps stored, and the server's to-do list.</summary>
+        static UserMetaGameTodo TodoAfterThreeLevels()
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                CurrentLevelResults level = null;
+                WordMemoriesBackend.GetCurrentLevel(l => level = l);
+                Game.Settle();
+                WordMemoriesBackend.SaveLevelResults(level.LevelId, 0, (ok, r) => { });
+                Game.Settle();
+            }
+            PlayerPrefs.SetString("STARS", "3");
+            UserMetaGameTodo todo = null;
+            WordMemoriesBackend.GetUserMetaGameTodo(t => todo = t);
+            Game.Settle();
+            return todo;
+        }
+
         [Fact]
         public void HouseLoadsTheServersProgressIntoTheFurniture()
         {
-            using (new Game("BackendTest"))
+            using (new Game("Scenes/Puzzles/Crossword"))
             {
-                var todo = BackendTests.TodoAfterThreeLevels();
+                var todo = TodoAfterThreeLevels();
                 var result = UserMetaGameCompleteTodoResultType.UnknownError;
                 System.Linq.Enumerable.First(todo.Items, i => i.ItemId == "sofa").Complete(2, 0, r => result = r);
                 Game.Settle();

@@ -142,6 +142,24 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void TheLevelShowsTheBalancesTheServerKeeps()
+        {
+            using (var game = new Game())
+            {
+                // The device keeps older balances than the server's.
+                PlayerPrefs.SetString("uid", "elsewhere");
+                PlayerPrefs.SetString("COINS", "50");
+                PlayerPrefs.SetString("STARS", "4");
+                PlayerPrefs.Save();
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, Crossword);
+                var player = game.Server.Player("elsewhere");
+                Assert.Equal(player.Coins, MetaGameCurrency.instance.Coins);
+                Assert.Equal(player.Stars, MetaGameCurrency.instance.Stars);
+                Assert.Contains("Coins: " + player.Coins, Example.Host.Look());
+            }
+        }
+
         static CrossedWord Word(string word, CrossedWord.Direction direction, int x, int y)
         {
             var w = new CrossedWord(word, string.Empty) { WordDirection = direction };
