@@ -604,6 +604,10 @@ public class WordMemoriesBackend : MonoBehaviour
                             level.NoLevel = true;
                             callback(level);
                         }
+                        else
+                        {
+                            callback(null);
+                        }
                     }
                     else
                     {
@@ -834,7 +838,7 @@ public class WordMemoriesBackend : MonoBehaviour
             {
                 IDictionary dict = (IDictionary)Json.Deserialize(results);
 
-                if (dict.Contains("data"))
+                if (dict != null && dict.Contains("data"))
                 {
                     IDictionary data = (IDictionary)dict["data"];
 
@@ -844,7 +848,7 @@ public class WordMemoriesBackend : MonoBehaviour
                     }
                 }
 
-                callback(true);
+                callback(dict != null);
             }
             else
             {
@@ -866,7 +870,7 @@ public class WordMemoriesBackend : MonoBehaviour
                 {
                     IDictionary dict = (IDictionary)Json.Deserialize(results);
 
-                    bool hasSuccess = dict.Contains("success") && (bool)dict["success"];
+                    bool hasSuccess = dict != null && dict.Contains("success") && (bool)dict["success"];
                     if (hasSuccess)
                     {
                         PlayerPrefs.SetString("LastActivityReported", dateString);
@@ -890,6 +894,10 @@ public class WordMemoriesBackend : MonoBehaviour
                                     long rewardAmount = long.Parse(dict["daily_reward_amount"] + string.Empty);
                                     IList rewardListItems = (IList)dict["rewards"];
                                     callback(true, daysInARow, rewardAmount, rewardListItems);
+                                }
+                                else
+                                {
+                                    callback(false, -1, 0, null);
                                 }
 
                                 int realDays = 0;
@@ -935,7 +943,7 @@ public class WordMemoriesBackend : MonoBehaviour
             if (results != null)
             {
                 IDictionary dict = (IDictionary)Json.Deserialize(results);
-                if (dict.Contains("success"))
+                if (dict != null && dict.Contains("success"))
                 {
                     IList items = (IList)dict["data"];
 
@@ -975,7 +983,7 @@ public class WordMemoriesBackend : MonoBehaviour
             if (results != null)
             {
                 IDictionary dict = (IDictionary)Json.Deserialize(results);
-                if (dict.Contains("success"))
+                if (dict != null && dict.Contains("success"))
                 {
                     IDictionary data = (IDictionary)dict["data"];
                     IList jsonShopItems = (IList)data["coin_items"];
@@ -1014,7 +1022,7 @@ public class WordMemoriesBackend : MonoBehaviour
             if (results != null)
             {
                 IDictionary dict = (IDictionary)Json.Deserialize(results);
-                if (dict.Contains("success"))
+                if (dict != null && dict.Contains("success"))
                 {
                     PlayerPrefs.SetInt("FBConnected", 0);
                     callback(true);
@@ -1071,7 +1079,7 @@ public class WordMemoriesBackend : MonoBehaviour
                                 Debug.Log("5: " + results);
 
                                 IDictionary dict = (IDictionary)Facebook.MiniJSON.Json.Deserialize(results);
-                                bool hasSuccess = dict.Contains("success") && (bool)dict["success"];
+                                bool hasSuccess = dict != null && dict.Contains("success") && (bool)dict["success"];
                                 if (hasSuccess)
                                 {
                                     int code = -1;
@@ -1097,6 +1105,14 @@ public class WordMemoriesBackend : MonoBehaviour
                                             IDictionary jsonData = (IDictionary)dict["data"];
                                             callback(FbConnectResult.SelectSession, ServerSessionResults.Parse(jsonData));
                                         }
+                                        else
+                                        {
+                                            callback(FbConnectResult.Fail, null);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        callback(FbConnectResult.Fail, null);
                                     }
                                 }
                                 else {
@@ -1616,10 +1632,6 @@ public class WordMemoriesBackend : MonoBehaviour
                         Debug.LogException(ex);
                     }
                 }
-                else
-                {
-                    callback(null);
-                }
             }
 
             callback(res);
@@ -1669,10 +1681,6 @@ public class WordMemoriesBackend : MonoBehaviour
                     {
                         Debug.LogException(ex);
                     }
-                }
-                else
-                {
-                    callback(null);
                 }
             }
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -42,6 +44,33 @@ namespace Tests
                 IxsavelWWW.API_URL = Server.Url;
                 PlayerPrefs.DataFolder = data;
             }
+        }
+
+        /// <summary>A web server on a free loopback port that answers every request with this body (its address is Prefixes.First()).</summary>
+        public static HttpListener Answering(string body)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var page = new HttpListener();
+            page.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            page.Start();
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var context = page.GetContext();
+                        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            return page;
         }
 
         /// <summary>Runs frames until the web requests are answered.</summary>

@@ -139,6 +139,13 @@ namespace Tests
                 Assert.True(look.Contains("Title: No more levels"), look);
                 Example.Host.Command("tap OkButton");
                 Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+
+                // A level answer with a code this game does not know leads there too.
+                using (var page = Game.Answering("{\"success\":true,\"code\":2}"))
+                {
+                    Example.Host.Start(page.Prefixes.First(), PlayerPrefs.DataFolder, Crossword);
+                    Assert.Contains("Title: No more levels", Example.Host.Look());
+                }
             }
         }
 

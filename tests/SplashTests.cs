@@ -49,6 +49,16 @@ namespace Tests
                 Example.Host.Command("tap RestartButton");
                 Assert.Equal("FirstSplash", SceneManager.GetActiveScene().name);
                 Assert.NotNull(Find<SplashInternetPopup>());
+
+                // A network's sign-in page instead of the server is no registration either.
+                using (var page = Game.Answering("<html><body>Sign in to this network</body></html>"))
+                {
+                    IxsavelWWW.API_URL = page.Prefixes.First();
+                    bool? registered = null;
+                    WordMemoriesBackend.CheckRegistration(r => registered = r);
+                    Game.Settle();
+                    Assert.False(registered);
+                }
             }
         }
 

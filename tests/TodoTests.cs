@@ -146,6 +146,32 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUnsuccessfulPurchaseOrChangeOfALookAnswersOnceAndTheLookCanBeBoughtAgain()
+        {
+            using (Started())
+            {
+                EarnStars(1);
+                OpenTasks();
+                Do("tap TaskRow(Clone)");
+                Do("tap Type2");
+                string api = IxsavelWWW.API_URL;
+                int changeAnswers = 0;
+                using (var page = Game.Answering("{\"success\":false}"))
+                {
+                    IxsavelWWW.API_URL = page.Prefixes.First();
+                    Do("tap ConfirmButton");
+                    WordMemoriesBackend.ChangeUserMetaGameTodoItem(1, 3, 0, r => changeAnswers++);
+                    Game.Settle();
+                }
+                IxsavelWWW.API_URL = api;
+                Assert.Equal(1, changeAnswers);
+                Assert.Equal(1L, ServerCurrency().Stars);
+                Do("tap ConfirmButton");
+                Assert.Equal(0L, ServerCurrency().Stars);
+            }
+        }
+
+        [Fact]
         public void PlayPopupGoesOnToThePuzzleWhoseWinOpensTheTodoListAndCancelGoesBack()
         {
             using (Started())
