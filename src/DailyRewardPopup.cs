@@ -2,6 +2,7 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Popup showing the chain of timed reward chests plus a separate daily chest, with state kept in
@@ -48,12 +49,33 @@ public class DailyRewardPopup : MonoBehaviour
         // Random.Range with int bounds excludes the upper bound, so the room is between 2 and
         // memLevels - 1; if memLevels is 2 or less the result is 2.
         int randomRoom = UnityEngine.Random.Range(2, memLevels);
-        // The server call runs asynchronously; the countdown below is set up without waiting for
-        // the grant to succeed.
+        // The next countdown starts only once the server has granted this chest; the cells show
+        // the stored state again either way.
         WordMemoriesBackend.ClaimRewardChest(tier, (RoomList)randomRoom, (r) =>
         {
-            if (r.Success)
+            if (r != null && r.Success)
             {
+                activeChest = index;
+                var cell = cells[activeChest];
+                long chestSec = ChestHandler.CHEST1_TIME_SECONDS;
+                if (cell.tier == 2)
+                {
+                    chestSec = ChestHandler.CHEST2_TIME_SECONDS;
+                }
+                if (cell.tier == 3)
+                {
+                    chestSec = ChestHandler.CHEST3_TIME_SECONDS;
+                }
+
+                // The date is stored in the invariant culture, so a later change of the device's
+                // region still reads it back.
+                DateTime unlockDate = DateTime.Now.AddSeconds(chestSec);
+                // The reminder fires at the same moment the chest unlocks.
+                PushManager.SchedulePush(PushTypes.Chests, "CHEST_" + cell.tier, "\U0001F4AC " + GameHandler.Get("ChestPushMessage" + cell.tier) + "\U0001f3e1\U0001F4B0", System.DateTime.Now.AddSeconds(chestSec));
+                PlayerPrefs.SetInt("CHEST_ACTIVE", activeChest);
+                PlayerPrefs.SetString("CHEST_UNLOCK_DATE", unlockDate.ToString(CultureInfo.InvariantCulture));
+                PlayerPrefs.Save();
+
                 var goldItemObject = Instantiate(Resources.Load("Prefabs/ChestItems/ChestGold")) as GameObject;
                 ChestItem chestGoldItem = goldItemObject.GetComponent<ChestItem>();
                 chestGoldItem.amount = r.CoinsGranted;
@@ -78,30 +100,8 @@ public class DailyRewardPopup : MonoBehaviour
                     ChestHandler.instance.ShowChestPopup();
                 }
             }
+            SetCells();
         });
-
-        // From here on the reward request has only been sent, not answered.
-        activeChest = index;
-        var cell = cells[activeChest];
-        long chestSec = ChestHandler.CHEST1_TIME_SECONDS;
-        if (cell.tier == 2)
-        {
-            chestSec = ChestHandler.CHEST2_TIME_SECONDS;
-        }
-        if (cell.tier == 3)
-        {
-            chestSec = ChestHandler.CHEST3_TIME_SECONDS;
-        }
-
-        // Local time is used both here and when the date is read back, so the stored string must
-        // round-trip through the same culture's DateTime format.
-        DateTime unlockDate = DateTime.Now.AddSeconds(chestSec);
-        // The reminder fires at the same moment the chest unlocks.
-        PushManager.SchedulePush(PushTypes.Chests, "CHEST_" + cell.tier, "\U0001F4AC " + GameHandler.Get("ChestPushMessage" + cell.tier) + "\U0001f3e1\U0001F4B0", System.DateTime.Now.AddSeconds(chestSec));
-        PlayerPrefs.SetInt("CHEST_ACTIVE", activeChest);
-        PlayerPrefs.SetString("CHEST_UNLOCK_DATE", unlockDate.ToString());
-        PlayerPrefs.Save();
-        SetCells();
     }
 
     private void SetCells()
@@ -110,7 +110,7 @@ public class DailyRewardPopup : MonoBehaviour
         // -1 means no chest in progress; cells before the active index count as already claimed.
         activeChest = PlayerPrefs.GetInt("CHEST_ACTIVE", -1);
         // The default date lies in the past, so a missing value reads as already unlocked.
-        DateTime unlockDate = DateTime.Parse(PlayerPrefs.GetString("CHEST_UNLOCK_DATE", "01/01/2001"));
+        DateTime unlockDate = DateTime.Parse(PlayerPrefs.GetString("CHEST_UNLOCK_DATE", "01/01/2001"), CultureInfo.InvariantCulture);
         TimeSpan diff = unlockDate.Subtract(datetimenow);
 
         // With no active chest only the first cell can be claimed.
@@ -149,22 +149,23 @@ public class DailyRewardPopup : MonoBehaviour
     }
 
     /// <summary>
-    /// Opening the daily chest resets the played counter and restarts its timer in one step.
+    /// Once the server grants the daily chest, the played counter is reset and its timer restarted
+    /// in one step.
     /// </summary>
     public void StartDailyCountdown()
     {
         var datetimenow = DateTime.Now;
-        // The daily chest needs 5 played rounds again after each claim.
-        PlayerPrefs.SetInt("DAILY_MEMORIES_PLAYED", 0);
-        PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", datetimenow.AddSeconds(ChestHandler.CHEST4_TIME_SECONDS).ToString());
-        PlayerPrefs.Save();
-        PushManager.SchedulePush(PushTypes.Chests, "CHEST_" + 4, "\U0001F4AC " + GameHandler.Get("ChestPushMessage4") + "\U0001f3e1\U0001F4B0", System.DateTime.Now.AddSeconds(ChestHandler.CHEST4_TIME_SECONDS));
         int memLevels = (int)GameHandler.Instance.activeImageInformation.clr.Room;
         int randomRoom = UnityEngine.Random.Range(2, memLevels);
         WordMemoriesBackend.ClaimRewardChest(4, (RoomList)randomRoom, (r) =>
         {
-            if (r.Success)
+            if (r != null && r.Success)
             {
+                // The daily chest needs 5 played rounds again after each claim.
+                PlayerPrefs.SetInt("DAILY_MEMORIES_PLAYED", 0);
+                PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", datetimenow.AddSeconds(ChestHandler.CHEST4_TIME_SECONDS).ToString(CultureInfo.InvariantCulture));
+                PlayerPrefs.Save();
+                PushManager.SchedulePush(PushTypes.Chests, "CHEST_" + 4, "\U0001F4AC " + GameHandler.Get("ChestPushMessage4") + "\U0001f3e1\U0001F4B0", System.DateTime.Now.AddSeconds(ChestHandler.CHEST4_TIME_SECONDS));
                 var goldItemObject = Instantiate(Resources.Load("Prefabs/ChestItems/ChestGold")) as GameObject;
                 ChestItem chestGoldItem = goldItemObject.GetComponent<ChestItem>();
                 chestGoldItem.amount = r.CoinsGranted;
@@ -187,9 +188,8 @@ public class DailyRewardPopup : MonoBehaviour
                     ChestHandler.instance.ShowChestPopup();
                 }
             }
+            SetDailyCell();
         });
-
-        SetDailyCell();
     }
     /// <summary>
     /// Shows the daily chest state; it needs both the timer elapsed and at least 5 rounds played.
@@ -210,11 +210,11 @@ public class DailyRewardPopup : MonoBehaviour
         }
         else
         {
-            unlockDate = DateTime.Parse(dailyUnlock);
+            unlockDate = DateTime.Parse(dailyUnlock, CultureInfo.InvariantCulture);
         }
         // Persisted so the first-visit 30-minute date is kept; it is not saved to disk until a
         // later PlayerPrefs.Save.
-        PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", unlockDate.ToString());
+        PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", unlockDate.ToString(CultureInfo.InvariantCulture));
         TimeSpan diff = unlockDate.Subtract(datetimenow);
         int playedCount = PlayerPrefs.GetInt("DAILY_MEMORIES_PLAYED", 0);
         // Clamped to 0..5 because the cell only displays progress up to 5.

@@ -33,8 +33,8 @@ public class NewsPopup : MonoBehaviour {
 
         // The first time, the current time is stored, so the default entry keeps the same date on
         // every later open.
-        string defaultNewsDate = PlayerPrefs.GetString("DEFAULT_NEWS_DATE", DateTime.Now.ToString());
-        defaultNews.Published = DateTime.Parse(defaultNewsDate);
+        string defaultNewsDate = PlayerPrefs.GetString("DEFAULT_NEWS_DATE", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        defaultNews.Published = DateTime.Parse(defaultNewsDate, System.Globalization.CultureInfo.InvariantCulture);
         PlayerPrefs.SetString("DEFAULT_NEWS_DATE", defaultNewsDate);
         PlayerPrefs.Save();
 

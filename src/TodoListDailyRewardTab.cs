@@ -35,7 +35,7 @@ public class TodoListDailyRewardTab : MonoBehaviour
 		DateTime lastTimestamp = DateTime.Now;
 
 		if (rewardDateCheck.Length > 0) {
-			lastTimestamp = DateTime.Parse(rewardDateCheck);
+			lastTimestamp = DateTime.Parse(rewardDateCheck, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		return lastTimestamp;

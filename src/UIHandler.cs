@@ -123,7 +123,7 @@ public class UIHandler : MonoBehaviour
             return;
 
         shownRewards = TodoListDailyRewardTab.CurrentRewards;
-        PlayerPrefs.SetString("DAILY_REWARD_DATE", DateTime.Now.ToString());
+        PlayerPrefs.SetString("DAILY_REWARD_DATE", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         PlayerPrefs.Save();
 
         PopupHandler.Instance.ShowTodoPopup(DailyRewardTab);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -165,7 +166,7 @@ namespace Tests
         [Fact]
         public void TheNewsListShowsTheServersItemsAndTheDefaultNewestFirstAndReadMoreOpensTheLink()
         {
-            using (new Game("MainMenu"))
+            using (var game = new Game("MainMenu"))
             {
                 Do("tap NewsButton");
                 var items = Example.Host.Find("NewsPopup/List").GetComponentsInChildren<NewsItem>().ToList();
@@ -183,6 +184,19 @@ namespace Tests
                 Console.SetOut(output);
                 try { items[2].ReadMoreButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); } finally { Console.SetOut(console); }
                 Assert.Contains("OpenURL: https://example.com/news/spring-fair", output.ToString());
+
+                // After a change of the device's region the default item keeps its date.
+                var culture = CultureInfo.CurrentCulture;
+                string headline = items[0].Header.text, date = items[0].Date.text;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    game.Restart("MainMenu");
+                    Do("tap NewsButton");
+                    var again = Example.Host.Find("NewsPopup/List").GetComponentsInChildren<NewsItem>();
+                    Assert.Equal(date, again.First(i => i.Header.text == headline).Date.text);
+                }
+                finally { CultureInfo.CurrentCulture = culture; }
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -90,11 +91,41 @@ namespace Tests
         }
 
         [Fact]
+        public void AChestsCountdownStartsOnceTheServerGrantsItAndSurvivesARegionChange()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                using (var game = Started(g => g.Server.PlayerRewards(Uid).ChestUnlock[1] = DateTime.Now.AddHours(1)))
+                {
+                    // The server has not unlocked the first chest yet: it stays to claim.
+                    Do("tap ChestsButton");
+                    Do("tap DailyRewardPopup(Clone)/Chest1");
+                    Assert.Null(Example.Host.Find("ChestPopup"));
+                    Assert.Equal(-1, PlayerPrefs.GetInt("CHEST_ACTIVE", -1));
+                    Assert.Equal(GameHandler.Get("ClaimChest"), Text("Chest1Time"));
+
+                    // Granted, the next chest's countdown reads the same after the device's region changes.
+                    game.Server.PlayerRewards(Uid).ChestUnlock[1] = DateTime.MinValue;
+                    Do("tap DailyRewardPopup(Clone)/Chest1");
+                    Do("tap OpenChestButton");
+                    Do("tap CollectButton");
+                    Do("tap DailyRewardPopup(Clone)/CloseButton");
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    Do("tap ChestsButton");
+                    Assert.StartsWith("1<size=80%>H</size> 59", Text("Chest2Time"));
+                }
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
         public void TheDailyChestOpensAfterFiveLevelsWithCoinsAndARoomItem()
         {
             using (var game = Started(g =>
             {
-                PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", DateTime.Now.AddMinutes(-1).ToString());
+                PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
                 PlayerPrefs.SetInt("DAILY_MEMORIES_PLAYED", 4);
                 g.Server.PlayerRewards(Uid).LevelsSinceDailyChest = 4;
             }))
@@ -106,11 +137,13 @@ namespace Tests
                 Game.Settle();
                 Assert.Null(Example.Host.Find("ChestPopup"));
                 Assert.Equal(before, ServerCoins(game));
+                Assert.Equal(4, PlayerPrefs.GetInt("DAILY_MEMORIES_PLAYED"));
+                Assert.Equal("4/5", Text("DailyChestText"));
                 Do("tap DailyRewardPopup(Clone)/CloseButton");
 
                 // The fifth level.
                 PlayerPrefs.SetInt("DAILY_MEMORIES_PLAYED", 5);
-                PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", DateTime.Now.AddMinutes(-1).ToString());
+                PlayerPrefs.SetString("DAILY_CHEST_UNLOCK_DATE", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
                 game.Server.PlayerRewards(Uid).LevelsSinceDailyChest = 5;
                 Do("tap ChestsButton");
                 Assert.Equal(GameHandler.Get("ClaimChest"), Text("DailyChestText"));
