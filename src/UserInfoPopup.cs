@@ -30,7 +30,10 @@ public class UserInfoPopup : MonoBehaviour
                     WordMemoriesBackend.RequestDataInfo((success) =>
                     {
                         PopupHandler.Instance.HideLoadingPopup();
-                        RequestSent();
+                        if (success)
+                            RequestSent();
+                        else
+                            Invoke("ShowRequestErrorMsg", 0.3f);
                     });
                 },
                 () => { PopupHandler.Instance.HideCommonPopup(); Close(); }, GameHandler.Get("UserInfoRequestYes"), GameHandler.Get("UserInfoRequestNo"));
@@ -93,6 +96,12 @@ public class UserInfoPopup : MonoBehaviour
     private void DelayedShowRequestSent()
     {
         PopupHandler.Instance.ShowCommonPopup(GameHandler.Get("UserInfoTitle"), GameHandler.Get("UserInfoRequestSentCase"),
+            () => { PopupHandler.Instance.HideCommonPopup(); Close(); }, null, null, "Yes", "No");
+    }
+
+    private void ShowRequestErrorMsg()
+    {
+        PopupHandler.Instance.ShowCommonPopup(GameHandler.Get("UserInfoTitle"), GameHandler.Get("UserInfoRequestFailed"),
             () => { PopupHandler.Instance.HideCommonPopup(); Close(); }, null, null, "Yes", "No");
     }
 

@@ -219,6 +219,19 @@ namespace Tests
                 var logs = Logs(() => { Do("tap ViewButton"); Do("tap YesButton"); });
                 Assert.Contains(logs, l => l.StartsWith("Jallano event: request_data_info") && l.Contains("facebook_id=" + FacebookStandIn.UserId));
                 Assert.Contains("Your request has been sent", Example.Host.Look());
+
+                // A request that fails says so.
+                Do("tap OkButton");
+                Jallano.DataRequestsFailForTests = true;
+                try
+                {
+                    Do("tap UserInfoButton");
+                    Do("tap ViewButton");
+                    Do("tap YesButton");
+                }
+                finally { Jallano.DataRequestsFailForTests = false; }
+                Assert.Contains("could not be sent", Example.Host.Look());
+                Assert.DoesNotContain("has been sent", Example.Host.Look());
             }
         }
 
