@@ -50,6 +50,8 @@ public class ChestItem : MonoBehaviour
                     return;
                 }
 
+                // Measured at its own size, so enabling it again fits it the same way.
+                spriteObject.transform.localScale = Vector3.one;
                 var itemSpriteRatio = spriteObject.bounds.size.x / spriteObject.bounds.size.y;
                 var meassureSpriteRatio = meassureSprite.bounds.size.x / meassureSprite.bounds.size.y;
 

@@ -18,9 +18,9 @@ public class ShopItemDiscountResult
         {
             float num = (float)defaultProduct.RealProduct.metadata.localizedPrice;
             float num2 = (float)saleProduct.RealProduct.metadata.localizedPrice;
-            // The sale price as a percentage of the normal price. For example, 0.99 / 1.99 gives
-            // 50.
-            PercentDiscount = Mathf.RoundToInt(num2 / num * 100f);
+            // How many percent the sale price saves on the normal price. For example, 0.99 against
+            // 1.99 saves 50.
+            PercentDiscount = Mathf.RoundToInt((1f - num2 / num) * 100f);
             // For example, 1.99 - 0.99 gives 1, shown as "1" followed by the ISO currency code of
             // the sale product.
             PriceDiscount = num - num2;
