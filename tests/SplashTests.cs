@@ -51,13 +51,13 @@ namespace Tests
                 Assert.NotNull(Find<SplashInternetPopup>());
 
                 // A network's sign-in page instead of the server is no registration either.
+                PlayerPrefs.SetString("uid", "kept");
+                PlayerPrefs.Save();
                 using (var page = Game.Answering("<html><body>Sign in to this network</body></html>"))
                 {
-                    IxsavelWWW.API_URL = page.Prefixes.First();
-                    bool? registered = null;
-                    WordMemoriesBackend.CheckRegistration(r => registered = r);
-                    Game.Settle();
-                    Assert.False(registered);
+                    EnginePlayer.Reset();
+                    Example.Host.Start(page.Prefixes.First(), PlayerPrefs.DataFolder, "FirstSplash");
+                    Assert.NotNull(Find<SplashInternetPopup>());
                 }
             }
         }

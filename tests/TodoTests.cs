@@ -155,19 +155,32 @@ namespace Tests
                 Do("tap TaskRow(Clone)");
                 Do("tap Type2");
                 string api = IxsavelWWW.API_URL;
-                int changeAnswers = 0;
-                using (var page = Game.Answering("{\"success\":false}"))
+                var refusals = new System.Collections.Generic.List<string>();
+                System.Action<LogType, string> add = (t, m) => { if (m.Contains("did not keep")) refusals.Add(m); };
+                Debug.Logged += add;
+                try
                 {
-                    IxsavelWWW.API_URL = page.Prefixes.First();
-                    Do("tap ConfirmButton");
-                    WordMemoriesBackend.ChangeUserMetaGameTodoItem(1, 3, 0, r => changeAnswers++);
-                    Game.Settle();
+                    using (var page = Game.Answering("{\"success\":false}"))
+                    {
+                        IxsavelWWW.API_URL = page.Prefixes.First();
+                        Do("tap ConfirmButton");
+                        IxsavelWWW.API_URL = api;
+                        Assert.Single(refusals);
+                        Assert.Equal(1L, ServerCurrency().Stars);
+                        Do("tap ConfirmButton");
+                        Assert.Equal(0L, ServerCurrency().Stars);
+                        while (Example.Host.Find("EmmaPopup") != null) Do("tap EmmaPopup");
+
+                        // The bought sofa's next look, refused by the server, is refused once.
+                        Do("hold sofa 1");
+                        Do("tap Type3");
+                        IxsavelWWW.API_URL = page.Prefixes.First();
+                        Do("tap ConfirmButton");
+                        IxsavelWWW.API_URL = api;
+                        Assert.Equal(2, refusals.Count);
+                    }
                 }
-                IxsavelWWW.API_URL = api;
-                Assert.Equal(1, changeAnswers);
-                Assert.Equal(1L, ServerCurrency().Stars);
-                Do("tap ConfirmButton");
-                Assert.Equal(0L, ServerCurrency().Stars);
+                finally { Debug.Logged -= add; }
             }
         }
 
