@@ -179,6 +179,31 @@ namespace Tests
                 Assert.True(look.Contains("Title: No more levels"), look);
                 Example.Host.Command("tap OkButton");
                 Assert.Equal("WorkWithHouseScene", SceneManager.GetActiveScene().name);
+
+                // A level answer with a code this game does not know leads there too.
+                using (var page = Game.Answering("{\"success\":true,\"code\":2}"))
+                {
+                    Example.Host.Start(page.Prefixes.First(), PlayerPrefs.DataFolder, Crossword);
+                    Assert.Contains("Title: No more levels", Example.Host.Look());
+                }
+            }
+        }
+
+        [Fact]
+        public void TheLevelShowsTheBalancesTheServerKeeps()
+        {
+            using (var game = new Game())
+            {
+                // The device keeps older balances than the server's.
+                PlayerPrefs.SetString("uid", "elsewhere");
+                PlayerPrefs.SetString("COINS", "50");
+                PlayerPrefs.SetString("STARS", "4");
+                PlayerPrefs.Save();
+                Example.Host.Start(game.Server.Url, PlayerPrefs.DataFolder, Crossword);
+                var player = game.Server.Player("elsewhere");
+                Assert.Equal(player.Coins, MetaGameCurrency.instance.Coins);
+                Assert.Equal(player.Stars, MetaGameCurrency.instance.Stars);
+                Assert.Contains("Coins: " + player.Coins, Example.Host.Look());
             }
         }
 

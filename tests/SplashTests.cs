@@ -49,6 +49,16 @@ namespace Tests
                 Example.Host.Command("tap RestartButton");
                 Assert.Equal("FirstSplash", SceneManager.GetActiveScene().name);
                 Assert.NotNull(Find<SplashInternetPopup>());
+
+                // A network's sign-in page instead of the server is no registration either.
+                PlayerPrefs.SetString("uid", "kept");
+                PlayerPrefs.Save();
+                using (var page = Game.Answering("<html><body>Sign in to this network</body></html>"))
+                {
+                    EnginePlayer.Reset();
+                    Example.Host.Start(page.Prefixes.First(), PlayerPrefs.DataFolder, "FirstSplash");
+                    Assert.NotNull(Find<SplashInternetPopup>());
+                }
             }
         }
 
