@@ -90,9 +90,9 @@ namespace Tests
         [Fact]
         public void ProgressOfAPieceTheHouseLacksStillLoadsTheHouse()
         {
-            using (new Game("BackendTest"))
+            using (new Game("Scenes/Puzzles/Crossword"))
             {
-                BackendTests.TodoAfterThreeLevels().Items.First(i => i.ItemId == "sofa").Complete(2, 0, r => { });
+                TodoAfterThreeLevels().Items.First(i => i.ItemId == "sofa").Complete(2, 0, r => { });
                 Game.Settle();
                 SplashScript.ComingFromSplash = true;
                 SceneManager.LoadNow("WorkWithHouseScene");
