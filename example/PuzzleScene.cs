@@ -175,11 +175,7 @@ namespace Example
                 button.fillerButton.enabled = button.fillerButton.targetGraphic.enabled = false;
                 var close = Child("CloseButton", go.transform).AddComponent<UnityEngine.UI.Button>();
                 foreach (var cancel in new[] { close, button.fillerButton })
-                {
                     cancel.onClick.AddPersistentListener(button, "CancelClick");
-                    cancel.onClick.AddPersistentListener(button.fillerButton, "set_enabled", "false");
-                    cancel.onClick.AddPersistentListener(button.fillerButton.targetGraphic, "set_enabled", "false");
-                }
                 button.CloseButton = close.gameObject;
                 button.PopupText = Child("PopupText", go.transform);
                 button.PopupText.AddComponent<TextMeshProUGUI>().text = texts[i];

@@ -182,6 +182,8 @@ public class BoosterButton : MonoBehaviour {
 			PopupText.SetActive (false);
 		}
 		clicks = 0;
+		fillerButton.enabled = false;
+		fillerButton.targetGraphic.enabled = false;
 
 		GetComponent<RectTransform> ().anchoredPosition = savedAnchoredPos;
 		this.transform.localScale = Vector3.one;
