@@ -18,7 +18,7 @@ public class ServerSessionResults
         Score = score;
         // This epoch has an unspecified DateTimeKind, so the value is not converted to local time.
         // A failed parse gives 1970-01-01.
-        LastChange = new DateTime(1970, 1, 1).AddSeconds((double)unixTimestamp);
+        LastChange = new DateTime(1970, 1, 1).AddSeconds(unixTimestamp);
     }
 
     public static ServerSessionResults Parse(IDictionary userInfo)
