@@ -239,9 +239,9 @@ public class BackendTest : MonoBehaviour
         {
             Log("Claiming event reward!");
 
-            WordMemoriesBackend.ClaimEventReward(er.Id, (sucess, cons) =>
+            WordMemoriesBackend.ClaimEventReward(er.Id, (success, coins) =>
             {
-                Log("Event reward claimed, coins now: "+cons);
+                Log("Event reward claimed, coins now: "+coins);
             });
 
             yield return Yielders.Get(2f);
@@ -255,9 +255,9 @@ public class BackendTest : MonoBehaviour
         {
             Log("Claiming event link reward!");
 
-            WordMemoriesBackend.ClaimEventLinkReward(er.Id, (sucess, cons) =>
+            WordMemoriesBackend.ClaimEventLinkReward(er.Id, (success, coins) =>
             {
-                Log("Event link reward claimed, coins now: "+cons);
+                Log("Event link reward claimed, coins now: "+coins);
             });
         }
         else
@@ -410,23 +410,17 @@ public class BackendTest : MonoBehaviour
 
     /// <summary>
     /// The full text is rebuilt from every entry on each GUI pass, so the cost grows with the log
-    /// length; the counter i has no effect on the output.
+    /// length.
     /// </summary>
     public void OnGUI()
     {
-        string log = string.Empty;
-        int i = 0;
+        string text = string.Empty;
 
-        foreach (var item in this.log)
+        foreach (var item in log)
         {
-            log += item + "\n";
-
-            i++;
-            if (i > 10)
-            {
-            }
+            text += item + "\n";
         }
 
-        GUI.TextArea(new Rect(10, 10, Screen.width - 20, Screen.height - 20), log);
+        GUI.TextArea(new Rect(10, 10, Screen.width - 20, Screen.height - 20), text);
     }
 }
