@@ -15,7 +15,7 @@ public class WordMemoriesBackend : MonoBehaviour
 {
     //INSTANCE
     public static WordMemoriesBackend Instance;
-    //BACNKEND INFO
+    //BACKEND INFO
     public static long USER_ID;
     //FACEBOOK
     public static IList<string> permissions = new List<string>() { "public_profile", "email" };
@@ -51,8 +51,7 @@ public class WordMemoriesBackend : MonoBehaviour
         {
             var go = new GameObject();
             go.name = "WordMemoriesBackend";
-            var script = go.AddComponent<WordMemoriesBackend>();
-            Instance = script;
+            Instance = go.AddComponent<WordMemoriesBackend>();
             DontDestroyOnLoad(go);
 
             IAPManager.Init();
@@ -324,7 +323,7 @@ public class WordMemoriesBackend : MonoBehaviour
                 IDictionary dict = (IDictionary)Json.Deserialize(results);
                 if (dict != null && dict.Contains("success"))
                 {
-                    PackagesResults packagesResuls = new PackagesResults();
+                    PackagesResults packagesResults = new PackagesResults();
 
                     IList data = (IList)dict["data"];
                     for (int i = 0; i < data.Count; i++)
@@ -334,11 +333,11 @@ public class WordMemoriesBackend : MonoBehaviour
                         var result = PackageResult.Parse(dataItem);
                         if (result != null)
                         {
-                            packagesResuls.AddPackage(result);
+                            packagesResults.AddPackage(result);
                         }
                     }
 
-                    callback(packagesResuls);
+                    callback(packagesResults);
                 }
                 else
                 {
