@@ -22,10 +22,10 @@ public class IxsavelSupersonicManager : MonoBehaviour
     public static void Init()
     {
         if (Instance != null) return;
-        var tmpSling = new GameObject (); tmpSling.name = "IxsavelSupersonicManager";
-        var tmpSupersonic =  tmpSling.AddComponent<IxsavelSupersonicManager>();
-        tmpSling.AddComponent<IronSourceEvents>();
-        Instance = tmpSupersonic;
+        var go = new GameObject (); go.name = "IxsavelSupersonicManager";
+        var manager =  go.AddComponent<IxsavelSupersonicManager>();
+        go.AddComponent<IronSourceEvents>();
+        Instance = manager;
     }
     
     private void Awake() {
@@ -185,7 +185,7 @@ public class IxsavelSupersonicManager : MonoBehaviour
         return false;
     }
 
-    public bool IsRewardedVideoAvaliable()
+    public bool IsRewardedVideoAvailable()
     {
         if (IronSource.Agent != null && IronSource.Agent.isRewardedVideoPlacementCapped(REWARDED_VIDEO_PLACEMENT) == false && IronSource.Agent.isRewardedVideoAvailable())
         {

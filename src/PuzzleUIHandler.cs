@@ -83,7 +83,7 @@ public class PuzzleUIHandler : MonoBehaviour
             }, false);
         }
 
-        rewardedAdsAvailability = IxsavelSupersonicManager.Instance.IsRewardedVideoAvaliable();
+        rewardedAdsAvailability = IxsavelSupersonicManager.Instance.IsRewardedVideoAvailable();
 
         rewardedAdsButton.AdsAvailable = rewardedAdsAvailability;
         
@@ -98,7 +98,7 @@ public class PuzzleUIHandler : MonoBehaviour
 
     public void MoveUIOut()
     {
-        rewardedAdsAvailability = IxsavelSupersonicManager.Instance.IsRewardedVideoAvaliable();
+        rewardedAdsAvailability = IxsavelSupersonicManager.Instance.IsRewardedVideoAvailable();
 
         rewardedAdsButton.AdsAvailable = rewardedAdsAvailability;
 
@@ -120,7 +120,7 @@ public class PuzzleUIHandler : MonoBehaviour
 
     public void MoveUIIn()
     {
-        rewardedAdsAvailability = IxsavelSupersonicManager.Instance.IsRewardedVideoAvaliable();
+        rewardedAdsAvailability = IxsavelSupersonicManager.Instance.IsRewardedVideoAvailable();
 
         rewardedAdsButton.AdsAvailable = rewardedAdsAvailability;
 
