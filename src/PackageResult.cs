@@ -36,13 +36,13 @@ public class PackageResult
     {
         get
         {
-            string text = "http://www.share-host.example/share/instagram.php?p=";
+            string url = "http://www.share-host.example/share/instagram.php?p=";
             IDictionary<string, string> dictionary = new Dictionary<string, string>();
             dictionary.Add("package_name", Name ?? string.Empty);
             dictionary.Add("package_quote", Quote ?? string.Empty);
             dictionary.Add("image_url", ImageUrl);
-            string text2 = MiniJSON.Json.Serialize(dictionary);
-            return text + WWWCache.strToBase64(text2);
+            string json = MiniJSON.Json.Serialize(dictionary);
+            return url + WWWCache.strToBase64(json);
         }
     }
 
@@ -54,14 +54,14 @@ public class PackageResult
     {
         get
         {
-            string text = "http://www.share-host.example/share/package/?p=";
+            string url = "http://www.share-host.example/share/package/?p=";
             IDictionary<string, string> dictionary = new Dictionary<string, string>();
             dictionary.Add("package_name", Name ?? string.Empty);
             dictionary.Add("package_quote", Quote ?? string.Empty);
             dictionary.Add("image_url", ImageUrl);
             dictionary.Add("locale_id", GameHandler.Get("LocaleID"));
-            string text2 = MiniJSON.Json.Serialize(dictionary);
-            return text + WWWCache.strToBase64(text2);
+            string json = MiniJSON.Json.Serialize(dictionary);
+            return url + WWWCache.strToBase64(json);
         }
     }
 }

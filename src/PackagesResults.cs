@@ -12,12 +12,12 @@ public class PackagesResults
     {
     }
 
-    public void AddPackage(PackageResult f)
+    public void AddPackage(PackageResult package)
     {
         if (Packages == null)
         {
             Packages = new List<PackageResult>();
         }
-        Packages.Add(f);
+        Packages.Add(package);
     }
 }
