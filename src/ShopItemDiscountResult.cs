@@ -16,14 +16,14 @@ public class ShopItemDiscountResult
     {
         if (defaultProduct != null && saleProduct != null)
         {
-            float num = (float)defaultProduct.RealProduct.metadata.localizedPrice;
-            float num2 = (float)saleProduct.RealProduct.metadata.localizedPrice;
+            float defaultPrice = (float)defaultProduct.RealProduct.metadata.localizedPrice;
+            float salePrice = (float)saleProduct.RealProduct.metadata.localizedPrice;
             // How many percent the sale price saves on the normal price. For example, 0.99 against
             // 1.99 saves 50.
-            PercentDiscount = Mathf.RoundToInt((1f - num2 / num) * 100f);
+            PercentDiscount = Mathf.RoundToInt((1f - salePrice / defaultPrice) * 100f);
             // For example, 1.99 - 0.99 gives 1, shown as "1" followed by the ISO currency code of
             // the sale product.
-            PriceDiscount = num - num2;
+            PriceDiscount = defaultPrice - salePrice;
             PriceDiscountText = PriceDiscount + " " + saleProduct.RealProduct.metadata.isoCurrencyCode;
         }
     }
