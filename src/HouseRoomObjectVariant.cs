@@ -61,7 +61,7 @@ public class HouseRoomObjectVariant : MonoBehaviour
     /// Keyed by GameObject. Only the first bounceDown for an object stores its rest pose, so the
     /// later bounceUp always returns to the original pose even if bounces overlap.
     /// </summary>
-    static Dictionary<GameObject, SavedBouncingObject> boncingObjects = new Dictionary<GameObject, SavedBouncingObject>();
+    static Dictionary<GameObject, SavedBouncingObject> bouncingObjects = new Dictionary<GameObject, SavedBouncingObject>();
 
     void Awake()
     {
@@ -151,7 +151,6 @@ public class HouseRoomObjectVariant : MonoBehaviour
 			}
             foreach (SpriteRenderer rend in spriteRends)
             {
-                var relative = rend.GetComponent<HouseRoomObjectRelative>();
                 StartCoroutine(bounceDown(rend, () =>
                 {
                     playingAnim = false;
@@ -267,18 +266,17 @@ public class HouseRoomObjectVariant : MonoBehaviour
             yield break;
         }
         
-		Vector2 size = bounceObject.bounds.size;
         Vector3 startPos = bounceObject.transform.localPosition;
         savedPos = startPos;
         Vector3 startScale = bounceObject.transform.localScale;
         savedScale = startScale;
-        SavedBouncingObject bouncObjVectors = new SavedBouncingObject();
-        bouncObjVectors.SavedPos = savedPos;
-        bouncObjVectors.SavedScale = savedScale;
+        SavedBouncingObject bounceObjVectors = new SavedBouncingObject();
+        bounceObjVectors.SavedPos = savedPos;
+        bounceObjVectors.SavedScale = savedScale;
 
-        if(!boncingObjects.ContainsKey(bounceObject.gameObject))
+        if(!bouncingObjects.ContainsKey(bounceObject.gameObject))
         {
-            boncingObjects.Add(bounceObject.gameObject, bouncObjVectors);
+            bouncingObjects.Add(bounceObject.gameObject, bounceObjVectors);
         }
 
         var endPos = startPos;
@@ -332,7 +330,7 @@ public class HouseRoomObjectVariant : MonoBehaviour
 
         // Without a rest pose saved by bounceDown, the object is not moved, but the callback still
         // runs.
-        if(boncingObjects.ContainsKey(bounceObject.gameObject))
+        if(bouncingObjects.ContainsKey(bounceObject.gameObject))
         {
 			
             if (bounceObject == null)
@@ -340,8 +338,7 @@ public class HouseRoomObjectVariant : MonoBehaviour
                 yield break;
             }
 
-            SavedBouncingObject svObject = boncingObjects[bounceObject.gameObject];
-            Vector2 size = bounceObject.bounds.size;
+            SavedBouncingObject svObject = bouncingObjects[bounceObject.gameObject];
             Vector3 startPos = bounceObject.transform.localPosition;
             Vector3 startScale = bounceObject.transform.localScale;
             
