@@ -45,8 +45,6 @@ public class HouseCameraBounds : MonoBehaviour {
 		float clampMinY = bounds.min.y + quarterHeight;
 		float clampMaxY = bounds.max.y - quarterHeight;
 
-		Vector3 velocity = movement.Velocity;
-
 		// Velocity state is shared between the two x checks, so only one side should be active at
 		// a time.
 		if (pos.x > maxBoundX) {

@@ -388,8 +388,6 @@ public class HouseCameraMovement : MonoBehaviour {
 
 		Vector3 startPos = transform.position;
 		Vector3 endPos = point;
-		// Unused; the move ends exactly on the point.
-		Vector3 realEndPos = point + new Vector3(0f, 1.1f, 0f);
 		Vector3 pos = startPos;
 
 		float lerpTime = 1f * timeMultiplier;

@@ -109,7 +109,6 @@ public class HouseRoofController : MonoBehaviour
             if (withFading)
             {
                 // When fading, the roof object stays active and is only faded to transparent.
-                var wallAnim = RoofObject.GetComponent<AlphaScript>();
                 RoofObject.GetComponent<AlphaScript>().Animate(1f, 0f, fadingTime);
             }
             else

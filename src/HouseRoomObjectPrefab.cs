@@ -92,7 +92,6 @@ public class HouseRoomObjectPrefab : MonoBehaviour
             int loadCount = prefabsToLoad.Length;
             for (int i = 0; i < loadCount; i++)
             {
-                var next = false;
                 // addToMap is true here so each instantiated name is counted in memoryMap and
                 // later released by ClearMemory.
                 yield return LoadPrefab(prefabsToLoad[i], (prefab) =>
@@ -113,12 +112,10 @@ public class HouseRoomObjectPrefab : MonoBehaviour
 
                     prefabGameObject.SetActive(true);
                     instantiatedPrefabs.Add(prefabGameObject);
-                    next = true;
 
                     // With fading on, each sprite starts at alpha 0 and fades to 1 over fadeTime.
                     if (fade)
                     {
-                        next = false;
                         var allSpriteRenderers = prefabGameObject.GetComponentsInChildren<SpriteRenderer>();
                         foreach (var curSpriteRenderer in allSpriteRenderers)
                         {
@@ -234,7 +231,7 @@ public class HouseRoomObjectPrefab : MonoBehaviour
                 var firstSpriteRenderer = objectPrefab.GetComponentInChildren<SpriteRenderer>();
                 if (firstSpriteRenderer != null && firstSpriteRenderer.sprite != null)
                 {
-                    spriteTexture = firstSpriteRenderer.sprite.texture as Texture;
+                    spriteTexture = firstSpriteRenderer.sprite.texture;
                 }
                 if (addToMap && spriteTexture != null)
                 {
