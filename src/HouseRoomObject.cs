@@ -204,7 +204,7 @@ public class HouseRoomObject : MonoBehaviour
       }
       else if (enterType)
       {
-        item.Complete(@selectType, 0, (UserMetaGameCompleteTodoResultType callback) =>
+        item.Complete(selectType, 0, (UserMetaGameCompleteTodoResultType callback) =>
         {
           // Makes the next switchToType replay the variant's first animation.
           HouseRoomObjectVariant.playFirstAnimation = true;
@@ -216,7 +216,7 @@ public class HouseRoomObject : MonoBehaviour
           completed();
           if (autoSwitchTypeFromTodo)
           {
-            StartCoroutine(switchToType(@selectType, 0));
+            StartCoroutine(switchToType(selectType, 0));
           }
         });
       }

@@ -364,12 +364,12 @@ public class MetaGameManager : MonoBehaviour {
             // clamped to the camera bounds and keeping the camera's z.
             HouseWorldCamera.instance.cam.orthographicSize = 70;
             Vector3 startPosition = HouseHandler.instance.IntroStartPosition.transform.position;
-            Vector3 oppositeYGO = new Vector3(startPosition.x, startPosition.y, HouseWorldCamera.instance.transform.position.z);
-            HouseWorldCamera.instance.transform.position = HouseWorldCamera.instance.movement.CameraBounds.GetPosition(oppositeYGO);
+            Vector3 cameraPosition = new Vector3(startPosition.x, startPosition.y, HouseWorldCamera.instance.transform.position.z);
+            HouseWorldCamera.instance.transform.position = HouseWorldCamera.instance.movement.CameraBounds.GetPosition(cameraPosition);
         } else {
             Vector3 startPosition = HouseHandler.instance.worldEmma.transform.position;
-            Vector3 oppositeYGO = new Vector3(startPosition.x, startPosition.y, HouseWorldCamera.instance.transform.position.z);
-            HouseWorldCamera.instance.transform.position = HouseWorldCamera.instance.movement.CameraBounds.GetPosition(oppositeYGO);
+            Vector3 cameraPosition = new Vector3(startPosition.x, startPosition.y, HouseWorldCamera.instance.transform.position.z);
+            HouseWorldCamera.instance.transform.position = HouseWorldCamera.instance.movement.CameraBounds.GetPosition(cameraPosition);
         }
 
     }

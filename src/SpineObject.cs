@@ -96,10 +96,10 @@ public class SpineObject : MonoBehaviour {
         // A static flag, so this turns off first animations for all variants, not just this one.
         HouseRoomObjectVariant.playFirstAnimation = false;
 
-        var mat = meshRenderer.material.mainTexture;
+        var texture = meshRenderer.material.mainTexture;
         // The texture is unloaded before the object is destroyed, so it must not be shared with
         // anything still shown.
-        Resources.UnloadAsset(mat);
+        Resources.UnloadAsset(texture);
         Object.Destroy(gameObject);
     }
 

@@ -108,8 +108,8 @@ public class TodoListTask : MonoBehaviour
 				// The second callback runs once per star and takes one from the balance. The first
 				// spends the item on its house object and removes this task.
 				StarEffect.instance.Move(TaskRequirementIcon.rectTransform.position, item.StarsPrice, () => {
-					HouseRoomObject a = HouseHandler.instance.GetObject(item.ItemId);
-					a.SpendStar(item,()=>{});
+					HouseRoomObject roomObject = HouseHandler.instance.GetObject(item.ItemId);
+					roomObject.SpendStar(item,()=>{});
 					PopupHandler.Instance.HideTodoPopup();
 					Destroy(gameObject);
 				}, () => {
