@@ -60,8 +60,8 @@ public class EventResult
         result.TargetLink = dictionary["target_link"] + string.Empty;
         result.TargetLinkText = dictionary["target_link_text"] + string.Empty;
         result.IconImageURL = dictionary["icon_image_url"] + string.Empty;
-        long num = 0L;
-        long.TryParse(dictionary["seconds_left"] + string.Empty, out num);
+        long secondsLeft = 0L;
+        long.TryParse(dictionary["seconds_left"] + string.Empty, out secondsLeft);
         int.TryParse(dictionary["complete_reward"] + string.Empty, out result.CompleteReward);
         int.TryParse(dictionary["link_reward"] + string.Empty, out result.TargetLinkReward);
         // Only the exact value 1 counts as claimed; any other number is false.
@@ -69,13 +69,13 @@ public class EventResult
         result.EventLinkRewardClaimed = int.Parse(dictionary["event_link_claimed"] + string.Empty) == 1;
         // The server sends a relative countdown, so the end time is fixed against the device clock
         // at parse time. For example, seconds_left 3600 parsed at 14:00 gives 15:00.
-        result.EventEnds = DateTime.Now.AddSeconds((double)num);
+        result.EventEnds = DateTime.Now.AddSeconds(secondsLeft);
         IList list = (IList)json["levels"];
         // Levels keep the server's order, which NextLevel depends on.
-        for (int num2 = 0; num2 < list.Count; num2++)
+        for (int i = 0; i < list.Count; i++)
         {
             CurrentLevelResults currentLevelResults = new CurrentLevelResults();
-            currentLevelResults.ParseEventLevelJson((IDictionary)list[num2]);
+            currentLevelResults.ParseEventLevelJson((IDictionary)list[i]);
             result.Levels.Add(currentLevelResults);
         }
         return result;

@@ -30,9 +30,9 @@ public class MainMenuResult
         // last_news_publish is in Unix seconds (UTC). A missing value gives the epoch, shown in
         // local time.
         DateTime localTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        long num = 0L;
-        long.TryParse(json["last_news_publish"] + string.Empty, out num);
-        localTime = localTime.AddSeconds((double)num);
+        long lastNewsPublish = 0L;
+        long.TryParse(json["last_news_publish"] + string.Empty, out lastNewsPublish);
+        localTime = localTime.AddSeconds(lastNewsPublish);
         mainMenuResult.LastNewsPublished = localTime.ToLocalTime();
         // A missing or null "event" means no event is running, and all event fields keep their
         // defaults.
@@ -42,13 +42,13 @@ public class MainMenuResult
             mainMenuResult.EventActive = true;
             mainMenuResult.IconImageUrl = dictionary["icon_image_url"] + string.Empty;
             long.TryParse(dictionary["id"] + string.Empty, out mainMenuResult.EventId);
-            long num2 = 0L;
-            long.TryParse(dictionary["seconds_left"] + string.Empty, out num2);
+            long secondsLeft = 0L;
+            long.TryParse(dictionary["seconds_left"] + string.Empty, out secondsLeft);
             // complete_percent is kept as the server sends it, with no scaling.
             float.TryParse(dictionary["complete_percent"] + string.Empty, out mainMenuResult.EventPercentCompleted);
             mainMenuResult.EventClaimed = int.Parse(dictionary["event_claimed"] + string.Empty) == 1;
             // This is relative to the device clock, in the same way as EventResult.
-            mainMenuResult.EventEnds = DateTime.Now.AddSeconds((double)num2);
+            mainMenuResult.EventEnds = DateTime.Now.AddSeconds(secondsLeft);
         }
         else
         {

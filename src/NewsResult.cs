@@ -42,7 +42,7 @@ public class NewsResult
         }
         // "published" is in Unix seconds (UTC) and is converted to local time.
         DateTime localTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        localTime = localTime.AddSeconds((double)long.Parse(json["published"] + string.Empty));
+        localTime = localTime.AddSeconds(long.Parse(json["published"] + string.Empty));
         newsResult.Published = localTime.ToLocalTime();
         return newsResult;
     }
