@@ -23,7 +23,7 @@ public class EventHandler : MonoBehaviour
     public GameObject colliderImage;
 
     /// <summary>
-    /// Not read by the code shown.
+    /// Not read anywhere.
     /// </summary>
     private System.DateTime end = System.DateTime.Now.AddSeconds(20);
 

@@ -12,7 +12,7 @@ public class EventUpdateTime : MonoBehaviour
     {
         if (Time.frameCount % 30 == 0)
         {
-            (textObject as TMP_Text).text = GameHandler.Instance.EventTimeLeft;
+            textObject.text = GameHandler.Instance.EventTimeLeft;
             System.TimeSpan diff = GameHandler.Instance.EventEndDate.Subtract(System.DateTime.Now);
             if (diff.TotalSeconds < 0)
             {

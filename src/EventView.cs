@@ -34,7 +34,7 @@ public class EventView : MonoBehaviour
 
     public void SetTimeLeft(string timeleft)
     {
-        (timeLeftText as TMP_Text).text = timeleft;
+        timeLeftText.text = timeleft;
     }
     public void SetLevelSprite(Sprite sprite)
     {
@@ -54,11 +54,11 @@ public class EventView : MonoBehaviour
     }
     public void SetEventHandlerText(string text)
     {
-        (eventHandlerText as TMP_Text).text = text;
+        eventHandlerText.text = text;
     }
     public void SetEventText(string text)
     {
-        (eventText as TMP_Text).text = text;
+        eventText.text = text;
     }
     /// <summary>
     /// Animates from the last shown percent to the new one over 1 second, e.g. 0.25 to 0.5 moves
@@ -88,7 +88,7 @@ public class EventView : MonoBehaviour
     }
     public void SetLinkText(string text)
     {
-        (linkText as TMP_Text).text = text;
+        linkText.text = text;
     }
     public void SetURLCoinsActive(bool active)
     {

@@ -34,16 +34,16 @@ public class FriendProgressResult
     /// </summary>
     public static string GetPictureURL(string facebookID, int width = 250, int height = 250, string type = null)
     {
-        string text = string.Format("https://graph.facebook.com/{0}/picture", facebookID);
-        string text2 = "&width=" + width.ToString();
-        text2 += "&height=" + height.ToString();
-        text2 += (type != null) ? ("&type=" + type) : string.Empty;
-        text2 += "&redirect=true";
-        if (text2 != string.Empty)
+        string url = string.Format("https://graph.facebook.com/{0}/picture", facebookID);
+        string query = "&width=" + width.ToString();
+        query += "&height=" + height.ToString();
+        query += (type != null) ? ("&type=" + type) : string.Empty;
+        query += "&redirect=true";
+        if (query != string.Empty)
         {
-            text = text + "?g" + text2;
+            url = url + "?g" + query;
         }
-        return text;
+        return url;
     }
 
     /// <summary>
