@@ -73,9 +73,6 @@ public class RoomPaintingSlot : MonoBehaviour
     /// </summary>
     IEnumerator animateRoutine(Room r)
     {
-        int ti = GameHandler.Instance.activeImageInformation.clr.RoomPaintingTotalIndex;
-        int ri = (int)GameHandler.Instance.activeImageInformation.clr.Room;
-
         string url = IxsavelWWW.API_URL + "get_painting_image.php" +
            "?r=" + r.listIndex +
            "&ri=" + pictureIndex +
@@ -107,8 +104,6 @@ public class RoomPaintingSlot : MonoBehaviour
     IEnumerator animateRoutineTwo()
     {
         yield return Yielders.Get(1.0f);
-
-        var color = new Color(1, 1, 1, 0);
 
         AudioHandler.Instance.PlayNewPaintingSound();
         LeanTween.alpha(paintingImage.GetComponent<RectTransform>(), 1, 1.0f);

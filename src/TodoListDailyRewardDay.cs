@@ -52,8 +52,6 @@ public class TodoListDailyRewardDay : MonoBehaviour
 		this.currentDay = currentDay;
 		this.amount = amount;
 
-		RectTransform _rectTransform = GetComponent<RectTransform>();
-
 		if (day == currentDay)
 		{
 			if (claimed)

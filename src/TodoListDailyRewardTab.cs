@@ -66,8 +66,7 @@ public class TodoListDailyRewardTab : MonoBehaviour
 		// The server gave the day's reward with the activity; the counter shows it once it is claimed.
 		if (CurrentReward > 0)
 			MetaGameCurrency.instance.Coins = MetaGameCurrency.instance.Coins - CurrentReward;
-		long coins = MetaGameCurrency.instance.Coins;
-		long frozenCoins = coins;
+		long frozenCoins = MetaGameCurrency.instance.Coins;
 		// The shown balance is limited to the range 0 to 100000.
 		frozenCoins = Mathf.Clamp((int)frozenCoins, 0, 100000);
 		UIHandler.Instance.coinsText.text = "" + frozenCoins;
