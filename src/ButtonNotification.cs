@@ -25,10 +25,10 @@ public class ButtonNotification : MonoBehaviour {
 	void OnDestroy() {
 		// Only this button's glow tweens are cancelled, not every tween in the scene.
 		LeanTween.cancel (glowImage.gameObject);
-		StopNotifcation ();
+		StopNotification ();
 	}
 
-	public void StopNotifcation() {
+	public void StopNotification() {
 
 		notification.SetActive (false);
 		LeanTween.cancel (id);

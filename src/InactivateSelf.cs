@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public class InactivateSelf : MonoBehaviour {
     void Awake() {
-        bool active = false;
-        gameObject.SetActive(active);
+        gameObject.SetActive(false);
     }
 }

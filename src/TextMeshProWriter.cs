@@ -152,8 +152,6 @@ public class TextMeshProWriter : MonoBehaviour {
 		loop = true;
 
 		char[] wordsArray = textToWrite.ToCharArray();
-		int wordsCount = wordsArray.Length;
-		int i = 0;
 		string displayText = string.Empty;
 		// Example: a colour of (1, 0.5, 0) gives r=255, g=127, b=0 and hex "FF7F00", so hidden
 		// characters use "<color=#FF7F0000>" with alpha 00.
