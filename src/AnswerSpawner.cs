@@ -277,7 +277,7 @@ public class AnswerSpawner : MonoBehaviour
 
             // Caps placement attempts at n squared, n being the words left after the anchor, so
             // words that never fit cannot loop forever; e.g. 4 left allows 16 tries.
-            int loops = Mathf.FloorToInt((float)(all.Count * all.Count));
+            int loops = Mathf.FloorToInt(all.Count * all.Count);
             int loops2 = 0;
             int wordIndex = 0;
             while (all.Count != 0 && loops2 < loops)
@@ -290,7 +290,7 @@ public class AnswerSpawner : MonoBehaviour
 
                 CrosswordTile bestPosition = new CrosswordTile(0, 0);
                 CrossedWord.Direction bestDirection = CrossedWord.Direction.Horizontal;
-                float bestDistrubtion = float.MaxValue;
+                float bestDistribution = float.MaxValue;
                 for (int a = 0; a < keepTiles.Count; a++)
                 {
                     CrossedWord comparer = keepTiles[a];
@@ -317,10 +317,10 @@ public class AnswerSpawner : MonoBehaviour
                                 wordPlacement.StartingPosition = new CrosswordTile(tile.X - j, tile.Y);
                             }
                             int adjacentsCounter = 0;
-                            bool InvalidAdjacent = true;
+                            bool allAdjacentValid = true;
                             // Any -1 from CanAccept rejects the position outright; positive
                             // results add up as contacts with placed words.
-                            for (int p = 0; p < keepTiles.Count && InvalidAdjacent; p++)
+                            for (int p = 0; p < keepTiles.Count && allAdjacentValid; p++)
                             {
                                 int result = keepTiles[p].CanAccept(wordPlacement);
                                 if (result > 0)
@@ -329,20 +329,20 @@ public class AnswerSpawner : MonoBehaviour
                                 }
                                 if (result == -1)
                                 {
-                                    InvalidAdjacent = false;
+                                    allAdjacentValid = false;
                                 }
                             }
-                            if (InvalidAdjacent && adjacentsCounter > 0)
+                            if (allAdjacentValid && adjacentsCounter > 0)
                             {
                                 int affectedEntities = -adjacentsCounter;
                                 // More contacts give a lower score, so crossings with more words
                                 // win; the 0..9 random part only breaks ties within the same
                                 // contact count.
                                 float score = (UnityEngine.Random.Range(0, 10) + affectedEntities * 100);
-                                if (score < bestDistrubtion)
+                                if (score < bestDistribution)
                                 {
                                     validWord = true;
-                                    bestDistrubtion = score;
+                                    bestDistribution = score;
                                     bestPosition = wordPlacement.StartingPosition;
                                     bestDirection = wordPlacement.WordDirection;
                                 }
@@ -529,7 +529,6 @@ public class AnswerSpawner : MonoBehaviour
         }
 
 
-        List<Vector3> poss = new List<Vector3>();
         Vector3 minV = new Vector3(1000, 1000, 1000);
         Vector3 maxV = new Vector3(0, 0, 0);
         foreach (var go in activePool)
@@ -587,28 +586,24 @@ public class AnswerSpawner : MonoBehaviour
         }
 
 
-        float minSize = 2.4f;
-
-        Vector3 worldPoint = handler.gameCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 10));
-
         float scaleX = 1;
         Bounds bounds = GetMaxBounds(this.gameObject);
         // Fit ratio per axis between the sprite's extents and the tiles' extents; clamping to 1
         // only ever shrinks the board to fit, never enlarges it.
-        float woundSizeCanItBeBigger = (ScaleSprite.bounds.extents.x / bounds.extents.x);
-        float woundSizeCanItBeBigger2 = (ScaleSprite.bounds.extents.y / bounds.extents.y);
-        woundSizeCanItBeBigger = Mathf.Clamp(woundSizeCanItBeBigger, 0f, 1f);
-        woundSizeCanItBeBigger2 = Mathf.Clamp(woundSizeCanItBeBigger2, 0f, 1f);
+        float fitX = (ScaleSprite.bounds.extents.x / bounds.extents.x);
+        float fitY = (ScaleSprite.bounds.extents.y / bounds.extents.y);
+        fitX = Mathf.Clamp(fitX, 0f, 1f);
+        fitY = Mathf.Clamp(fitY, 0f, 1f);
 
         // The smaller ratio is used for both axes so the board keeps its aspect and fits in both
         // directions.
-        if (woundSizeCanItBeBigger < woundSizeCanItBeBigger2)
+        if (fitX < fitY)
         {
-            scaleX = woundSizeCanItBeBigger;
+            scaleX = fitX;
         }
         else
         {
-            scaleX = woundSizeCanItBeBigger2;
+            scaleX = fitY;
         }
         this.transform.localScale = new Vector3(scaleX, scaleX, 1);
     }
@@ -647,7 +642,6 @@ public class AnswerSpawner : MonoBehaviour
         // level's own order.
         string[] levelWords = words;
         words = words.OrderBy(s => s.Length).ToArray();
-        int counter = 0;
         float localX = 0;
 
 
@@ -680,10 +674,7 @@ public class AnswerSpawner : MonoBehaviour
         activePool = new List<GameObject>();
         answerWords = new List<AnswerWord>();
 
-        bool collide = false;
-        float nextRow = -1;
         int charCounter = 0;
-        float rowWidth = 0;
         int moveBack = 0;
 
         // Row widths in tiles, where each word after the first adds its length plus one gap; tag 1
@@ -733,7 +724,6 @@ public class AnswerSpawner : MonoBehaviour
 
             float fwidth = chars.Length;
 
-            rowWidth += (fwidth);
             float width = fwidth;
 
 
@@ -795,9 +785,7 @@ public class AnswerSpawner : MonoBehaviour
                 moveBack++;
                 startAdd -= (2 * 0.625f);
                 localX = 0;
-                rowWidth = 0;
             }
-            counter++;
         }
 
         // Shrinks for more rows; e.g. 5 rows give cameraSize 5, so 4/5 = 0.8. Capped at 1.2.
