@@ -283,7 +283,7 @@ public class BasePuzzleHandler : MonoBehaviour
 
         justWatchedAd = false;
 
-        PlayerPrefs.SetInt("LEVEL_ORDER", (int)ii.clr.LevelOrder);
+        PlayerPrefs.SetInt("LEVEL_ORDER", ii.clr.LevelOrder);
         PlayerPrefs.Save();
 
         brickSpawner.Clear();
@@ -363,11 +363,11 @@ public class BasePuzzleHandler : MonoBehaviour
 
             string[] split = pos.Split(',');
 
-            int inde = 0;
-            int.TryParse(split[0], out inde);
+            int index = 0;
+            int.TryParse(split[0], out index);
 
-            char charIndex = ' ';
-            char.TryParse(split[1], out charIndex);
+            char letter = ' ';
+            char.TryParse(split[1], out letter);
 
             string word = split[2];
 
@@ -412,15 +412,15 @@ public class BasePuzzleHandler : MonoBehaviour
 
                 string[] split = pos.Split(',');
 
-                int inde = 0;
-                int.TryParse(split[0], out inde);
+                int index = 0;
+                int.TryParse(split[0], out index);
 
-                char charIndex = ' ';
-                char.TryParse(split[1], out charIndex);
+                char letter = ' ';
+                char.TryParse(split[1], out letter);
 
                 string word = split[2];
 
-                brickSpawner.AddSavedClue(inde, charIndex, word);
+                brickSpawner.AddSavedClue(index, letter, word);
             }
 
             brickSpawner.SpawnSavedBricks();
@@ -594,14 +594,12 @@ public class BasePuzzleHandler : MonoBehaviour
         // The loading scene loads additively so it stays on top while the house scene loads.
         yield return SceneManager.LoadSceneAsync("LoadingScene", LoadSceneMode.Additive);
         LoadingHandler.instance.PlayFirstAndSecondAnimation(()=>{
-           bool loadingScene = true;
-        LoadAssetBundle b = LoadAssetBundle.LoadScene("WorkWithHouseScene", false, (float val) =>
+        LoadAssetBundle.LoadScene("WorkWithHouseScene", false, (float val) =>
         {
 
         }, () =>
         {
             AudioHandler.Instance.RefreshMixers();
-            loadingScene = false;
         });
 
 
