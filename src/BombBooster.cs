@@ -10,7 +10,6 @@ public class BombBooster : Booster
     AudioSource source;
     int completedFlowers;
     int flowersToComplete;
-    int completedLetters;
 
     void Start()
     {
@@ -45,13 +44,6 @@ public class BombBooster : Booster
             foreach (char letter in word)
             {
                 totalLetters++;
-            }
-        }
-        foreach (string word in handler.completedWords)
-        {
-            foreach (char letter in word)
-            {
-                completedLetters++;
             }
         }
         flowersToComplete = totalLetters;

@@ -136,8 +136,6 @@ public class BombFlower : MonoBehaviour
 
     void FlyAround()
     {
-        Vector3 bounds = worldCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, -10.0f));
-
         // Fixed orbit point slightly off the origin; an exact zero could leave the direction
         // vector degenerate.
         targetPosition = new Vector2(0.01f, 0.001f);
@@ -190,8 +188,6 @@ public class BombFlower : MonoBehaviour
         }
         // Homing moves straight at the target instead of steering, so it cannot orbit the target.
         rb.velocity = point2Target * speed;
-
-        Vector3 pos = Vector3.Lerp(transform.position, target.position, 0.8f);
 
         float distanceMove = Vector3.Distance((Vector2)transform.position, (Vector2)target.position);
         // The +1 keeps the bomb at full size until roughly the last unit of travel; below that it

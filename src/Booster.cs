@@ -65,16 +65,6 @@ public class Booster : MonoBehaviour
     {
         List<AnswerLetterInfo> list = new List<AnswerLetterInfo>();
 
-        int totalLetters = 0;
-
-        foreach (string word in GetWordArray())
-        {
-            foreach (char c in word)
-            {
-                totalLetters++;
-            }
-        }
-
         // Iterates every active word including solved ones, and spawns a brick for every letter
         // found.
         foreach (string word in handler.activeWords)
