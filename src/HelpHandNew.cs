@@ -30,27 +30,27 @@ public class HelpHandNew : MonoBehaviour
 			// Each loop ends only once it draws a tile with canCollideWithLine. Without three such
 			// tiles, OnEnable never returns.
 			i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
-			GameObject gameObject = GameHandler.Instance.brickSpawner.activePool[i];
-			for (; !gameObject.GetComponent<BrickLetter>().canCollideWithLine; gameObject = GameHandler.Instance.brickSpawner.activePool[i])
+			GameObject brick1 = GameHandler.Instance.brickSpawner.activePool[i];
+			for (; !brick1.GetComponent<BrickLetter>().canCollideWithLine; brick1 = GameHandler.Instance.brickSpawner.activePool[i])
 			{
 				i = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			}
 			j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
-			GameObject gameObject2 = GameHandler.Instance.brickSpawner.activePool[j];
+			GameObject brick2 = GameHandler.Instance.brickSpawner.activePool[j];
 			// Redraws on an index match too, so all three tiles differ.
-			for (; !gameObject2.GetComponent<BrickLetter>().canCollideWithLine || j == i; gameObject2 = GameHandler.Instance.brickSpawner.activePool[j])
+			for (; !brick2.GetComponent<BrickLetter>().canCollideWithLine || j == i; brick2 = GameHandler.Instance.brickSpawner.activePool[j])
 			{
 				j = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			}
 			k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
-			GameObject gameObject3 = GameHandler.Instance.brickSpawner.activePool[k];
-			for (; !gameObject3.GetComponent<BrickLetter>().canCollideWithLine || k == i || k == j; gameObject3 = GameHandler.Instance.brickSpawner.activePool[k])
+			GameObject brick3 = GameHandler.Instance.brickSpawner.activePool[k];
+			for (; !brick3.GetComponent<BrickLetter>().canCollideWithLine || k == i || k == j; brick3 = GameHandler.Instance.brickSpawner.activePool[k])
 			{
 				k = Random.Range(0, GameHandler.Instance.brickSpawner.activePool.Count);
 			}
-			pos1 = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, gameObject.transform.position.z);
-			pos2 = new Vector3(gameObject2.transform.position.x, gameObject2.transform.position.y, gameObject2.transform.position.z);
-			pos3 = new Vector3(gameObject3.transform.position.x, gameObject3.transform.position.y, gameObject3.transform.position.z);
+			pos1 = new Vector3(brick1.transform.position.x, brick1.transform.position.y, brick1.transform.position.z);
+			pos2 = new Vector3(brick2.transform.position.x, brick2.transform.position.y, brick2.transform.position.z);
+			pos3 = new Vector3(brick3.transform.position.x, brick3.transform.position.y, brick3.transform.position.z);
 			base.transform.position = pos1;
 			StartCoroutine(Move());
 		}

@@ -141,12 +141,12 @@ public class RandomClueBooster : Booster
     GameObject CreateJoker()
     {
         // The joker is parented to this booster, starting at zero scale and z of -1.
-        GameObject brickLetter = Instantiate(jokerObject);
-        brickLetter.transform.parent = this.transform;
+        GameObject joker = Instantiate(jokerObject);
+        joker.transform.parent = this.transform;
 
-        brickLetter.transform.localPosition = new Vector3(0, 0, -1);
-        brickLetter.transform.localScale = new Vector3(0, 0, 0.001f);
+        joker.transform.localPosition = new Vector3(0, 0, -1);
+        joker.transform.localScale = new Vector3(0, 0, 0.001f);
 
-        return brickLetter;
+        return joker;
     }
 }

@@ -32,13 +32,13 @@ public class SelectWordPopup : MonoBehaviour
         this.words.Clear();
         for (int i = words.Length - 1; i >= 0; i--)
         {
-            GameObject object1 = Instantiate(wordPrefab);
-            object1.transform.parent = parent;
-            object1.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-            object1.transform.localScale = new Vector3(1f, 1f, 1f);
-            object1.GetComponent<WordItem>().SetIndex(i);
-            object1.SetActive(true);
-            this.words.Add(object1);
+            GameObject wordObject = Instantiate(wordPrefab);
+            wordObject.transform.parent = parent;
+            wordObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+            wordObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            wordObject.GetComponent<WordItem>().SetIndex(i);
+            wordObject.SetActive(true);
+            this.words.Add(wordObject);
         }
         Vector2 vector = content.sizeDelta;
         vector.y = 50 * words.Length;
