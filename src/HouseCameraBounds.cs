@@ -2,13 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps the camera inside the sprite bounds: soft bounds pull it back smoothly, hard bounds cap
-/// the overshoot. Needs a Camera and HouseCameraMovement on the same object.
+/// the overshoot. Needs a Camera on the same object.
 /// </summary>
 public class HouseCameraBounds : MonoBehaviour {
 
 	private Camera cam;
 	public SpriteRenderer spriteBounds;
-	private HouseCameraMovement movement;
 
 	private float xVelocity;
 	private float yVelocity;
@@ -16,7 +15,6 @@ public class HouseCameraBounds : MonoBehaviour {
 
 	private void Awake() {
 		cam = GetComponent<Camera>();
-		movement = GetComponent<HouseCameraMovement>(); 
 	}
 
 	private void LateUpdate() {
